@@ -1,0 +1,12 @@
+namespace DalraNia.Animation
+{
+	/// <summary>
+	/// What an icon shows; None hides it.
+	/// </summary>
+	internal enum IconTypes
+	{
+		None,
+		Image,
+		Symbol
+	}
+}

@@ -1,0 +1,13 @@
+namespace DalraNia.Animation
+{
+	/// <summary>
+	/// Effect used when the image viewer changes image.
+	/// </summary>
+	internal enum ImageViewTransition
+	{
+		None,
+		Slide,
+		SlideOver,
+		Fade
+	}
+}

@@ -1,0 +1,13 @@
+namespace DalraNia.Forms
+{
+	/// <summary>
+	/// What the player window is running.
+	/// </summary>
+	internal enum PlayerState
+	{
+		Playing,
+		PlayingTimeline,
+		Debug,
+		WebPage
+	}
+}

@@ -1,0 +1,12 @@
+using DalraNia.Scripting.Ops;
+
+namespace DalraNia.Scripting.Blocks
+{
+	/// <summary>
+	/// Kind of name referenced in a block.
+	/// </summary>
+	public enum HasVariableTypes
+	{
+		None,Variable,Function,Property,RunFunction
+	}
+}

@@ -1,0 +1,9 @@
+using DalraNia.Scripting.Brackets;
+
+namespace DalraNia.Scripting
+{
+	/// <summary>
+	/// Returns the user's yes or no answer to a script confirm.
+	/// </summary>
+	public delegate bool ScriptConfirmEventHandler(string Message);
+}

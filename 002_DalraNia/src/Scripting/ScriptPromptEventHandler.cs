@@ -1,0 +1,11 @@
+using DalraNia.Animation;
+using DalraNia.Scripting.RunTime;
+
+namespace DalraNia.Scripting
+{
+	/// <summary>
+	/// Returns the text the user typed, starting from DefaultValue.
+	/// </summary>
+	public delegate string ScriptPromptEventHandler(string Message,string DefaultValue);
+
+}

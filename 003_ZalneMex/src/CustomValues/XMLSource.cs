@@ -1,0 +1,65 @@
+namespace ZalneMex.CustomValues
+{
+    /// <summary>
+    /// Wrapper that marks a string as XML source, with equality by text.
+    /// </summary>
+    public struct XMLSource
+    {
+        private string MyValue;
+
+        public XMLSource(string NewValue)
+        {
+            this.MyValue = NewValue;
+        }
+
+        public string Value
+        {
+            get
+            {
+                return this.MyValue;
+            }
+            set
+            {
+                this.MyValue = value;
+            }
+        }
+
+
+        /// <summary>
+        /// A default instance holds null, so this throws.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return this.MyValue.GetHashCode();
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (obj is XMLSource)
+            {
+                return ((XMLSource)obj).Value == this.MyValue;
+            }
+            return false;
+        }
+
+        public static bool operator ==(XMLSource x, XMLSource y)
+        {
+            return x.Value == y.Value;
+        }
+
+        public static bool operator !=(XMLSource x, XMLSource y)
+        {
+            return x.Value != y.Value;
+        }
+
+        public static implicit operator string(XMLSource x)
+        {
+            return x.Value;
+        }
+
+        public override string ToString()
+        {
+            return MyValue;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ZalneMex.Render.PNG
+{
+    internal class DeflaterPending : PendingBuffer
+    {
+        /// <summary>
+        /// Fixed 65536-byte pending buffer for deflater output.
+        /// </summary>
+        public DeflaterPending() : base(65536)
+        {
+        }
+    }
+}
