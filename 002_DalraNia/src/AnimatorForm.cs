@@ -10,7 +10,7 @@ using ZalneMex.Menus;
 using ZalneMex.Utilities;
 using ZalneMex.Languages;
 using ZalneMex.CustomValues;
-using ZalneMex.ZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using ZalneMex.Forms;
 
 namespace DalraNia
@@ -689,12 +689,12 @@ namespace DalraNia
                 DalraNia.Animation.TimelineData Temp = (DalraNia.Animation.TimelineData)Value;
                 if (Temp == null)
                 {
-                    Temp = new DalraNia.Animation.TimelineData(MyMovie.Movie);
+                    Temp = new DalraNia.Animation.TimelineData((DalraNia.Animation.Movie)MyMovie.Movie);
                 }
                 DalraNia.Animation.TimelineData OldForm = Temp.Duplicate();
                 DalraNia.Animation.TimelineData NewForm = null;
 
-                DalraNia.Forms.TimelineForm F = DalraNia.Forms.TimelineForm.Create(Temp, MyMovie.Movie);
+                DalraNia.Forms.TimelineForm F = DalraNia.Forms.TimelineForm.Create(Temp, (DalraNia.Animation.Movie)MyMovie.Movie);
                 F.ShowDialog(this);
 
 
@@ -713,7 +713,7 @@ namespace DalraNia
                     Temp = new DalraNia.Animation.Loader();
                 }
                 DalraNia.Animation.Loader OldForm = Temp;
-                DalraNia.Forms.LoaderForm F = new DalraNia.Forms.LoaderForm(MyMovie.Movie, Temp.Duplicate(), MyMovie.Movie.BackColor);
+                DalraNia.Forms.LoaderForm F = new DalraNia.Forms.LoaderForm((DalraNia.Animation.Movie)MyMovie.Movie, Temp.Duplicate(), MyMovie.Movie.BackColor);
                 if (F.ShowDialog(this) == DialogResult.OK)
                 {
                     DalraNia.Animation.Loader ANew = F.Loader;
@@ -1392,11 +1392,11 @@ namespace DalraNia
                         DalraNia.Forms.Export ExportForm = null;
                         if (MyMovie.Movie.Filename == null)
                         {
-                            ExportForm = DalraNia.Forms.Export.Create(MyMovie.Movie, "Untitled");
+                            ExportForm = DalraNia.Forms.Export.Create((DalraNia.Animation.Movie)MyMovie.Movie, "Untitled");
                         }
                         else
                         {
-                            ExportForm = DalraNia.Forms.Export.Create(MyMovie.Movie, Path.GetFileNameWithoutExtension(MyMovie.Movie.Filename));
+                            ExportForm = DalraNia.Forms.Export.Create((DalraNia.Animation.Movie)MyMovie.Movie, Path.GetFileNameWithoutExtension(MyMovie.Movie.Filename));
                         }
                         ExportForm.ShowDialog(this);
                         MyMovie.Movie.MoveToTime(TempTime);
@@ -1638,7 +1638,7 @@ namespace DalraNia
                             // Play starts from time 0 of the first scene. The edit scene and time
                             // are restored after the modal player closes.
                             MyMovie.Movie.MoveToTime(0, MyMovie.Movie[0]);
-                            DalraNia.Forms.Player.Show(this, MyMovie.Movie);
+                            DalraNia.Forms.Player.Show(this, (DalraNia.Animation.Movie)MyMovie.Movie);
                             MyMovie.Movie.MoveToTime(SaveTime, S);
                             MyMovie.Invalidate();
                         }
@@ -1649,7 +1649,7 @@ namespace DalraNia
                             Tools.Track(Tools.PlatformCode + "Play");
                             int SaveTime = LocalChange.Get(MyMovie.Movie).Time;
                             DalraNia.Animation.Scene S = MyMovie.Movie.CurrentScene;
-                            DalraNia.Forms.Player.Show(this, MyMovie.Movie);
+                            DalraNia.Forms.Player.Show(this, (DalraNia.Animation.Movie)MyMovie.Movie);
                             MyMovie.Movie.MoveToTime(SaveTime, S);
                             MyMovie.Invalidate();
                         }
@@ -1662,7 +1662,7 @@ namespace DalraNia
                             DalraNia.Animation.Scene S = MyMovie.Movie.CurrentScene;
                             // PlayScene replays only the current scene from its start.
                             MyMovie.Movie.MoveToTime(0, MyMovie.Movie.CurrentScene);
-                            DalraNia.Forms.Player.Show(this, MyMovie.Movie);
+                            DalraNia.Forms.Player.Show(this, (DalraNia.Animation.Movie)MyMovie.Movie);
                             MyMovie.Movie.MoveToTime(SaveTime, S);
                             MyMovie.Invalidate();
                         }
@@ -2253,7 +2253,7 @@ namespace DalraNia
         private void AddTimeline()
         {
             string Name = null;
-            DalraNia.Animation.Timeline NewObject = MyMovie.Movie.Library.AddTimeline(MyMovie.Movie, out Name);
+            DalraNia.Animation.Timeline NewObject = MyMovie.Movie.Library.AddTimeline((DalraNia.Animation.Movie)MyMovie.Movie, out Name);
             NewObject.Folder = MyLibrary.CurrentFolderName;
             // A new timeline gets one layer before its editor opens.
             NewObject.TimelineData.CurrentScene.AddLayer();
@@ -2264,7 +2264,7 @@ namespace DalraNia
             SetPropertyObject(NewObject, Name);
             Rendering = true;
 
-            DalraNia.Forms.TimelineForm F = DalraNia.Forms.TimelineForm.Create(NewObject.TimelineData, MyMovie.Movie);
+            DalraNia.Forms.TimelineForm F = DalraNia.Forms.TimelineForm.Create(NewObject.TimelineData, (DalraNia.Animation.Movie)MyMovie.Movie);
             F.ShowDialog(this);
 
             MyLibrary.Refresh();

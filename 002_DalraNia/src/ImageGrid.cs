@@ -32,7 +32,7 @@ namespace DalraNia {
 			private int MyBorderWidth = 1;
 			private int MyPadding = 1;
 			private GridArrangeTypes MyArrangeType;
-			private Script MyOnClick = null;
+			private Script MyOnClick;
 			private bool MyScaleImageSize = true;
 
 			// Dictionary values

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using DalraNia.Forms;
 using ZalneMex;
 using ZalneMex.Forms;
-using ZalneMex.Libraries;
+using ZalneMex.Languages;
 using ZalneMex.Menus;
 using ZalneMex.Render;
 using ZalneMex.Utilities;

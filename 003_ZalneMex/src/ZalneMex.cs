@@ -11,7 +11,8 @@ namespace ZalneMex
 
     public enum BorderTypes
     {
-        Solid, None, Dotted, Dashed
+        Solid, None, Dotted, Dashed,
+        Single, Border, Color, Dash, Dashes, Dot, DotLine, DoubleDash, Invisible, Lines, Raised1, SpacedLine
     }
 
     public enum RenderSFormatTypes

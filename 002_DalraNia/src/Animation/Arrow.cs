@@ -7,7 +7,6 @@ using System.Xml;
 using ZalneMex;
 using ZalneMex.Controls;
 using ZalneMex.CustomValues;
-using ZalneMex.CustomValues.Values;
 using ZalneMex.Render;
 using ZalneMex.Utilities;
 

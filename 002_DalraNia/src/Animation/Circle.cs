@@ -5,7 +5,6 @@ using System.Xml;
 using ZalneMex;
 using ZalneMex.Controls;
 using ZalneMex.CustomValues;
-using ZalneMex.CustomValues.Values;
 using ZalneMex.Render;
 using ZalneMex.Utilities;
 

@@ -4,9 +4,7 @@ using ZalneMex;
 using ZalneMex.Controls;
 using ZalneMex.CustomValues;
 using ZalneMex.Languages;
-using ZalneMex.ScriptEditor;
 using ZalneMex.Render;
-using ZalneMex.Translators;
 using ZalneMex.Utilities;
 
 namespace DalraNia.Animation
@@ -47,7 +45,7 @@ namespace DalraNia.Animation
             MyParent = NewParent;
             if (NewParent != null && NewParent.Parent != null && NewParent.Parent.Parent != null)
             {
-                LibraryItem Library = NewParent.Parent.Parent.Parent.Library;
+                Library Library = NewParent.Parent.Parent.Parent.Library;
             }
         }
 
@@ -179,7 +177,7 @@ namespace DalraNia.Animation
             }
             if (NewParent != null && NewParent.Parent != null && NewParent.Parent.Parent != null)
             {
-                LibraryItem Library = NewParent.Parent.Parent.Parent.Library;
+                Library Library = NewParent.Parent.Parent.Parent.Library;
             }
         }
 

@@ -18,7 +18,7 @@ namespace DalraNia.Animation
         /// Content shared by every script id unless SetContent has stored an override for that id;
         /// GetContent falls back to it.
         /// </summary>
-        private HTMLSource MyHTML = null;
+        private HTMLSource MyHTML;
         private string MyFolder;
 		private Color MyColor = RenderColors.LightGray;
 		private Color MyBorderColor = RenderColors.DarkGray;

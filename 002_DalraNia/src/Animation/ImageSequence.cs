@@ -10,7 +10,6 @@ namespace DalraNia.Animation
 	using ZalneMex;
 	using ZalneMex.Render;
 	using ZalneMex.Languages;
-	using ZalneMex.Scripting;
 	using ZalneMex.Utilities;
 	using ZalneMex.CustomValues;
 	using ZalneMex.Controls;

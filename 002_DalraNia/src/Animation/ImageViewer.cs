@@ -563,7 +563,7 @@ namespace DalraNia.Animation
             if (MyBorderType != BorderTypes.Single) { Result.Append(" bordertype=\"" + MyBorderType.ToString() + "\""); }
             if (MyBorderWidth != 1) { Result.Append(" borderwidth=\"" + MyBorderWidth + "\""); }
             if (MyPadding != 1) { Result.Append(" padding=\"" + MyPadding + "\""); }
-            if (MyImageScale != ImageViewScale.FitToSize) { Result.Append(" imagescale=\"" + MyImageScale.ToString() + "\""); }
+            if (MyImageScale != ImageViewScale.Center) { Result.Append(" imagescale=\"" + MyImageScale.ToString() + "\""); }
             if (MyImageTransition != ImageViewTransition.Slide) { Result.Append(" imagetransition=\"" + MyImageTransition.ToString() + "\""); }
             if (MyTransitionDirection != ImageViewTransitionDirection.RightToLeft) { Result.Append(" transitiondirection=\"" + MyTransitionDirection.ToString() + "\""); }
             if (MyTransitionLength != 12) { Result.Append(" transitionlength=\"" + MyTransitionLength + "\""); }

@@ -1299,7 +1299,7 @@ namespace DalraNia.Animation
         private int MyPadding       = 10;
         private BorderTypes MyBorderType    = BorderTypes.None;
         private int MyBorderWidth           = 1;
-        private CheckboxTypes MyCheckboxType = CheckboxTypes.TickAndBox;
+        private CheckboxTypes MyCheckboxType = CheckboxTypes.Tick;
         private int MyShadowWidth = 2;
         private int MyShadowHeight = 2;
         private Script              MyOnFocus;

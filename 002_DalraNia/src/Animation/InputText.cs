@@ -45,9 +45,9 @@ namespace DalraNia.Animation
     int MyMaxLength = -1;
     bool MyPassword = false;
     bool MyMultiline = false;
-    Script MyOnFocus = null;
-    Script MyOnBlur = null;
-    Script MyOnKeyPress = null;
+    Script MyOnFocus;
+    Script MyOnBlur;
+    Script MyOnKeyPress;
 
     public InputText(string NewText, bool NewPassword, bool NewMultiline)
     {

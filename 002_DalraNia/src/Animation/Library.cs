@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Text;
 
 using ZalneMex.Render;
-using ZalneMex.Drawing;
 using System.Xml;
 using System.IO;
 using DalraNia.VectorDrawing;
 using ZalneMex;
 using ZalneMex.Forms;
 using ZalneMex.Languages;
+using CustomValues = ZalneMex.CustomValues;
 
 namespace DalraNia.Animation
 {
@@ -941,7 +941,7 @@ namespace DalraNia.Animation
             {
                 if (KVP.Value.Type == LibraryItemTypes.ScriptFile)
                 {
-                    if (((ScriptFile)KVP.Value).LinkFile != LinkFileTypes.Never)
+                    if (((ScriptFile)KVP.Value).LinkFile != LinkFileTypes.None)
                     {
                         Items.Add(KVP.Key, (ScriptFile)KVP.Value);
                     }
@@ -958,7 +958,7 @@ namespace DalraNia.Animation
             {
                 if (KVP.Value.Type == LibraryItemTypes.CSSFile)
                 {
-                    if (((CSSFile)KVP.Value).LinkFile != LinkFileTypes.Never)
+                    if (((CSSFile)KVP.Value).LinkFile != LinkFileTypes.None)
                     {
                         Items.Add(KVP.Key, (CSSFile)KVP.Value);
                     }
@@ -974,7 +974,7 @@ namespace DalraNia.Animation
             {
                 if (KVP.Value.Type == LibraryItemTypes.XMLFile)
                 {
-                    if (((XMLFile)KVP.Value).LinkFile != LinkOnlyFileTypes.Never)
+                    if (((XMLFile)KVP.Value).LinkFile != LinkOnlyFileTypes.None)
                     {
                         Items.Add(KVP.Key, (XMLFile)KVP.Value);
                     }

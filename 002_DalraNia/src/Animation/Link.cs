@@ -18,10 +18,10 @@ namespace DalraNia.Animation
         private Color MyColor = IconColors.Blue;
         private Color MyOverColor = IconColors.Blue;
         private Color MyPressColor = IconColors.Red;
-        private WebFont MyFont = new WebFont("");
+        private WebFont MyFont = new WebFont("", FontBase.Link);
         private bool MyUseMouseOver = false;
         private string MyFolder = null;
-        private ZalneMex.CustomValues.Script MyOnClick = null;
+        private ZalneMex.CustomValues.Script MyOnClick;
         
         public Link(string NewLink)
         {
@@ -53,7 +53,7 @@ namespace DalraNia.Animation
             }
             // The font is always built from the node, even when it has no font attributes, so it
             // replaces the field default every time.
-            MyFont = new WebFont("", N);
+            MyFont = new WebFont("", N, FontBase.Link);
             if (N.Attributes["usemouseover"] != null)
             {
                 // Convert.ToBoolean throws on anything other than "True" or "False"

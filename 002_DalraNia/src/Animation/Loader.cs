@@ -489,7 +489,7 @@ namespace DalraNia.Animation
 			if (S4)
 			{
 				ILibraryItem LItem = Lib[LoaderImage];
-				if (LItem.Type == ILibraryItem.Types.Bitmap)
+				if (LItem.Type == LibraryItemTypes.Image)
 				{
 					BitmapItem BI = (BitmapItem)LItem;
 					if (BI.Bitmap != null)
@@ -521,7 +521,7 @@ namespace DalraNia.Animation
 				YText = (int)(SZ.Height * 3);
 				if (MyLoaderTextFont.VerticalAlign == VAligns.Top)
 					YText = (int)(SZ.Height * 3);
-				else if (MyLoaderTextFont.VerticalAlign == VAligns.Center)
+				else if (MyLoaderTextFont.VerticalAlign == VAligns.Middle)
 					YText = (int)(SZ.Height * 2);
 				else
 					YText = (int)SZ.Height;
@@ -542,7 +542,7 @@ namespace DalraNia.Animation
 				// exported page keep the same heights.
 				if (MyLoaderPercentageFont.VerticalAlign == VAligns.Top)
 					YPerc = (int)(SZ.Height);
-				else if (MyLoaderPercentageFont.VerticalAlign == VAligns.Center)
+				else if (MyLoaderPercentageFont.VerticalAlign == VAligns.Middle)
 					YPerc = (int)(SZ.Height * 2);
 				else
 					YPerc = (int)(SZ.Height * 3);
@@ -634,7 +634,7 @@ namespace DalraNia.Animation
 				// match the alignment. Center moves it one third and Bottom two thirds. With
 				// YPerc=45, Center shifts it by 15 and Bottom by 30.
 				int YFix = 0;
-				if (LoaderPercentageFont.VerticalAlign == VAligns.Center)
+				if (LoaderPercentageFont.VerticalAlign == VAligns.Middle)
 				{
 					YFix = YPerc / 3;
 				}
@@ -688,7 +688,7 @@ namespace DalraNia.Animation
 					if (S4)
 					{
 						ILibraryItem LItem = Lib[LoaderImage];
-						if (LItem.Type == ILibraryItem.Types.Bitmap)
+						if (LItem.Type == LibraryItemTypes.Image)
 						{
 							BitmapItem BI = (BitmapItem)LItem;
 							string Filename = GetImageFilename(LoaderImage, BI.Export);
@@ -765,7 +765,7 @@ namespace DalraNia.Animation
 			if (S4)
 			{
 				ILibraryItem LItem = Lib[LoaderImage];
-				if (LItem.Type == ILibraryItem.Types.Bitmap)
+				if (LItem.Type == LibraryItemTypes.Image)
 				{
 					BitmapItem BI = (BitmapItem)LItem;
 					if (BI.Bitmap != null)
@@ -791,7 +791,7 @@ namespace DalraNia.Animation
 				switch (MyLoaderTextFont.VerticalAlign)
 				{
 					case VAligns.Bottom: YText = (int)SZ.Height; break;
-					case VAligns.Center: YText = (int)(SZ.Height * 2); break;
+					case VAligns.Middle: YText = (int)(SZ.Height * 2); break;
 					case VAligns.Top: YText = (int)(SZ.Height * 3); break;
 				}
 				// The text cell is top-aligned and the percentage cell bottom-aligned, so the
@@ -816,7 +816,7 @@ namespace DalraNia.Animation
 				switch (MyLoaderPercentageFont.VerticalAlign)
 				{
 					case VAligns.Top: YPerc = (int)SZ.Height; break;
-					case VAligns.Center: YPerc = (int)(SZ.Height * 2); break;
+					case VAligns.Middle: YPerc = (int)(SZ.Height * 2); break;
 					case VAligns.Bottom: YPerc = (int)(SZ.Height * 3); break;
 				}
 

@@ -8,7 +8,7 @@ using System.IO;
 using ZalneMex;
 using ZalneMex.Controls;
 using ZalneMex.CustomValues;
-using ZalneMex.ZipLib.Zip;
+using ICSharpCode.SharpZipLib.Zip;
 using ZalneMex.Languages;
 using ZalneMex.Render;
 using ZalneMex.Utilities;
@@ -735,7 +735,7 @@ namespace DalraNia.Animation
             if ((CurrentFrame != null) && (!CurrentFrame.IsScript))
             {
                 GrabDetails GrabDetails = CurrentFrame.Parent.OnMouseMove(this, Edit, X, Y);
-                if ((GrabDetails != null) && (GrabDetails.Type != GrabTypes.None)) return GrabDetails;
+                if ((GrabDetails != null) && (GrabDetails.Type != GrabType.None)) return GrabDetails;
             }
 
             return MyCurrentScene.OnMouseMove(this, Edit, CurrentFrame, X, Y);

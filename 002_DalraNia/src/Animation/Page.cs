@@ -5,7 +5,6 @@ using System.Drawing;
 using ZalneMex;
 using ZalneMex.Utilities;
 using ZalneMex.Controls;
-using ZalneMex.Renwrite;
 using ZalneMex.Render;
 
 using System.Xml;

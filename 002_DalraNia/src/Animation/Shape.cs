@@ -7,7 +7,6 @@ using ZalneMex.CustomValues;
 using ZalneMex.Languages;
 using ZalneMex.Render;
 using ZalneMex.Utilities;
-using ZalneMex.Utilities.ContextMenu;
 using System.Xml;
 using System.ComponentModel;
 
@@ -15,6 +14,7 @@ namespace DalraNia.Animation
 {
     internal class Shape : ILibraryItem, ZalneMex.Controls.IEditableObject
     {
+        internal const double DegreesToRadians = Math.PI / 180;
 
         // Editable fields
         private FillTypes MyFillType;

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml;
 using ZalneMex.Controls;
-using ZalneMex.Input;
 using ZalneMex.Languages;
 using ZalneMex.Render;
 using ZalneMex.Utilities;
 using DalraNia.AudioVideo;
-using SampleGrabberSample;
 
 namespace DalraNia.Animation
 {

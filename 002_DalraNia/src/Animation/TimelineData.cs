@@ -10,15 +10,9 @@ using System.Windows.Forms;
 using ZalneMex;
 using ZalneMex.Utilities;
 using ZalneMex.Render;
-using ZalneMex.ColorManager;
 using ZalneMex.Controls;
 using ZalneMex.CustomValues;
-using ZalneMex.OptionsManager;
 using ZalneMex.Languages;
-using ZalneMex.Printing;
-using DalraNia.Audio;
-using DalraNia.Device;
-using DalraNia.Actions;
 using DalraNia.Animation;
 
 namespace DalraNia.Animation
@@ -27,7 +21,7 @@ namespace DalraNia.Animation
 	/// TimelineData - holds all of the time-based data for a timeline.
 	/// the Parent is a Movie
 	/// </summary>
-	internal class TimelineData : IUndoItemList , IEditableObject, ISceneHolder
+	internal class TimelineData : IUndoItemList , ZalneMex.Controls.IEditableObject, ISceneHolder
 	{
 		#region MyVariables - Holds all the variables for this class
 		private int MyWidth = 400;

@@ -65,7 +65,7 @@ namespace DalraNia.AudioVideo
             {
                 // A message-only window handle is needed so DirectShow can post WM_GRAPHNOTIFY to
                 // WndProc.
-                CreateHandle(new CreateParams());
+                CreateHandle(new CreateParams { Caption = "" });
 
                 m_objFilterGraph = new FilgraphManagerClass();
                 // With a null file name no graph is rendered, but the interfaces are still

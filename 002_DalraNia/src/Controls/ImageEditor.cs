@@ -6,6 +6,7 @@ using DalraNia.Forms;
 using DalraNia.Animation;
 using System.Drawing;
 using DalraNia;
+using Utilities = ZalneMex.Utilities;
 
 namespace DalraNia.Controls {
 	// ImageEditor

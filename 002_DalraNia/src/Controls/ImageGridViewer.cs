@@ -4,10 +4,7 @@ using ZalneMex;
 using ZalneMex.Controls;
 using ZalneMex.Render;
 using ZalneMex.CustomValues;
-using ZalneMex.Runtime;
-using DalraNia.Render;
 using DalraNia.Animation;
-using DalraNia.Properties;
 
 namespace DalraNia.Controls {
     /// <summary>

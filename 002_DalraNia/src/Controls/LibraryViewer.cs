@@ -9,6 +9,7 @@ using ZalneMex.Forms;
 using DalraNia.Animation;
 using DalraNia.Exporters;
 using DalraNia.Forms;
+using CustomValues = ZalneMex.CustomValues;
 using System.Collections.Generic;
 
 namespace DalraNia.Controls
@@ -311,7 +312,7 @@ namespace DalraNia.Controls
                     // item's current name. The Add call returns a new item object, so the folder
                     // is copied back onto it. If loading throws, T still refers to the old item,
                     // and the panel is still refreshed and the old item reselected.
-                    if (CurrentItem.Type == LibraryItemTypes.Bitmap)
+                    if (CurrentItem.Type == LibraryItemTypes.Image)
                     {
                         BitmapItem T = (BitmapItem)CurrentItem;
                         try
@@ -442,7 +443,7 @@ namespace DalraNia.Controls
                     // exists. A failing existence check only means the dialog opens in its default
                     // folder.
                     string LastSaveDir = SoftwareSettings.GetString("LastSaveDir");
-                    if (CurrentItem.Type == LibraryItemTypes.Bitmap)
+                    if (CurrentItem.Type == LibraryItemTypes.Image)
                     {
                         RenderImage Image = (RenderImage)CurrentItem.Value;
                         if (Image != null)

@@ -1,9 +1,6 @@
 using System;
 using System.Drawing;
 using ZalneMex;
-using ZalneMex.Collections;
-using ZalneMex.Contexts;
-using ZalneMex.Designers;
 using ZalneMex.Languages;
 using ZalneMex.Render;
 using ZalneMex.Utilities;

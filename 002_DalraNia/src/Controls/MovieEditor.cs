@@ -4,10 +4,7 @@ using ZalneMex.Render;
 using ZalneMex.Utilities;
 using ZalneMex;
 using ZalneMex.CustomValues;
-using ZalneMex.Data;
 using ZalneMex.Controls;
-using ZalneMex.Resize;
-using ZalneMex.FileIO;
 using ZalneMex.Menus;
 using DalraNia.Animation;
 

@@ -9,8 +9,6 @@ using ZalneMex.Utilities;
 using ZalneMex.Controls;
 using ZalneMex.Menus;
 using ZalneMex.Forms;
-using ZalneMex.Formats;
-using ZalneMex.Formats.File;
 using ZalneMex.CustomValues;
 
 using DalraNia;

@@ -5,7 +5,6 @@ using DalraNia.Animation;
 using ZalneMex;
 using ZalneMex.Controls;
 using ZalneMex.Render;
-using ZalneMex.Render.DrawingTools;
 using ZalneMex.Utilities;
 
 namespace DalraNia.Controls
@@ -352,7 +351,7 @@ namespace DalraNia.Controls
                     if (MyMovie != null && MyMovie.ChangeName == ISceneNames.Timeline) Invalidate();
                     break;
                 case "MovieSelectedLayer":
-                    if (MyMovie != null && MyMovie.ChangeName == ISceneNames.Main) Invalidate();
+                    if (MyMovie != null && MyMovie.ChangeName == ISceneNames.Movie) Invalidate();
                     break;
             }
         }
@@ -741,7 +740,7 @@ namespace DalraNia.Controls
                 {
                     // The script row exists only in the main view, and OnResize places it above
                     // the layers.
-                    if (MyMovie.ChangeName == ISceneNames.Main)
+                    if (MyMovie.ChangeName == ISceneNames.Movie)
                     {
                         MyScript = new TimelineScript(MyMovie);
                         Controls.Add(MyScript);

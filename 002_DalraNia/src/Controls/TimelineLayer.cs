@@ -8,7 +8,6 @@ using ZalneMex.Languages;
 using ZalneMex.Menus;
 using ZalneMex.Render;
 using ZalneMex.Utilities;
-using ZalneMex.Undo;
 using DalraNia.Animation;
 
 namespace DalraNia.Controls

@@ -9,10 +9,8 @@ using System.Drawing;
 using DalraNia.Animation;
 using ZalneMex.Menus;
 using ZalneMex.Forms;
-using ZalneMex.DrarevexForms;
 using ZalneMex.Languages;
 using DalraNia.Forms;
-using ZalneMex.SflxDecompiler;
 
 namespace DalraNia.Controls
 {
@@ -216,7 +214,7 @@ namespace DalraNia.Controls
         public event VEmpty OnPasteFrames;
         private void OnSpriteMenuPress(object Sender, string NewId)
         {
-            RenderLayer Layer = LocalChange.Get(MyMovie).SelectedLayer;
+            Layer Layer = LocalChange.Get(MyMovie).SelectedLayer;
             RenderForm MyForm = Controls.HostControl;
             switch (NewId)
             {

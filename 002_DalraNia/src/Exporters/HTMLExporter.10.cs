@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using ZalneMex;
 using DalraNia;
 using DalraNia.Animation;
-using DalraNia.Sounds;
-using DalraNia.Loader;
 
 namespace DalraNia.Exporters
 {

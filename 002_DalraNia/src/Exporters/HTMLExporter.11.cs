@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Text;
-using System.Windows.Forms;
 
 namespace DalraNia.Exporters {
     internal partial class HTMLExporter {

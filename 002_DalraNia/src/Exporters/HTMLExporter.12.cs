@@ -553,7 +553,7 @@ namespace DalraNia.Exporters
                         case "ismovietop":
                             Building.Append("B+=\"function IsMovieTop(){return parent==top;}" + ER + "\";" + E);
                             break;
-                        case "ishippo":
+                        case "isdrarevex":
                             Building.Append("B+=\"function IsDrarevex(){return false;}" + ER + "\";" + E);
                             break;
                         case "ismobile":

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ZalneMex.CustomValues;
-using ZalneMex.Dialogs;
-using ZalneMex.CustomControls;
 using System.Drawing.Imaging;
-using DalraNia.CustomObjects;
 using System.IO;
 using System.Xml.Serialization;
 
@@ -221,7 +218,7 @@ namespace DalraNia.Exporters
 
                             // Each web font is recorded once; the ContainsKey check keeps Add from
                             // throwing on a font seen earlier, which also holds across recursion.
-                            if (TXT.Font.FontType == FontTypes.Google && !GoogleFonts.ContainsKey(TXT.Font.GoogleFont))
+                            if (TXT.Font.FontType == FontTypes.GoogleFont && !GoogleFonts.ContainsKey(TXT.Font.GoogleFont))
                             {
                                 GoogleFonts.Add(TXT.Font.GoogleFont, true);
                             }
@@ -241,7 +238,7 @@ namespace DalraNia.Exporters
                         {
                             TextBox TXT = (TextBox)LibraryItem;
 
-                            if (TXT.Font.FontType == FontTypes.Google && !GoogleFonts.ContainsKey(TXT.Font.GoogleFont))
+                            if (TXT.Font.FontType == FontTypes.GoogleFont && !GoogleFonts.ContainsKey(TXT.Font.GoogleFont))
                             {
                                 GoogleFonts.Add(TXT.Font.GoogleFont, true);
                             }
@@ -259,7 +256,7 @@ namespace DalraNia.Exporters
 
                             InputText TXT = (InputText)LibraryItem;
 
-                            if (TXT.Font.FontType == FontTypes.Google && !GoogleFonts.ContainsKey(TXT.Font.GoogleFont))
+                            if (TXT.Font.FontType == FontTypes.GoogleFont && !GoogleFonts.ContainsKey(TXT.Font.GoogleFont))
                             {
                                 GoogleFonts.Add(TXT.Font.GoogleFont, true);
                             }
@@ -288,7 +285,7 @@ namespace DalraNia.Exporters
 
                             InputSelect TXT = (InputSelect)LibraryItem;
 
-                            if (TXT.Font.FontType == FontTypes.Google && !GoogleFonts.ContainsKey(TXT.Font.GoogleFont))
+                            if (TXT.Font.FontType == FontTypes.GoogleFont && !GoogleFonts.ContainsKey(TXT.Font.GoogleFont))
                             {
                                 GoogleFonts.Add(TXT.Font.GoogleFont, true);
                             }
@@ -348,7 +345,7 @@ namespace DalraNia.Exporters
                             // Sounds on the movie's own scenes and sounds inside nested timelines
                             // set different flags, so the page can include each kind of sound
                             // support on its own.
-                            if (SceneHolder.ChangeName == ChangeNames.Movie)
+                            if (SceneHolder.ChangeName == ISceneNames.Movie)
                             {
                                 HasMovieTimelineSounds = true;
                             }

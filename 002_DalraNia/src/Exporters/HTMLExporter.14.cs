@@ -45,7 +45,7 @@ namespace DalraNia.Exporters
                 if (!SceneHolder.Library.Items.ContainsKey(el.Key) && el.Key.EndsWith("_Thumb")) libraryItem = SceneHolder.Library.Items[el.Key.Replace("_Thumb","")];
                 else libraryItem = SceneHolder.Library.Items[el.Key];
 		
-                if (libraryItem.Type == LibraryItemTypes.AnimatedGif)
+                if (libraryItem.Type == LibraryItemTypes.Image)
                 {
                     RenderImage img = (RenderImage)libraryItem.Value;
 

@@ -5,15 +5,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Text;
 using DalraNia.Animation;
-using DalraNia.Composition;
-using DalraNia.Editor;
-using DalraNia.Library;
-using DalraNia.Settings;
-using DalraNia.Utilities;
 using ZalneMex;
 using ZalneMex.Render;
-using ZalneMex.Scripting;
-using ZalneMex.Settings;
 using ZalneMex.Utilities;
 using DalraNia.Controls;
 
@@ -21,28 +14,6 @@ namespace DalraNia.Exporters
 {
 	partial class HTMLExporter
 	{
-		/// <summary>
-		/// Line ending used between emitted statements. ER is appended inside the generated string
-		/// literals, so it ends up in the HTML that the script builds.
-		/// </summary>
-		static string E;
-		static string ER;
-		
-		/// <summary>
-		/// These flags are static and are only ever set to true here, never cleared. They gather
-		/// what the whole export needs across every call until something outside these methods
-		/// resets them.
-		/// </summary>
-		static bool HasOpacity;
-		static bool HasRotate;
-		static bool HasSkew;
-		static bool HasFlipH;
-		static bool HasFlipV;
-		static bool HasKeys;
-		static bool HasMouseButton;
-		
-		static bool Debug;
-
 		private static string Base64ToString(string Source)
 		{
 			return Source;
@@ -196,7 +167,7 @@ namespace DalraNia.Exporters
 		{
 			// Only a loader image in a movie that inherits its scene change is sized by the loader
 			// bar. The cast to Movie relies on that.
-			if (InLoader && SceneHolder.ChangeName == SceneChangeNames.Inherit)
+			if (InLoader && SceneHolder.ChangeName == ISceneNames.Movie)
 			{
 				// This default of 120 gives a zoom of 1.2 when no loader bar size applies.
 				int By = 120;
@@ -426,7 +397,7 @@ namespace DalraNia.Exporters
 				B.Append("B+=\"</div>" + ER + "\";" + E);
 			}
 				
-			if (MyMovie.Loader.LoaderType != LoaderTypes.Blank && MyMovie.Loader.LoaderType != LoaderTypes.Default)
+			if (MyMovie.Loader.LoaderType != LoaderTypes.Blank && MyMovie.Loader.LoaderType != LoaderTypes.None)
 			{
 				B.Append("if(ShowLoader){" + E);
 				B.Append("B+=\"" + MyMovie.Loader.ToHTML(MyMovie.Library, App) + ER + "\";" + E);

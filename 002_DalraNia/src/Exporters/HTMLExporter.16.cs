@@ -98,11 +98,11 @@ namespace DalraNia.Exporters
 										// shortdash and Dot becomes shortdot. A border type of
 										// None writes a stroke with zero opacity, so no line is
 										// drawn.
-										if (L2.BorderType == BorderTypes.ShortDash)
+										if (L2.BorderType == BorderTypes.Dashed)
 										{
 											B.Append("<v:stroke dashstyle=\\\"shortdash\\\" />");
 										}
-										else if (L2.BorderType == BorderTypes.Dot)
+										else if (L2.BorderType == BorderTypes.Dotted)
 										{
 											B.Append("<v:stroke dashstyle=\\\"shortdot\\\" />");
 										}
@@ -1231,11 +1231,11 @@ namespace DalraNia.Exporters
 											{
 												B.Append("<v:fill opacity=\\\"" + (int)(OS.Color.A / 2.55) + "%\\\" />");
 											}
-											if (OS.BorderType == BorderTypes.ShortDash)
+											if (OS.BorderType == BorderTypes.Dashed)
 											{
 												B.Append("<v:stroke opacity=\\\"" + (int)(OS.BorderColor.A / 2.55) + "%\\\" dashstyle=\\\"shortdash\\\" />");
 											}
-											else if (OS.BorderType == BorderTypes.Dot)
+											else if (OS.BorderType == BorderTypes.Dotted)
 											{
 												B.Append("<v:stroke opacity=\\\"" + (int)(OS.BorderColor.A / 2.55) + "%\\\" dashstyle=\\\"shortdot\\\" />");
 											}
@@ -1312,7 +1312,7 @@ namespace DalraNia.Exporters
 												double Width = OS.BorderWidth * (1d / ZoomX2);
 												B.Append(" stroke-opacity=\\\"" + Tools.ToMoney(OS.BorderColor.A / 255d) + "\\\"");
 												B.Append(" stroke-width=\\\"" + ToDoubleString(Width) + "\\\"");
-												if (OS.BorderType == BorderTypes.Dot)
+												if (OS.BorderType == BorderTypes.Dotted)
 												{
 													// Dotted strokes use dash and gap equal to the
 													// stroke width. Short dashes use twice the width.
@@ -1320,7 +1320,7 @@ namespace DalraNia.Exporters
 													// "4 4" for dashes.
 													B.Append(" stroke-dasharray=\\\"" + ToDoubleString(Width) + " " + ToDoubleString(Width) + "\\\"");
 												}
-												if (OS.BorderType == BorderTypes.ShortDash)
+												if (OS.BorderType == BorderTypes.Dashed)
 												{
 													B.Append(" stroke-dasharray=\\\"" + ToDoubleString(Width * 2d) + " " + ToDoubleString(Width * 2d) + "\\\"");
 												}
@@ -1425,11 +1425,11 @@ namespace DalraNia.Exporters
 												{
 													B.Append("<v:fill opacity=\\\"" + (int)(MultiShape.Color(MCount).A / 2.55) + "%\\\" />");
 												}
-												if (MultiShape.BorderType(MCount) == BorderTypes.ShortDash)
+												if (MultiShape.BorderType(MCount) == BorderTypes.Dashed)
 												{
 													B.Append("<v:stroke opacity=\\\"" + (int)(MultiShape.BorderColor(MCount).A / 2.55) + "%\\\" dashstyle=\\\"shortdash\\\" />");
 												}
-												else if (MultiShape.BorderType(MCount) == BorderTypes.Dot)
+												else if (MultiShape.BorderType(MCount) == BorderTypes.Dotted)
 												{
 													B.Append("<v:stroke opacity=\\\"" + (int)(MultiShape.BorderColor(MCount).A / 2.55) + "%\\\" dashstyle=\\\"shortdot\\\" />");
 												}
@@ -1504,11 +1504,11 @@ namespace DalraNia.Exporters
 													B.Append(" stroke-opacity=\\\"" + Tools.ToMoney(MultiShape.BorderColor(MCount).A / 255d) + "\\\"");
 													double Width = MultiShape.BorderWidth(MCount) * ZoomX / ZoomAve;
 													B.Append(" stroke-width=\\\"" + ToDoubleString(Width) + "\\\"");
-													if (MultiShape.BorderType(MCount) == BorderTypes.Dot)
+													if (MultiShape.BorderType(MCount) == BorderTypes.Dotted)
 													{
 														B.Append(" stroke-dasharray=\\\"" + ToDoubleString(Width) + " " + ToDoubleString(Width) + "\\\"");
 													}
-													if (MultiShape.BorderType(MCount) == BorderTypes.ShortDash)
+													if (MultiShape.BorderType(MCount) == BorderTypes.Dashed)
 													{
 														B.Append(" stroke-dasharray=\\\"" + ToDoubleString(Width * 2d) + " " + ToDoubleString(Width * 2d) + "\\\"");
 													}

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using DalraNia.Animation;
 using DalraNia.Exporters;
 using ZalneMex;
-using ZalneMex.Drawing2D;
 using ZalneMex.Forms;
 using ZalneMex.Languages;
 using System.IO;

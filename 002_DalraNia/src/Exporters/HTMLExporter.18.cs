@@ -7,11 +7,8 @@ using System.Collections.Generic;
 using ZalneMex;
 using ZalneMex.Utilities;
 using ZalneMex.Controls;
-using ZalneMex.Dialogs;
-using ZalneMex.Animation;
 using ZalneMex.CustomValues;
 using System.Windows.Forms;
-using DalraNia.Animation.Items;
 using DalraNia.Animation;
 namespace DalraNia.Exporters {
     partial class HTMLExporter {
@@ -24,7 +21,7 @@ namespace DalraNia.Exporters {
             StringBuilder B = new StringBuilder();
             for(int C = 0; C < MyMovie.SceneCount; ++C) {
                 Scene MyScene = MyMovie[C];
-                if(MyMovie.ChangeName == ScenesChangeName.ByName) {
+                if(MyMovie.ChangeName == ISceneNames.Movie) {
                     // The escaped quotes come out as \" because the emitted text sits inside a
                     // quoted string in the generated script.
                     B.Append("C" + C + "=" + GetFunctionName("GetElement") + "(\\\"C" + C + "\\\");");

@@ -909,7 +909,7 @@ namespace DalraNia.Exporters {
 
                         // CutCut has no animation, so none of the Tran code is emitted and only
                         // the final placement further down is used.
-                        if (MyImageViewer.ImageTransition != ImageViewTransition.CutCut)
+                        if (MyImageViewer.ImageTransition != ImageViewTransition.None)
                         {
                             // Tran runs from 0 to 1 over the transition, for example StateTime 150
                             // with TransitionLength 300 gives 0.5.
@@ -1082,7 +1082,7 @@ namespace DalraNia.Exporters {
                         MyStringBuilder.Append("B+=\"InnerB.style.width=InnerWidth+" + GetVariableName("PX") + ";" + ER + "\";" + E);
                         MyStringBuilder.Append("B+=\"InnerB.style.height=InnerHeight+" + GetVariableName("PX") + ";" + ER + "\";" + E);
 
-                        if (MyImageViewer.ImageTransition != ImageViewTransition.CutCut) MyStringBuilder.Append("B+=\"}" + ER + "\";" + E);
+                        if (MyImageViewer.ImageTransition != ImageViewTransition.None) MyStringBuilder.Append("B+=\"}" + ER + "\";" + E);
 
                         // Both images are resized every tick, so the layout follows changes in the
                         // element's size.

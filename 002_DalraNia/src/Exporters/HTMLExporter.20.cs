@@ -14,7 +14,7 @@ namespace DalraNia.Exporters
 	/// Static exporter state: the Has* flags, names and settings are class-wide, so only one export
 	/// can run at a time and they carry over between exports unless reset.
 	/// </summary>
-	internal class HTMLExporter
+	internal partial class HTMLExporter
 	{
         private static Dictionary<string, string> MyChangeExtension = new Dictionary<string, string>();
 
@@ -125,7 +125,7 @@ namespace DalraNia.Exporters
             {
                 return Filename.Replace("\"", "") + ".jpg";
             }
-            if (Export == ImageExport.ImageExportPNG)
+            if (Export != ImageExport.ImageExportJPEG)
             {
                 if (MyChangeExtension.ContainsKey(Filename))
                 {

@@ -6,10 +6,6 @@ using System.Drawing.Imaging;
 using System.Diagnostics;
 using DalraNia.Animation;
 using ZalneMex.CustomValues;
-using DalraNia.My.Resources;
-using DalraNia.Animation.Controls;
-using DalraNia.Options;
-using Microsoft.VisualBasic;
 
 namespace DalraNia.Exporters
 {

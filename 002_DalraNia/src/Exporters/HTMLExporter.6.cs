@@ -4,14 +4,9 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 
 using DalraNia.Animation;
-using DalraNia.Tools;
-using DalraNia.Sandbox;
 
 using ZalneMex.Utilities;
 
-using DalraNia.Controllers;
-using DalraNia.Controllers.Utilities;
-using DalraNia.Controllers.Build;
 
 namespace DalraNia.Exporters
 {

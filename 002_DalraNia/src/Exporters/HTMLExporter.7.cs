@@ -4,8 +4,6 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 using System.Security.Cryptography;
-using QuartzTypeLib;
-using DalraNia.Export;
 using DalraNia.Animation;
 using ZalneMex;
 
@@ -429,7 +427,7 @@ namespace DalraNia.Exporters
 				B.Append("if(IE>-1&&IE<9){" + E);
 				// Angle is brought into 0-360 before use. Images rotate through style.rotation,
 				// with the inner child counter-rotated by -Angle. Other types use a matrix filter.
-				B.Append("B+=\"if(Angle!=0){while(Angle>360){Angle-=360;}while(Angle<0){Angle+=360;}if(Type==" + (int)ObjectType.Image + "){Div.style.rotation=Angle;if(Div.firstChild!=null){Div.firstChild.angle=-Angle;}}else{" + ER + "\";" + E);
+				B.Append("B+=\"if(Angle!=0){while(Angle>360){Angle-=360;}while(Angle<0){Angle+=360;}if(Type==" + (int)ShowHideTypes.Shape + "){Div.style.rotation=Angle;if(Div.firstChild!=null){Div.firstChild.angle=-Angle;}}else{" + ER + "\";" + E);
 				// The rotation filter expands the box to the rotated bounds, so X and Y are moved
 				// back by half the growth. For example at 90 degrees C=0 and S=1, giving
 				// sx=(Height-Width)/2 and sy=(Width-Height)/2.
@@ -452,7 +450,7 @@ namespace DalraNia.Exporters
 				// Circles and rectangles draw their border inside the given size. The box is
 				// shrunk by the border on each side and moved back by one border, so the outer
 				// edge stays where the animation put it.
-				B.Append("B+=\"if(Type==" + (int)ObjectType.Circle + "||Type==" + (int)ObjectType.Rectangle + "){X-=BorderWidth;Y-=BorderWidth;Width-=BorderWidth*2;Height-=BorderWidth*2;}" + ER + "\";" + E);
+				B.Append("B+=\"if(Type==" + (int)ShowHideTypes.Shape + "||Type==" + (int)ShowHideTypes.Shape + "){X-=BorderWidth;Y-=BorderWidth;Width-=BorderWidth*2;Height-=BorderWidth*2;}" + ER + "\";" + E);
 			}
 
 			// Writing cssText only when it differs avoids a style reset on every frame for a
@@ -484,7 +482,7 @@ namespace DalraNia.Exporters
 			{
 				// Inner cells of text, rectangle and circle sprites are sized to match their box.
 				// The search walks down first children only and stops at the first TD or DIV.
-				B.Append("B+=\"if((IE==-1||IE>=9)&&(Type==" + (int)ObjectType.Text + "||Type==" + (int)ObjectType.Rectangle + "||Type==" + (int)ObjectType.Circle + ")){var IDiv=Div.firstChild;while(IDiv!=null){if(IDiv.nodeName.toUpperCase()=='TD'||IDiv.nodeName.toUpperCase()=='DIV'){IDiv.style.width=Width.toFixed(2)+" + GetVariableName("PX") + ";IDiv.style.height=Height.toFixed(2)+" + GetVariableName("PX") + ";break;}IDiv=IDiv.firstChild;}}" + ER + "\";" + E);
+				B.Append("B+=\"if((IE==-1||IE>=9)&&(Type==" + (int)ShowHideTypes.Normal + "||Type==" + (int)ShowHideTypes.Shape + "||Type==" + (int)ShowHideTypes.Shape + ")){var IDiv=Div.firstChild;while(IDiv!=null){if(IDiv.nodeName.toUpperCase()=='TD'||IDiv.nodeName.toUpperCase()=='DIV'){IDiv.style.width=Width.toFixed(2)+" + GetVariableName("PX") + ";IDiv.style.height=Height.toFixed(2)+" + GetVariableName("PX") + ";break;}IDiv=IDiv.firstChild;}}" + ER + "\";" + E);
 			}
 
 			B.Append("B+=\"Div.style.display=" + GetVariableName("DisplayBlock") + ";" + ER + "\";" + E);
@@ -492,7 +490,7 @@ namespace DalraNia.Exporters
 			if(HasPage || HasYouTube || HasVimeo)
 			{
 				// Embedded pages keep their real address in the title and load it only when shown.
-				B.Append("B+=\"if(Type==" + (int)ObjectType.Page + "&&Div.src==\\\"about:blank\\\"){Div.src=Div.title;};" + ER + "\";" + E);
+				B.Append("B+=\"if(Type==" + (int)ShowHideTypes.WebPage + "&&Div.src==\\\"about:blank\\\"){Div.src=Div.title;};" + ER + "\";" + E);
 			}
 
 			B.Append("B+=\"}" + ER + "\";" + E);
@@ -510,7 +508,7 @@ namespace DalraNia.Exporters
 			{
 				// Setting the page to about:blank unloads embedded content while its sprite is
 				// hidden. ShowSprite restores the address from the title.
-				B.Append("B+=\"if(Type==" + (int)ObjectType.Page + "&&Div.src!=\\\"about:blank\\\"){Div.src=\\\"about:blank\\\";};" + ER + "\";" + E);
+				B.Append("B+=\"if(Type==" + (int)ShowHideTypes.WebPage + "&&Div.src!=\\\"about:blank\\\"){Div.src=\\\"about:blank\\\";};" + ER + "\";" + E);
 			}
 
 			B.Append("B+=\"}" + ER + "\";" + E);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
 using DalraNia.Animation;
-using DalraNia.Animation.Shapes;
 using ZalneMex;
 
 namespace DalraNia.Exporters {
@@ -35,7 +34,7 @@ namespace DalraNia.Exporters {
 				Output.Append("body{overflow:hidden;background-color:" + BackgroundColor + ";}" + FScreenText + ER + "\";" + E);
 			}
 			//Индикатор загрузки
-			if(MyMovie.Loader.LoaderType != LoaderTypes.Blank && MyMovie.Loader.LoaderType != LoaderTypes.Default) {
+			if(MyMovie.Loader.LoaderType != LoaderTypes.Blank && MyMovie.Loader.LoaderType != LoaderTypes.None) {
 				Output.Append("if(ShowLoader){" + E);
 				// A transparent movie has no back colour to blend the loader with, so light gray
 				// is used instead.

@@ -37,7 +37,7 @@ namespace DalraNia.Exporters
 			{
 				Scene CurrentKeyframe=MyMovie[S];
 				// Scene ids such as "C0" are listed only when ChangeName is false.
-				if(MyMovie.ChangeName==false)
+				if(MyMovie.ChangeName==ISceneNames.Movie)
 				{
 					// A null list means nothing has been written yet, so the first id gets no
 					// leading comma. An empty string is treated as already started.

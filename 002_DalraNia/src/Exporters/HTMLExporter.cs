@@ -3,9 +3,6 @@ using System.Text;
 using System.Windows.Forms;
 using ZalneMex;
 using ZalneMex.Languages;
-using DalraNia.FCore.Image.Formats;
-using ZalneMex.DataStructures;
-using ZalneMex.Windows;
 using DalraNia.Animation;
 
 namespace DalraNia.Exporters

@@ -9,8 +9,6 @@ using ZalneMex.Controls;
 using ZalneMex.Render;
 using ZalneMex.Utilities;
 using DalraNia.Animation;
-using DalraNia.Animation.Scripting;
-using DalraNia.UI;
 using DalraNia.VectorDrawing;
 using DalraNia.Controls;
 

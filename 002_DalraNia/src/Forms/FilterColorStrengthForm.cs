@@ -47,7 +47,7 @@ namespace DalraNia.Forms
 
             // The value is assigned before the new Min and Max, so any clamping done by the
             // control uses the previous filter's range.
-            MyWidth.Value = SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default);
+            MyWidth.Value = new ZalneMex.CustomValues.Percent(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default));
             MyWidth.Min = Min;
             MyWidth.Max = Max;
             MyColor.Value = SoftwareSettings.GetColor("Filter" + NewFilterName + "ColorStrength", DefaultColor);
@@ -70,7 +70,7 @@ namespace DalraNia.Forms
             MyWidth.IsPercent = false;
             MyWidth.Min = Min;
             MyWidth.Max = Max;
-            MyWidth.Value = SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default);
+            MyWidth.Value = new ZalneMex.CustomValues.Percent(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default));
 
             Controls.Add(MyColor);
             LM.AddInput(MyColor);

@@ -46,7 +46,7 @@ namespace DalraNia.Forms
 
             // Set before the new Min and Max, as in the colour form, so any clamping uses the old
             // range.
-            MyWidth.Value = SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default);
+            MyWidth.Value = new ZalneMex.CustomValues.Percent(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default));
             MyWidth.Min = Min;
             MyWidth.Max = Max;
         }
@@ -65,11 +65,11 @@ namespace DalraNia.Forms
             MyWidth.Name = new LangText("~FilterStrength");
             MyWidth.Help = new LangText("~FilterStrengthHelp");
             // This placeholder is overwritten a few lines below by the saved value or Default.
-            MyWidth.Value = 100;
+            MyWidth.Value = new ZalneMex.CustomValues.Percent(100);
             MyWidth.IsPercent = false;
             MyWidth.Min = Min;
             MyWidth.Max = Max;
-            MyWidth.Value = SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default);
+            MyWidth.Value = new ZalneMex.CustomValues.Percent(SoftwareSettings.GetInteger("Filter" + NewFilterName + "Strength", Default));
 
             AddDefaultDialogButton(DialogButtonTypes.Cancel);
             AddDialogButton(DialogButtonTypes.OK);

@@ -1,15 +1,12 @@
 using System;
 using System.Drawing;
 using System.IO;
-using DalraNia.Common;
 using DalraNia.Animation;
-using DalraNia.Flash;
 using ZalneMex;
 using ZalneMex.Render;
 using ZalneMex.Controls;
 using ZalneMex.Forms;
 using ZalneMex.Menus;
-using ZalneMex.History;
 using ZalneMex.Languages;
 using ZalneMex.Utilities;
 using System.Collections.Generic;

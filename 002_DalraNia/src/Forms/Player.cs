@@ -8,12 +8,10 @@ using System.Drawing;
 using ZalneMex;
 using DalraNia;
 using DalraNia.Animation;
-using DalraNia.Docking;
 using ZalneMex.Utilities;
 using DalraNia.Controls;
 using ZalneMex.Render;
 using ZalneMex.Menus;
-using ZalneMex.Images;
 using ZalneMex.Controls;
 using ZalneMex.Languages;
 using System.ComponentModel;
@@ -41,7 +39,7 @@ namespace DalraNia.Forms
             Icon = ImageManager.GetIconFromImage("Play");
             CenterParent();
 
-            string Version = Tools.Version;
+            string Version = Tools.Version.ToString();
 
 
             Text = Lang.Get("Player");

@@ -5,12 +5,9 @@ using System.Windows.Forms;
 using System.IO;
 using ZalneMex;
 using ZalneMex.Render;
-using ZalneMex.Renderers;
 using ZalneMex.Utilities;
 using ZalneMex.Controls;
 using ZalneMex.Languages;
-using ZalneMex.ServerSide.Objects;
-using ZalneMex.Value;
 using SystemInformation = ZalneMex.Render.SystemInformation;
 
 namespace DalraNia.Forms

@@ -57,7 +57,7 @@ namespace DalraNia.Forms {
    // The waveform is built by writing the bytes to a temp MP3, converting it to WAV and sampling
    // that; any failure leaves the waveform as it was and the sound still plays.
    try {
-    string t = SystemInformation.TempFolder + System.IO.Path.DirectorySeparatorChar;
+    string t = ZalneMex.Render.SystemInformation.TempFolder + System.IO.Path.DirectorySeparatorChar;
     string sfile = t + "Temp.mp3";
     string sfilewav = t + "Temp.wav";
     Tools.SaveBytes(sfile, MySound);

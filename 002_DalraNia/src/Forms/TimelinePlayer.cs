@@ -39,7 +39,7 @@ namespace DalraNia.Forms
 
             CenterParent();
 
-            string RegVer = Tools.Version;
+            string RegVer = Tools.Version.ToString();
 
 
             this.Text = Lang.Get("Timeline");

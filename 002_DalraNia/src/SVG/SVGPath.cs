@@ -665,7 +665,7 @@ namespace DalraNia.SVG {
 						}
 					}
 				}
-				DrawingObject NewLayer = null;
+				IDrawingShape NewLayer = null;
 				if(Closed) {
 					NewLayer = new DrawingShape(MyLines);
 				} else {

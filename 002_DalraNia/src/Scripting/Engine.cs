@@ -87,7 +87,7 @@ namespace DalraNia.Scripting
             // RunFunction all return early or fail while Root is null.
             Root = InitialiseRoot();
             Root.Label = "Root";
-            RootRunBlock = new RunBlock(Root);
+            RootRunBlock = new RunBlock(Root, null);
         }
 
         public void OnScriptAlert(string Message)
@@ -600,7 +600,7 @@ namespace DalraNia.Scripting
                     Evaluate.RunNewBlock(Root, RootRunBlock);
                     // A break or continue whose label matched no enclosing statement reaches the
                     // root still pending. It is reported as an unknown label.
-                    if (RootRunBlock.Flow.Label != null && RootRunBlock.Flow.Label.Length > 0 && RootRunBlock.Flow.FlowType != Flow.FlowTypes.None)
+                    if (RootRunBlock.Flow.Label != null && RootRunBlock.Flow.Label.Length > 0 && RootRunBlock.Flow.FlowType != FlowTypes.None)
                     {
                         throw new ErrorException(new Objects.Errors.ErrorObject(new ZalneMex.Languages.LangText("~ErrorLabelNotFound," + RootRunBlock.Flow.Label), this));
                     }

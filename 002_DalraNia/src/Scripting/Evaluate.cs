@@ -5,8 +5,6 @@ namespace DalraNia.Scripting
     using System.Data;
     using DalraNia.Scripting.Blocks;
     using DalraNia.Scripting.Objects;
-    using DalraNia.Scripting.Objects.FlowControlObjects;
-    using DalraNia.Scripting.Objects.WithIs;
     using DalraNia.Scripting.Objects.Errors;
     using ZalneMex;
     using ZalneMex.Languages;

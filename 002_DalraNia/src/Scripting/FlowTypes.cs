@@ -1,5 +1,4 @@
 using DalraNia.Scripting.Blocks;
-using DalraNia.Scripting.Brackets;
 using DalraNia.Scripting.Objects;
 
 namespace DalraNia.Scripting

@@ -1,4 +1,3 @@
-using DalraNia.Scripting.Brackets;
 
 namespace DalraNia.Scripting
 {

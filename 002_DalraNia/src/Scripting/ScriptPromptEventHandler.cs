@@ -1,5 +1,4 @@
 using DalraNia.Animation;
-using DalraNia.Scripting.RunTime;
 
 namespace DalraNia.Scripting
 {

@@ -43,6 +43,10 @@ namespace DalraNia.VectorDrawing
             this.Refresh();
         }
 
+        public DrawingLine(PointF NewA, PointF NewB) : this(NewA, NewB, 0)
+        {
+        }
+
         public DrawingLine(PointF NewA, PointF NewB,int NewAdjust)
         {
             MyA = NewA;

@@ -14,7 +14,7 @@ namespace DalraNia.VectorDrawing
     /// </summary>
     class DrawingShape:IDrawingShape,ZalneMex.IUndoIndexedProperties
     {
-        private List<DrawingLine> MyLines=new List<DrawingLine>();
+        protected List<DrawingLine> MyLines=new List<DrawingLine>();
         private Point MyMove=new Point(0,0);
         private float MyRotate=0;
         private Size MyScale=new Size(0,0);
@@ -48,7 +48,7 @@ namespace DalraNia.VectorDrawing
             }
         }
 
-        public bool IsClosed
+        public virtual bool IsClosed
         {
             get { return true; }
 
@@ -59,7 +59,7 @@ namespace DalraNia.VectorDrawing
         /// onto the first start. Otherwise a straight segment is added to close the gap. An empty
         /// shape is left as it is.
         /// </summary>
-        public void Close()
+        public virtual void Close()
         {
             if (MyLines.Count > 0)
             {
@@ -142,7 +142,7 @@ namespace DalraNia.VectorDrawing
             return true;
         }
 
-        public IDrawingShape Duplicate()
+        public virtual IDrawingShape Duplicate()
         {
             DrawingShape Result = new DrawingShape();
 
@@ -183,12 +183,12 @@ namespace DalraNia.VectorDrawing
                     MyLines[Index - 1].B = MyLines[Index + 1].A;
                     MyLines[Index - 1].Refresh();
                 }
-                else if (Index == 0)
+                else if (Index == 0 && IsClosed)
                 {
                     MyLines[MyLines.Count - 1].B = MyLines[1].A;
                     MyLines[MyLines.Count - 1].Refresh();
                 }
-                else if (Index == MyLines.Count - 1)
+                else if (Index == MyLines.Count - 1 && IsClosed)
                 {
                     MyLines[Index - 1].B = MyLines[0].A;
                     MyLines[Index - 1].Refresh();
@@ -262,7 +262,7 @@ namespace DalraNia.VectorDrawing
                 MyLines[Index - 1].B = NewPoint;
                 MyLines[Index - 1].Refresh();
             }
-            else
+            else if (IsClosed)
             {
                 MyLines[MyLines.Count - 1].B = NewPoint;
                 MyLines[MyLines.Count - 1].Refresh();
@@ -282,7 +282,7 @@ namespace DalraNia.VectorDrawing
                 MyLines[Index + 1].A = NewPoint;
                 MyLines[Index + 1].Refresh();
             }
-            else
+            else if (IsClosed)
             {
                 MyLines[0].A = NewPoint;
                 MyLines[0].Refresh();
@@ -571,7 +571,7 @@ namespace DalraNia.VectorDrawing
                     if (MyLines[i].Intersects(A, Bb, ref P)) if (P.X<X) Inters.Add(P.X);
                 }
 
-                if (Inters.Count % 2 == 1)
+                if (IsClosed && Inters.Count % 2 == 1)
                 {
                     Grab = LineGrabs.Fill;
                     return 0;
@@ -580,7 +580,7 @@ namespace DalraNia.VectorDrawing
             return -1;
         }
 
-        public string ToXml()
+        public virtual string ToXml()
         {
             StringBuilder S = new StringBuilder();
             

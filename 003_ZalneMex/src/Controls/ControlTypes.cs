@@ -7,17 +7,17 @@ namespace ZalneMex.Controls
 
     public enum Additions
     {
-        None, New, ContainsNew, Check
+        None, New, ContainsNew, Check, ActiveTick
     }
 
     public enum ButtonArrangements
     {
-        Text, Symbol, SymbolLeftText, SubText, SubTextTopLeft, SymbolBottom
+        Text, Symbol, SymbolLeftText, SubText, SubTextTopLeft, SymbolBottom, Left, Right, ImageOnly
     }
 
     public enum DialogButtonTypes
     {
-        AutoOK, AutoCancel, AutoYes, AutoNo, OK, Cancel, Yes, No, Add, OpenOutputFolder, Export, Import
+        AutoOK, AutoCancel, AutoYes, AutoNo, OK, Cancel, Yes, No, Add, OpenOutputFolder, Export, Import, Ok, Okay, Close, Select, Browse, ShowList
     }
 
     /// <summary>
@@ -37,7 +37,21 @@ namespace ZalneMex.Controls
         Rotate = 8,
         Delete = 16,
         Rename = 32,
-        Duplicate = 64
+        Duplicate = 64,
+        Menu = 128,
+        Button = 256,
+        Text = 512,
+        SymbolsNoSpace = 1024,
+        Basic = 2048,
+        YesNo = 4096,
+        Control = 8192,
+        Letter = 16384,
+        Number = 32768,
+        Select = 65536,
+        SelectNone = 131072,
+        Shortcut = 262144,
+        Shortcuts = Shortcut | Menu,
+        All = Move | Resize | Rotate | Delete | Rename | Duplicate | Menu | Select | SelectNone | Shortcut
     }
 
     public enum KeyboardTypes
@@ -47,7 +61,7 @@ namespace ZalneMex.Controls
 
     public enum ScrollControlBars
     {
-        None, Vertical, Horizontal, Both
+        None, Vertical, Horizontal, Both, All = Both, VScroll = Vertical
     }
 
     #endregion

@@ -278,7 +278,7 @@ namespace ZalneMex.Controls
             var num = 0;
             var num2 = 3;
             var rectangle5 = new Rectangle(num2, num2, rectangle.Width - num2 - num2, rectangle.Height - num2 - num2);
-            if (this.Arrangement == ButtonArrangements.Symbol)
+            if (this.Arrangement == ButtonArrangements.Symbol || this.Arrangement == ButtonArrangements.ImageOnly)
             {
                 if (this.Symbol == Symbols.More)
                 {
@@ -300,7 +300,14 @@ namespace ZalneMex.Controls
             switch (this.Arrangement)
             {
                 case ButtonArrangements.Symbol:
+                case ButtonArrangements.ImageOnly:
                     rectangle3 = new Rectangle(rectangle5.Left + Tools.RoundDouble(rectangle5.Width * 0.5 - num * 0.5), rectangle5.Top + Tools.RoundDouble(rectangle5.Height * 0.5f - num * 0.5), num, num);
+                    break;
+
+                case ButtonArrangements.Left:
+                case ButtonArrangements.Right:
+                    // The symbol alone, at the left or right end of the inner area.
+                    rectangle3 = new Rectangle(this.Arrangement == ButtonArrangements.Left ? rectangle5.Left : rectangle5.Right - num, rectangle5.Top + (rectangle5.Height - num) / 2, num, num);
                     break;
 
                 case ButtonArrangements.Text:

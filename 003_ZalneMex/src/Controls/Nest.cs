@@ -342,11 +342,11 @@ namespace ZalneMex.Controls
         {
             for (int i = 0; i < MyItems.Count; i++)
             {
-                MyItems[i].OnFocus -= new ZalneMex.VNestItem(NewItem_OnFocus);
-                MyItems[i].OnClick -= new ZalneMex.VNestItem(NewItem_OnClick);
-                MyItems[i].OnOpenChanged -= new ZalneMex.VNestItem(Nest_OnOpenChanged);
-                MyItems[i].OnMenu -= new ZalneMex.VNestItem(NewItem_OnMenu);
-                MyItems[i].OnRightClick -= new ZalneMex.VNestItemXY(NewItem_OnRightClick);
+                MyItems[i].OnFocus -= new VNestItem(NewItem_OnFocus);
+                MyItems[i].OnClick -= new VNestItem(NewItem_OnClick);
+                MyItems[i].OnOpenChanged -= new VNestItem(Nest_OnOpenChanged);
+                MyItems[i].OnMenu -= new VNestItem(NewItem_OnMenu);
+                MyItems[i].OnRightClick -= new VNestItemXY(NewItem_OnRightClick);
                 MyItems[i].OnRenamed -= new StringNestItemString(NewItem_OnRenamed);
                 MyItems[i].GotFocus -= new ZalneMex.VObject(NewItem_GotFocus);
                 MyItems[i].OnMenuId -= new BoolNestItemString(NewItem_OnMenuId);
@@ -364,11 +364,11 @@ namespace ZalneMex.Controls
         {
             MyItems.Add(NewItem);
             Controls.Add(NewItem);
-            NewItem.OnFocus += new ZalneMex.VNestItem(NewItem_OnFocus);
-            NewItem.OnClick += new ZalneMex.VNestItem(NewItem_OnClick);
-            NewItem.OnOpenChanged += new ZalneMex.VNestItem(Nest_OnOpenChanged);
-            NewItem.OnMenu += new ZalneMex.VNestItem(NewItem_OnMenu);
-            NewItem.OnRightClick += new ZalneMex.VNestItemXY(NewItem_OnRightClick);
+            NewItem.OnFocus += new VNestItem(NewItem_OnFocus);
+            NewItem.OnClick += new VNestItem(NewItem_OnClick);
+            NewItem.OnOpenChanged += new VNestItem(Nest_OnOpenChanged);
+            NewItem.OnMenu += new VNestItem(NewItem_OnMenu);
+            NewItem.OnRightClick += new VNestItemXY(NewItem_OnRightClick);
             NewItem.OnRenamed += new StringNestItemString(NewItem_OnRenamed);
             NewItem.GotFocus += new ZalneMex.VObject(NewItem_GotFocus);
             NewItem.OnMenuId += new BoolNestItemString(NewItem_OnMenuId);
@@ -382,11 +382,11 @@ namespace ZalneMex.Controls
         {
             Parent.Add(NewItem);
             Controls.Add(NewItem);
-            NewItem.OnFocus += new ZalneMex.VNestItem(NewItem_OnFocus);
-            NewItem.OnClick += new ZalneMex.VNestItem(NewItem_OnClick);
-            NewItem.OnOpenChanged += new ZalneMex.VNestItem(Nest_OnOpenChanged);
-            NewItem.OnMenu += new ZalneMex.VNestItem(NewItem_OnMenu);
-            NewItem.OnRightClick += new ZalneMex.VNestItemXY(NewItem_OnRightClick);
+            NewItem.OnFocus += new VNestItem(NewItem_OnFocus);
+            NewItem.OnClick += new VNestItem(NewItem_OnClick);
+            NewItem.OnOpenChanged += new VNestItem(Nest_OnOpenChanged);
+            NewItem.OnMenu += new VNestItem(NewItem_OnMenu);
+            NewItem.OnRightClick += new VNestItemXY(NewItem_OnRightClick);
             NewItem.OnRenamed += new StringNestItemString(NewItem_OnRenamed);
             NewItem.GotFocus += new ZalneMex.VObject(NewItem_GotFocus);
             NewItem.OnMenuId += new BoolNestItemString(NewItem_OnMenuId);
@@ -479,6 +479,11 @@ namespace ZalneMex.Controls
             }
             if (Controls.HostControl != null)
                 Controls.HostControl.Rendering = true;
+        }
+
+        public void Select(object Value)
+        {
+            Select(Value, false);
         }
 
         /// <summary>

@@ -115,6 +115,14 @@ namespace ZalneMex.Controls
         }
 
         /// <summary>
+        /// Two panels side by side: the empty bottom slots collapse.
+        /// </summary>
+        public void SetControls(EditPanel ControlA, EditPanel ControlB)
+        {
+            SetControls(ControlA, ControlB, null, null);
+        }
+
+        /// <summary>
         /// Sets our controls to the values provided
         /// </summary>
         /// <param name="ControlA"></param>

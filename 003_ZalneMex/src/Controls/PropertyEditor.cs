@@ -330,6 +330,10 @@ namespace ZalneMex.Controls
             // place.
             SetObject(MyObject, MyId);
         }
+        public void SetObject(object NewObject)
+        {
+            SetObject(NewObject, null);
+        }
         /// <summary>
         /// Replaces all inputs with new ones for NewObject. A null NewObject leaves the panel
         /// empty. NewId becomes the owner name of string and script inputs, but only when NewObject

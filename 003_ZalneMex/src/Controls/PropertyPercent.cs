@@ -3,7 +3,6 @@ using ZalneMex;
 using System.Drawing;
 using System.Windows.Forms;
 using ZalneMex.Render;
-using ZalneMex.Action;
 using ZalneMex.Utilities;
 using ZalneMex.Controls;
 using ZalneMex.Languages;

@@ -4,11 +4,9 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using ZalneMex.Controls;
 using ZalneMex.Render;
-using ZalneMex.Locations;
 using ZalneMex.Utilities;
 using ZalneMex.Languages;
 using ZalneMex.Menus;
-using ZalneMex.Graph;
 
 namespace ZalneMex.Controls
 {

@@ -4,7 +4,8 @@ namespace ZalneMex.CustomValues
 
     public enum FontBase
     {
-        Normal, Link, Button, Input
+        Normal, Link, Button, Input,
+        Absolute, Relative, Arial, MSSans, SansSerif, Verdana, Subtext, InputBlue
     }
 
     public enum FontTypes

@@ -626,6 +626,14 @@ namespace ZalneMex.CustomValues
         public Rectangle Render(RenderGraphics Canvas, string NewText, RenderBrush NewBrush, Rectangle Box, double ZoomY, bool Shrink, bool Scale, bool Shadow, RenderBrush NewShadowBrush, int ShadowX, int ShadowY)
         { return Render(Canvas, NewText, NewBrush, Box, ZoomY, Shrink, Scale, Shadow, true, NewShadowBrush, ShadowX, ShadowY); }
         /// <summary>
+        /// Without a shadow brush the shadow uses ArtColors.ShadowBrush; the shadow sits one pixel
+        /// right and down.
+        /// </summary>
+        public Rectangle Render(RenderGraphics Canvas, string NewText, RenderBrush NewBrush, Rectangle Box, double ZoomY, bool Shrink, bool Scale, bool Shadow, bool AllowWrap)
+        { return Render(Canvas, NewText, NewBrush, Box, ZoomY, Shrink, Scale, Shadow, AllowWrap, ArtColors.ShadowBrush, 1, 1); }
+        public Rectangle Render(RenderGraphics Canvas, string NewText, RenderBrush NewBrush, Rectangle Box, double ZoomY, bool Shrink, bool Scale, bool Shadow, bool AllowWrap, RenderBrush NewShadowBrush)
+        { return Render(Canvas, NewText, NewBrush, Box, ZoomY, Shrink, Scale, Shadow, AllowWrap, NewShadowBrush, 1, 1); }
+        /// <summary>
         /// Draws plain text, with an optional shadow, and returns the box the text occupies in
         /// unflipped coordinates. The shadow is drawn first so the main text covers it. ShadowX and
         /// ShadowY are added after mirroring, so on a flipped box the shadow offset is flipped too.

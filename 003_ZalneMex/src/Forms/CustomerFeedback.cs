@@ -450,7 +450,6 @@ namespace ZalneMex.Forms
 					MyT = SoftwareSettings.GetT();
 				}
 				catch {}
-				MyT = 10;
 				if (MyT > 0)
 				{
 					DateTime LastTrialDate = Tools.StringToDateTime(SoftwareSettings.GetGlobalString("LastTrialDate", "2000.01.01 00:00:00"));

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using ZalneMex.Interface;
 using ZalneMex.Languages;
 using ZalneMex.Render;
-using ZalneMex.Projects;
 
 namespace ZalneMex.Help
 {

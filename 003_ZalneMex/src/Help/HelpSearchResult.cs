@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using ZalneMex.Render;
 using ZalneMex.Controls;
 using ZalneMex.Forms;
-using ZalneMex.Interface;
 using ZalneMex.Menus;
-using ZalneMex.Projects;
 using ZalneMex.Utilities;
 
 namespace ZalneMex.Help

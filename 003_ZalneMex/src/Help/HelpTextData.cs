@@ -3,11 +3,9 @@ using System.Collections.Generic;
 
 using ZalneMex.Controls;
 using ZalneMex.Forms;
-using ZalneMex.Interface;
 using ZalneMex.Languages;
 using ZalneMex.Menus;
 using ZalneMex.Render;
-using ZalneMex.Projects;
 using ZalneMex.Utilities;
 
 namespace ZalneMex.Help

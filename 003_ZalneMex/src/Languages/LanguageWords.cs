@@ -73,6 +73,14 @@ namespace ZalneMex.Languages
         }
 
         /// <summary>
+        /// Lets a key be given where a LangText is expected, e.g. "~Left" in a list of choices.
+        /// </summary>
+        public static implicit operator LangText(string x)
+        {
+            return new LangText(x);
+        }
+
+        /// <summary>
         /// Parses the stored key again; a null key leaves the text null.
         /// </summary>
         public void Refresh()

@@ -7,7 +7,7 @@ namespace ZalneMex.Menus
         /// <summary>
         /// Members take their values from their position, so add new ones only at the end.
         /// </summary>
-        Quit, New, Open, Save, SaveAs, Undo, Redo, Duplicate, SelectAll, SelectNone, Rename, Delete, Move, Resize, Rotate, Align, Transform
+        Quit, New, Open, Save, SaveAs, Undo, Redo, Duplicate, SelectAll, SelectNone, Rename, Delete, Move, Resize, Rotate, Align, Transform, Cut, Copy, Paste, Close
     }
 
     #endregion

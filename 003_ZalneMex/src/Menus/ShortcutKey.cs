@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using ZalneMex.Render;
+using Keys = ZalneMex.Render.Keys;
 
 namespace ZalneMex.Menus
 {

@@ -38,7 +38,7 @@ namespace ZalneMex.Render
             }
             catch (Exception e)
             {
-                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", ZalneMex.MessageBoxButtons.OK);
+                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", MessageBoxButtons.OK);
                 return null;
             }
         }
@@ -55,7 +55,7 @@ namespace ZalneMex.Render
             }
             catch (Exception e)
             {
-                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", ZalneMex.MessageBoxButtons.OK);
+                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", MessageBoxButtons.OK);
             }
         }
 
@@ -70,7 +70,7 @@ namespace ZalneMex.Render
             }
             catch (Exception e)
             {
-                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", ZalneMex.MessageBoxButtons.OK);
+                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", MessageBoxButtons.OK);
             }
         }
 
@@ -103,7 +103,7 @@ namespace ZalneMex.Render
             }
             catch (Exception e)
             {
-                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", ZalneMex.MessageBoxButtons.OK);
+                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", MessageBoxButtons.OK);
                 return null;
             }
         }
@@ -135,7 +135,7 @@ namespace ZalneMex.Render
             }
             catch (Exception e)
             {
-                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", ZalneMex.MessageBoxButtons.OK);
+                MessageForm.Show(e.Message, Lang.Get("Error"), "Error", MessageBoxButtons.OK);
                 return null;
             }
         }

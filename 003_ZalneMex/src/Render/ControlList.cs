@@ -70,7 +70,7 @@ namespace ZalneMex.Render
                     {
                         for (int i = 0; i < MyControls.Count; i++)
                         {
-                            MyHost.Controls.Remove(MyControls[i]);
+                            ((Control)MyHost).Controls.Remove(MyControls[i]);
                         }
                     }
                     MyHost = value;
@@ -82,7 +82,7 @@ namespace ZalneMex.Render
                     {
                         for (int i = 0; i < MyControls.Count; i++)
                         {
-                            value.Controls.Add(MyControls[i]);
+                            ((Control)value).Controls.Add(MyControls[i]);
                         }
                     }
                 }
@@ -106,7 +106,7 @@ namespace ZalneMex.Render
             MyControls.Add(NewControl);
             if (MyHost != null)
             {
-                MyHost.Controls.Add(NewControl);
+                ((Control)MyHost).Controls.Add(NewControl);
             }
         }
 
@@ -122,7 +122,7 @@ namespace ZalneMex.Render
                 MyControls.Remove(C);
                 if (MyHost != null)
                 {
-                    MyHost.Controls.Remove(C);
+                    ((Control)MyHost).Controls.Remove(C);
                 }
                 C.Dispose();
             }
@@ -147,7 +147,7 @@ namespace ZalneMex.Render
                 MyControls.Remove(C);
                 if (MyHost != null)
                 {
-                    MyHost.Controls.Remove(C);
+                    ((Control)MyHost).Controls.Remove(C);
                 }
             }
         }
@@ -157,7 +157,7 @@ namespace ZalneMex.Render
             MyControls.Remove(NewControl);
             if (MyHost != null)
             {
-                MyHost.Controls.Remove(NewControl);
+                ((Control)MyHost).Controls.Remove(NewControl);
             }
         }
 
@@ -269,7 +269,7 @@ namespace ZalneMex.Render
                     BaseControl C = MyControls[i];
                     if (MyHost != null)
                     {
-                        MyHost.Controls.Remove(C);
+                        ((Control)MyHost).Controls.Remove(C);
                     }
                     C.Dispose();
                 }

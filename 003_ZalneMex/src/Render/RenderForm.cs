@@ -33,6 +33,9 @@ namespace ZalneMex.Render
         private int CloseButtonWidth = 45;
         private int FormButtonWidth = 32;
         private Rectangle LastBounds = new Rectangle();
+        public RenderForm() : this(true, true)
+        {
+        }
         public RenderForm(bool NewSizeable, bool NewMinimizable) : base(NewSizeable, NewMinimizable)
         {
             Icon = SoftwareSettings.Icon;

@@ -326,7 +326,7 @@ namespace ZalneMex.Render {
             ClipRegion(R, ClipType);
         }
 
-        public void ClipRectangle(Rectangle Box, GraphicsClipTypes ClipType) {
+        public void ClipRectangle(Rectangle Box, GraphicsClipTypes ClipType = GraphicsClipTypes.Intersect) {
             Region R = new Region(Box);
             ClipRegion(R, ClipType);
         }

@@ -154,6 +154,7 @@ namespace ZalneMex.Utilities
 					GP.CloseFigure();
 					break;
 
+				case Symbols.ViewFullscreen:
 				case Symbols.Maximize:
 					// The outer frame covers Bounds exactly. The second rectangle sits inside it
 					// and forms the window body below a title band.
@@ -209,6 +210,8 @@ namespace ZalneMex.Utilities
 
 					break;
 
+				case Symbols.Cancel:
+				case Symbols.Cross:
 				case Symbols.Close:
 					// The X outline is six separate diagonals. Each unwritten edge between one and
 					// the next cuts across a corner of the cross, and CloseFigure supplies the
@@ -416,12 +419,18 @@ namespace ZalneMex.Utilities
 					// 90 down, 180 left and 270 up.
 					AddDelta(Bounds, GP, 270);
 					break;
+				case Symbols.DownAngle:
+				case Symbols.DownCaret:
 				case Symbols.DownDelta:
 					AddDelta(Bounds, GP, 90);
 					break;
+				case Symbols.RightAngle:
+				case Symbols.RightCaret:
+				case Symbols.TriangleRight:
 				case Symbols.RightDelta:
 					AddDelta(Bounds, GP, 0);
 					break;
+				case Symbols.TriangleLeft:
 				case Symbols.LeftDelta:
 					AddDelta(Bounds, GP, 180);
 					break;
@@ -768,6 +777,8 @@ namespace ZalneMex.Utilities
 					GP.CloseFigure();
 					break;
 
+				case Symbols.Accept:
+				case Symbols.CheckMark:
 				case Symbols.Tick:
 					// The tick is three segments. Their joins form the long stroke, the short
 					// stroke and the inner notch at (0.175, 0.375)..(0.375, 0.575).
@@ -1003,12 +1014,16 @@ namespace ZalneMex.Utilities
 					}
 					break;
 
+				case Symbols.MediaPlay:
+				case Symbols.PlaySolid:
+				case Symbols.VideoPlayStop:
 				case Symbols.Play:
 					// The triangle's horizontal span 0.325..0.825 is off-center on purpose to
 					// balance its visual weight. Its vertices are 0.5 apart.
 					AddShape(GP, Bounds, new[] { 0.325f, 0.2f, 0.825f, 0.5f, 0.325f, 0.8f });
 					break;
 
+				case Symbols.MediaPause:
 				case Symbols.Pause:
 					AddShape(GP, Bounds, new[] { 0.2f, 0.2f, 0.4f, 0.2f, 0.4f, 0.8f, 0.2f, 0.8f });
 					AddShape(GP, Bounds, new[] { 0.6f, 0.2f, 0.8f, 0.2f, 0.8f, 0.8f, 0.6f, 0.8f });
@@ -1098,6 +1113,7 @@ namespace ZalneMex.Utilities
 					AddWoman(GP, new RectangleF(Bounds.Left + Bounds.Width * 0.5f, Bounds.Top + Bounds.Height * 0.15f, Bounds.Width * 0.4f, Bounds.Height * 0.6f));
 					break;
 
+				case Symbols.SpeakerLoud:
 				case Symbols.Sound:
 					// The speaker body is three segments whose joins form the cone.
 					// CloseAllFigures ends it, and the two sound waves are closed separately the
@@ -1121,6 +1137,7 @@ namespace ZalneMex.Utilities
 					GP.CloseAllFigures();
 					break;
 
+				case Symbols.SpeakerMuted:
 				case Symbols.Mute:
 					GP.AddLine(Bounds.Left + Bounds.Width * 0f, Bounds.Top + Bounds.Height * 0.35f, Bounds.Left + Bounds.Width * 0.25f, Bounds.Top + Bounds.Height * 0.35f);
 					GP.AddLine(Bounds.Left + Bounds.Width * 0.6f, Bounds.Top + Bounds.Height * 0.1f, Bounds.Left + Bounds.Width * 0.6f, Bounds.Top + Bounds.Height * 0.9f);
@@ -1140,6 +1157,7 @@ namespace ZalneMex.Utilities
 					GP.CloseFigure();
 					break;
 
+				case Symbols.Video:
 				case Symbols.Movie:
 					// The film strip's outer edge is six segments with notches at 0.1..0.2 and
 					// 0.8..0.9. The frame and the sprocket holes are separate rectangles.
@@ -1334,6 +1352,7 @@ namespace ZalneMex.Utilities
 
 					break;
 
+				case Symbols.ArrowUturnLeft:
 				case Symbols.RotateACW:
 					// Arrowhead segments first, then an inner arc and an outer arc traced in
 					// opposite directions. Together they make a curved band with an arrow head.

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using ZalneMex.Render;
-using ZalneMex.IO;
 using ZalneMex.Languages;
 
 namespace ZalneMex.Utilities

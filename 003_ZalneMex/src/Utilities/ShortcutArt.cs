@@ -1,7 +1,6 @@
 using System;
 using ZalneMex.Menus;
 using ZalneMex.Render;
-using ZalneMex.IO;
 using System.Drawing;
 using ZalneMex.Languages;
 

@@ -1,5 +1,4 @@
 using DalraNia.Scripting.Objects;
-using DalraNia.Scripting.Objects.Array;
 
 namespace DalraNia.Scripting.Blocks
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using DalraNia.Core;
 using DalraNia.Scripting.Objects.Errors;
 using DalraNia.Scripting.Objects;
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 
 using DalraNia.Scripting.Objects.Errors;
-using DalraNia.Core;
 using DalraNia.Scripting.Objects;
-using DalraNia.Scripting.Objects.Array;
 
 namespace DalraNia.Scripting.Blocks
 {

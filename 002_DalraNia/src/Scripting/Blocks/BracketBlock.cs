@@ -1,5 +1,4 @@
 using DalraNia.Scripting.Objects.Errors;
-using DalraNia.Scripting.Objects.Boolean;
 
 namespace DalraNia.Scripting.Blocks
 {

@@ -40,7 +40,7 @@ namespace DalraNia.Scripting.Blocks
 			switch (Position)
 			{
 				case 0:
-					if (NewSE.ElementType == ElementTypes.Word)
+					if (NewSE.ElementType == ElementTypes.Unknown)
 					{
 						FunctionName = NewSE.Value;
 						Position++;

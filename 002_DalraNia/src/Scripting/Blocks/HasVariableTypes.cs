@@ -1,4 +1,3 @@
-using DalraNia.Scripting.Ops;
 
 namespace DalraNia.Scripting.Blocks
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using DalraNia.Scripting.Brackets;
 using DalraNia.Scripting.Objects;
 using DalraNia.Scripting.Objects.Errors;
 using ZalneMex.Utilities;

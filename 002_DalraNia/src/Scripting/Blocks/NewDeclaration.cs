@@ -39,7 +39,7 @@ namespace DalraNia.Scripting.Blocks
 				switch (Position)
 				{
 					case 0:
-						if (NewSE.ElementType == ElementTypes.Word)
+						if (NewSE.ElementType == ElementTypes.Unknown)
 						{
 							NewObjectName = NewSE.Value;
 							Position++;

@@ -32,6 +32,15 @@ namespace DalraNia.Scripting.Blocks
 			base.FixBrackets();
 		}
 
+		/// <summary>
+		/// After the catch body (finally is optional) or the finally body, the statement may end
+		/// the script.
+		/// </summary>
+		public override bool CanEnd
+		{
+			get { return Position == 4 || Position == 6; }
+		}
+
 		public override Nest AddElement(ScriptElement NewSE, StringBuilder ErrorText)
 		{
 			switch (Position)

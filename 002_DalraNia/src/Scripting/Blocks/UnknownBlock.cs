@@ -9,13 +9,6 @@ using ZalneMex.Languages;
 
 namespace DalraNia.Scripting.Blocks
 {
-    public enum UnknownBlockTypes
-    {
-        Expression,
-        SetVariable,
-        Label,
-    };
-
     /// <summary>
     /// Statement whose kind is only known after its second element: plain expression, assignment,
     /// or label.

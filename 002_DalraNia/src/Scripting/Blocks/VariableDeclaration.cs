@@ -67,7 +67,7 @@ namespace DalraNia.Scripting.Blocks
             switch (Position)
             {
                 case 0:
-                    if (ElementTypes.Name == NewSE.ElementType)
+                    if (ElementTypes.Unknown == NewSE.ElementType)
                     {
                         VariableName = NewSE.Value;
                         // The name is registered as undefined in the enclosing block as soon as it

@@ -249,7 +249,7 @@ namespace DalraNia.Scripting.CustomObjects
                 {
                     this.AddError(Lang.Get("ErrorXMLNotFound", new object[] { Name }));
                 }
-                else if ((item as XMLFile).LinkFile)
+                else if ((item as XMLFile).LinkFile == LinkOnlyFileTypes.External)
                 {
                     VObject start = new VObject(this.TOpenXML);
                     // Parsing runs on a separate thread, so OnXMLComplete is raised from that
@@ -1291,7 +1291,7 @@ namespace DalraNia.Scripting.CustomObjects
                 ImageViewerState state = scriptObject.GetIdDetails(ScriptId);
                 state.CurrentPlaying = true;
                 // When the viewer has no images yet, its state timer is set to the wait length.
-                if (state.CurrentState == ImageViewerStates.NoImages)
+                if (state.List == null || state.List.Count == 0)
                 {
                     state.CurrentStateTime = scriptObject.WaitLength;
                 }

@@ -67,7 +67,7 @@ namespace DalraNia.Scripting.CustomObjects
             {
                 try
                 {
-                    TextDownload = Tools.DownloadText(NewUrl, "GET", null, ref MyStatus);
+                    TextDownload = Tools.DownloadText(NewUrl, "GET", null, out MyStatus);
                 }
                 catch
                 {

@@ -448,7 +448,7 @@ namespace DalraNia.Scripting.Objects
 						{
 						// The compare function is called with this array as its receiver and the
 						// two neighbouring items as arguments.
-						Val = F.apply(this, (ScriptObject)Items[i], (ScriptObject)Items[i + 1]);
+						Val = F.call(this, (ScriptObject)Items[i], (ScriptObject)Items[i + 1]);
 						if (Val.className == "Number" && Evaluate.GetInt(Val) > 0)
 							{
 							Val = (ScriptObject)Items[i];

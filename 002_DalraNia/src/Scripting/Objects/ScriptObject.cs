@@ -1,6 +1,5 @@
 using System;
 using DalraNia.Scripting.Blocks;
-using DalraNia.Scripting.Brackets;
 using DalraNia.Scripting.Objects;
 
 namespace DalraNia.Scripting.Objects

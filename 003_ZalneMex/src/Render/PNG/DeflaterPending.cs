@@ -1,3 +1,5 @@
+using ICSharpCode.SharpZipLib.Zip.Compression;
+
 namespace ZalneMex.Render.PNG
 {
     internal class DeflaterPending : PendingBuffer

@@ -1,4 +1,3 @@
-using DalraNia.Scripting.Brackets;
 using DalraNia.Scripting.Objects.Errors;
 
 namespace DalraNia.Scripting.Objects.Errors

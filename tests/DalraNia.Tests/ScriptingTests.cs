@@ -1,0 +1,93 @@
+using DalraNia.Scripting;
+using DalraNia.Scripting.Objects.Errors;
+using Xunit;
+
+namespace DalraNia.Tests
+{
+    /// <summary>
+    /// Runs small scripts through the movie script Engine, as the player does, and reads the
+    /// result from alert.
+    /// </summary>
+    public class ScriptingTests
+    {
+        static string Run(string Script)
+        {
+            Engine E = new Engine(null);
+            E.Initialise();
+            string Result = null;
+            E.ScriptError += delegate(object Sender, ScriptErrorEventArgs Error) { Result = "Error: " + Error.Message; };
+            E.ScriptAlert += delegate(string Message) { Result = Message; };
+            E.AddScript(Script, "Test");
+            E.Run();
+            return Result;
+        }
+
+        [Fact]
+        public void FunctionReturnsItsValue()
+        {
+            Assert.Equal("42", Run("function f(x) { return x * 2; }\nalert(f(21));"));
+        }
+
+        [Fact]
+        public void VarInAFunctionIsLocalWhileAssignmentReachesTheOuterVariable()
+        {
+            Assert.Equal("1,2", Run("var r = 1; function g() { var r = 2; return r; }\nvar s = g();\nalert(r + ',' + s);"));
+            Assert.Equal("7", Run("var r = 0; function f() { r = 7; }\nf();\nalert(r);"));
+            Assert.Equal("20", Run("var n = 2; function f() { return n * 10; }\nalert(f());"));
+        }
+
+        [Fact]
+        public void BreakAndContinueFollowTheirLabels()
+        {
+            Assert.Equal("3", Run("var r = 0; outer: for (var i = 0; i < 3; i++) { for (var j = 0; j < 3; j++) { if (j == 1) continue outer; r++; } }\nalert(r);"));
+            Assert.Equal("1", Run("var r = 0; lbl: while (true) { while (true) { r++; break lbl; } }\nalert(r);"));
+            Assert.Equal("13", Run("var r = 0; var i = 0; while (i < 5) { i++; if (i == 2) continue; r += i; }\nalert(r);"));
+            Assert.Equal("10", Run("var r = 1; switch (r) { case 1: r = 10; break; default: r = 20; }\nalert(r);"));
+        }
+
+        [Fact]
+        public void DoAndForInLoopsRunTheirBodies()
+        {
+            Assert.Equal("8", Run("var r = 0; do { r += 2; } while (r < 7);\nalert(r);"));
+            Assert.Equal("6", Run("var r = 0; var a = new Array(1,2,3); for (var x in a) { r += x; }\nalert(r);"));
+        }
+
+        [Fact]
+        public void ThrownValuesAndHostFailuresAreCaughtAndFinallyRuns()
+        {
+            Assert.Equal("boom!", Run("var r = ''; try { throw 'boom'; } catch (e) { r = e; } finally { r += '!'; }\nalert(r);"));
+            Assert.Equal("caught", Run("try { undefinedThing(); } catch (e) { alert('caught'); }"));
+        }
+
+        [Fact]
+        public void AnUncaughtFailureIsReportedAsAScriptError()
+        {
+            Assert.StartsWith("Error: ", Run("alert('a');\nfoo();"));
+        }
+
+        [Fact]
+        public void NewObjectsFindMethodsOnThePrototype()
+        {
+            Assert.Equal("hi1", Run("function hi() { return 'hi' + this.n; }\nfunction A() { this.n = 1; }\nA.prototype.hi = hi;\nvar a = new A();\nalert(a.hi());"));
+        }
+
+        [Fact]
+        public void IncrementAndDeleteWriteThroughPropertiesAndElements()
+        {
+            Assert.Equal("2undefined", Run("var o = new Object(); o.n = 1; o.n++; o.x = 5; delete o.x;\nalert(o.n + typeof o.x);"));
+            Assert.Equal("7undefined", Run("var a = new Array(1,2,3); a[0] = 7; delete a[1];\nalert(a[0] + typeof a[1]);"));
+        }
+
+        [Fact]
+        public void RootThisHoldsValues()
+        {
+            Assert.Equal("3", Run("this.x = 3;\nalert(this.x);"));
+        }
+
+        [Fact]
+        public void BuiltInObjectsAnswer()
+        {
+            Assert.Equal("9HELLO52020", Run("var s = 'Hello'; var d = new Date(2020, 0, 15);\nalert(Math.max(2, 9) + s.toUpperCase() + s.length + d.getFullYear());"));
+        }
+    }
+}
