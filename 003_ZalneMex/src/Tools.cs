@@ -32,7 +32,7 @@ namespace ZalneMex
 	public class Tools
 	{
 		#region VARIABLES
-		public static bool IsRunningOnMac = false;
+		public static bool IsRunningOnMac = Environment.OSVersion.Platform == PlatformID.Unix || Environment.OSVersion.Platform == PlatformID.MacOSX;
 		private static int MyIsVersion4 = 0; // 1 true, -1 false, 0 unknown
 		
 		private static CultureInfo CI = new CultureInfo("en");

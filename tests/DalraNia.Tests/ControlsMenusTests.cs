@@ -23,7 +23,7 @@ namespace DalraNia.Tests
             {
                 Size = new Size(640, 480);
             }
-            protected override void OnToolBarSelect(object Value1, string NewId)
+            protected internal override void OnToolBarSelect(object Value1, string NewId)
             {
                 Selected.Add(NewId);
             }

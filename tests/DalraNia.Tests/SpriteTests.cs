@@ -10,6 +10,12 @@ namespace DalraNia.Tests
 {
     public class SpriteTests
     {
+        static SpriteTests()
+        {
+            // The code's non-Windows path, as on a Mac: no kernel32/advapi32 here.
+            ZalneMex.Tools.IsRunningOnMac = Environment.OSVersion.Platform == PlatformID.Unix;
+        }
+
         // A box moving from (100,100) at time 0 to (300,200) at time 10 with EaseInQuad, written
         // as Sprite.ToXml and Frame.ToXml write it.
         const string SpriteXml =
@@ -45,7 +51,7 @@ namespace DalraNia.Tests
             Assert.Equal(2, S.Count);
             Assert.Same(S, S[1].Parent);
             Assert.Equal(SpriteXml, S.ToXml());
-            Assert.Contains(SpriteXml, M.ToXml());
+            Assert.Contains(SpriteXml, M.CurrentScene[0].ToXml());
         }
 
         [Fact]

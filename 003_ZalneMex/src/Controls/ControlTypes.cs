@@ -50,8 +50,11 @@ namespace ZalneMex.Controls
         Select = 65536,
         SelectNone = 131072,
         Shortcut = 262144,
-        Shortcuts = Shortcut | Menu,
-        All = Move | Resize | Rotate | Delete | Rename | Duplicate | Menu | Select | SelectNone | Shortcut
+        Shortcuts = 524288,
+        /// <summary>
+        /// Every key type except None.
+        /// </summary>
+        All = 1048575 & ~None
     }
 
     public enum KeyboardTypes

@@ -173,6 +173,8 @@ namespace ZalneMex.Controls
             if (Enabled && Controls.HostControl != null)
             {
                 Rectangle Box = ValueBox;
+                // As wide as the value box, plus the popup's 19 pixels of frame.
+                MyPopup.PreferredWidth = Box.Width + 19;
                 Controls.HostControl.ShowPopup(MyPopup, this, new Point(Box.Left - 3, Box.Bottom - 3));
             }
         }

@@ -99,7 +99,9 @@ namespace ZalneMex
         {
             if (string.IsNullOrEmpty(Extension))
             {
-                Extension = Path.GetExtension(new Uri(Url).AbsolutePath).TrimStart('.');
+                string Last = Url.Split('?')[0];
+                Last = Last.Substring(Last.LastIndexOf('/') + 1);
+                Extension = Last.IndexOf('.') > -1 ? Last.Substring(Last.LastIndexOf('.') + 1) : null;
             }
             StringBuilder Name = new StringBuilder();
             using (MD5 Hash = MD5.Create())

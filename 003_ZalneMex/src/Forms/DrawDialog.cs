@@ -8,8 +8,9 @@ namespace ZalneMex.Forms
     /// <summary>
     /// Stands in for the missing DrawDialog: the branded backdrop of the start dialogs (licence,
     /// about). P.Main hands Render and MenuBounds to Art.OnDrawDialogBack and
-    /// Art.OnMeasureDialogMenu. It draws the logo, the product name and version, and a rounded
-    /// menu box, and returns the content area inside that box.
+    /// Art.OnMeasureDialogMenu. It draws the logo, the product name and version, and a dark
+    /// rounded menu box (the dialogs write white text on it), and returns the content area inside
+    /// that box.
     /// </summary>
     public static class DrawDialog
     {
@@ -26,7 +27,7 @@ namespace ZalneMex.Forms
             Art.DrawTextInCenterLeft(Canvas, Version.Major + "." + Version.Minor + "." + Version.Build, 15 * 0.9f, ArtColors.TextBrush, new Rectangle(Box.Left + 80, Box.Top + 50, Box.Width - 105, 15));
 
             Rectangle Menu = GetMenu(Box);
-            Art.FillRoundRectangle(Canvas, ArtColors.DialogMenuBrush, Menu);
+            Art.FillRoundRectangle(Canvas, RenderBrush.DarkerGray, Menu);
             return MenuBounds(Box);
         }
 

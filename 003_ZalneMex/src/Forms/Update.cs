@@ -71,7 +71,8 @@ namespace ZalneMex.Forms
 
         /// <summary>
         /// The check may end before the main form listens, so a found version waits until a
-        /// handler is attached and, for a form, until its window exists.
+        /// handler is attached and, for a form, until its window exists. A file that cannot be
+        /// read is tried again at the next start.
         /// </summary>
         private static void Background()
         {
@@ -100,25 +101,14 @@ namespace ZalneMex.Forms
 
         /// <summary>
         /// Returns the text of the version in the PAD file when it is newer than Tools.Version,
-        /// else null; a file that cannot be read also gives null.
+        /// else null; it throws when the file cannot be read.
         /// </summary>
         public static string Check()
         {
-            try
-            {
-                string DownloadUrl;
-                string InfoUrl;
-                Version NewVersion = ReadPad(out DownloadUrl, out InfoUrl);
-                if (NewVersion > Tools.Version)
-                {
-                    return NewVersion.ToString();
-                }
-            }
-            catch (Exception E)
-            {
-                Tools.WriteLine(E);
-            }
-            return null;
+            string DownloadUrl;
+            string InfoUrl;
+            Version NewVersion = ReadPad(out DownloadUrl, out InfoUrl);
+            return NewVersion > Tools.Version ? NewVersion.ToString() : null;
         }
 
         private static Version ReadPad(out string DownloadUrl, out string InfoUrl)

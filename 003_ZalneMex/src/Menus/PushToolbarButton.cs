@@ -116,7 +116,7 @@ namespace ZalneMex.Menus
                 }
                 else if (this.MyHighlight)
                 {
-                    Art.DrawFlatButton(e.Graphics, Box, PushButtonState.Hot);
+                    Art.FillRoundRectangle(e.Graphics, ArtColors.HighlightBrush, Box, 0.2f);
                 }
             }
             Rectangle IconBox = new Rectangle(3, 3, Box.Width - 6, Box.Height - 6);

@@ -17,6 +17,11 @@ namespace ZalneMex.Utilities
 			// Empty images or boxes are skipped before any handle is taken, since nothing would be
 			// drawn.
 			if (NewB.Width > 0 & NewB.Height > 0 & Box.Width > 0 & Box.Height > 0) {
+				// gdi32 is not there on the second platform: GDI+ copies the image instead.
+				if (Tools.IsRunningOnMac) {
+					Canvas.DrawImage(NewB.GetNative(), Box.Left, Box.Top, NewB.Width, NewB.Height);
+					return;
+				}
 				IntPtr MyDC = Canvas.GetHdc();
 				IntPtr NewDC = Native.CreateCompatibleDC(MyDC);
 				// A new HBITMAP is created on every call. It is selected into the memory DC, and
