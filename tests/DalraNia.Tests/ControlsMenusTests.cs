@@ -131,7 +131,7 @@ namespace DalraNia.Tests
         static Nest Tree(HostForm Form, out NestItem Folder, out NestItem Leaf)
         {
             RenderControl Holder = new RenderControl();
-            Holder.Bounds = new Rectangle(0, 0, 300, 400);
+            Holder.Bounds = new Rectangle(0, 200, 300, 400);
             Nest Tree = new Nest();
             Holder.Controls.Add(Tree);
             Form.Controls.Add(Holder);
