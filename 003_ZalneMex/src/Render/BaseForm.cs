@@ -63,7 +63,8 @@ namespace ZalneMex.Render {
             // them in the constructor means they are in effect before the handle exists.
             this.SetStyle(ControlStyles.Selectable, false);
             this.SetStyle(ControlStyles.Opaque, true);
-            this.SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
+            // Mono's own double buffer leaves a borderless form blank: the form's buffer suffices there.
+            this.SetStyle(ControlStyles.OptimizedDoubleBuffer, !Tools.IsRunningOnMac);
             this.SetStyle(ControlStyles.AllPaintingInWmPaint, true);
             this.SetStyle(ControlStyles.UserPaint, true);
             this.SetStyle(ControlStyles.UserMouse, true);
