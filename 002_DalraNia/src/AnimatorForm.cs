@@ -167,9 +167,12 @@ namespace DalraNia
             ToolBar.Add(CommonMenus.Move, "~TopEdit");
             ToolBar.Add(CommonMenus.Resize, "~TopEdit");
             ToolBar.Add(CommonMenus.Rotate, "~TopEdit");
+            ToolBar.Add(CommonMenus.Transform, "~TopEdit");
+            ToolBar.Add(CommonMenus.Align, "~TopEdit");
             ToolBar.Add(CommonMenus.Delete, "~TopEdit");
             ToolBar.Add(CommonMenus.Rename, "~TopEdit");
             ToolBar.Add(CommonMenus.SelectAll, "~TopEdit");
+            ToolBar.Add(CommonMenus.SelectNone, "~TopEdit");
 
             // View
             ToolBar.Add("~ZoomPlus", "ZoomPlus", "~ZoomPlusHelp", ImageManager.Get("ZoomPlus"), "~TopView", new ShortcutKey(Keys.Alt, Keys.Up), false);
@@ -449,6 +452,15 @@ namespace DalraNia
             {
                 MySaveManager.Dispose();
             }
+            // The shared events would otherwise keep calling into this closed window.
+            ZalneMex.Forms.Update.OnUpdateFound -= new VString(Update_OnUpdateFound);
+            ZalneMex.Forms.Update.OnCheckSave -= new BoolEmpty(CheckSaved);
+            GlobalChange.OnItemChanged -= new VString(GlobalChange_OnItemChanged);
+            GlobalChange.OnValueChanged -= new VObjectString(GlobalChange_OnValueChanged);
+            Tools.OnFocusChanged -= new VEmpty(Tools_OnFocusChanged);
+            ErrorForm.OnError -= ErrorForm_OnError;
+            DalreTo.OnChanged -= new VEmpty(DalreTo_OnChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
             base.Dispose(disposing);
         }
         private void TSSave()
@@ -1838,8 +1850,8 @@ namespace DalraNia
             DalraNia.Forms.NewImageForm NewDialog = DalraNia.Forms.NewImageForm.Create(MyMovie.Movie);
             DialogResult DR = NewDialog.ShowDialog(this);
 
-            // Ignore from the new image dialog means the user chose to import a file instead.
-            if (DR == DialogResult.Ignore)
+            // Import from the new image dialog means the user chose to import a file instead.
+            if (DR == DialogResult.Import)
             {
                 Import();
             }
@@ -2572,6 +2584,7 @@ namespace DalraNia
                 SetPropertyObject(null, null);
                 SetPropertyObject(MyMovie.Movie, null);
                 MyLibrary.Library = MyMovie.Movie.Library;
+                MyLibrary.Refresh();
                 SoftwareSettings.SetString("LastFile", FileName);
                 SoftwareSettings.AddRecent(FileName);
                 SoftwareSettings.Save();
@@ -2641,7 +2654,7 @@ namespace DalraNia
                 MySaveManager.SaveBackups(MyMovie.Movie.Filename);
 
                 ToDirectory = ZalneMex.Render.SystemInformation.TempFolder + Path.DirectorySeparatorChar;
-                TestName = ZalneMex.Render.SystemInformation.TempFolder + "TempHani.hani";
+                TestName = ZalneMex.Render.SystemInformation.TempFolder + Path.DirectorySeparatorChar + "TempHani.hani";
                 // Picks an unused temp zip name by appending a counter: TempHani1, TempHani2 and
                 // so on.
                 if (File.Exists(TestName))
@@ -2650,7 +2663,7 @@ namespace DalraNia
                     do
                     {
                         Counter++;
-                        TestName = ZalneMex.Render.SystemInformation.TempFolder + "TempHani" + Counter + ".hani";
+                        TestName = ZalneMex.Render.SystemInformation.TempFolder + Path.DirectorySeparatorChar + "TempHani" + Counter + ".hani";
                     } while (File.Exists(TestName));
                 }
                 ToDirectory = ToDirectory + "DrarevexAnimation" + Path.DirectorySeparatorChar;

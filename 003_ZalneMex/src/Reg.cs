@@ -117,7 +117,7 @@ namespace ZalneMex
         /// </summary>
         public static string ReadWindowsId()
         {
-            string RawID = ReadM64(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProductId");
+            string RawID = Tools.IsRunningOnMac ? null : ReadM64(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\ProductId");
             if (string.IsNullOrEmpty(RawID))
             {
                 return "Windows"+ System.Environment.OSVersion.Version;

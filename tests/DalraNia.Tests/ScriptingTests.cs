@@ -37,6 +37,22 @@ namespace DalraNia.Tests
         }
 
         [Fact]
+        public void FunctionsSeeTheScopeTheyAreDeclaredInNotTheCallers()
+        {
+            Assert.Equal("global", Run("var v = 'global'; function show() { return v; }\nfunction caller() { var v = 'caller'; return show(); }\nalert(caller());"));
+            Assert.Equal("10", Run("function outer() { var n = 5; function inner() { return n * 2; } return inner(); }\nalert(outer());"));
+            Assert.Equal("120", Run("function f(n) { if (n <= 1) return 1; return n * f(n - 1); }\nalert(f(5));"));
+            // A return inside a function ends the function only, not the script that called it.
+            Assert.Equal("3", Run("function g() { return 1; }\nvar a = g();\nvar b = 2;\nalert(a + b);"));
+        }
+
+        [Fact]
+        public void ANameFoundOnTheWithObjectIsCalledOnIt()
+        {
+            Assert.Equal("5,2", Run("var r = ''; with (Math) { r = max(1, 5) + ',' + floor(2.5); }\nalert(r);"));
+        }
+
+        [Fact]
         public void BreakAndContinueFollowTheirLabels()
         {
             Assert.Equal("3", Run("var r = 0; outer: for (var i = 0; i < 3; i++) { for (var j = 0; j < 3; j++) { if (j == 1) continue outer; r++; } }\nalert(r);"));
@@ -60,9 +76,22 @@ namespace DalraNia.Tests
         }
 
         [Fact]
-        public void AnUncaughtFailureIsReportedAsAScriptError()
+        public void AnUncaughtFailureIsReportedOnceAsAScriptError()
         {
             Assert.StartsWith("Error: ", Run("alert('a');\nfoo();"));
+            Engine E = new Engine(null);
+            E.Initialise();
+            int Errors = 0;
+            E.ScriptError += delegate(object Sender, ScriptErrorEventArgs Error) { Errors++; };
+            E.AddScript("foo();", "Test");
+            E.Run();
+            Assert.Equal(1, Errors);
+        }
+
+        [Fact]
+        public void ThrownErrorObjectsCarryTheirMessage()
+        {
+            Assert.Equal("badError", Run("try { throw new Error('bad'); } catch (e) { alert(e.message + e.name); }"));
         }
 
         [Fact]
@@ -88,6 +117,8 @@ namespace DalraNia.Tests
         public void BuiltInObjectsAnswer()
         {
             Assert.Equal("9HELLO52020", Run("var s = 'Hello'; var d = new Date(2020, 0, 15);\nalert(Math.max(2, 9) + s.toUpperCase() + s.length + d.getFullYear());"));
+            Assert.Equal("3", Run("alert('abc'.indexOf('b') + \"xy\".length);"));
+            Assert.Equal("a%20b,true,true", Run("var re = new RegExp('b+');\nalert(encodeURIComponent('a b') + ',' + isNaN(0/0) + ',' + re.test('abbc'));"));
         }
     }
 }

@@ -1898,7 +1898,7 @@ namespace DalraNia.Animation
 
         public bool Contains(string Name)
         {
-            return MyItems.ContainsKey(Name);
+            return Name != null && MyItems.ContainsKey(Name);
         }
 
         /// <summary>

@@ -660,8 +660,9 @@ namespace DalraNia.Animation
             MyNoScript = new HTMLSource();
             MyCurrentScene = new Scene(this);
             MyScenes.Add(MyCurrentScene);
-            // The selected frame belonged to the old scenes, so it is dropped.
+            // The selected frame and layer belonged to the old scenes, so they are dropped.
             LocalChange.Get(this).SelectedFrame = null;
+            LocalChange.Get(this).SelectedLayer = null;
         }
 
         //Filename used for the saving

@@ -458,10 +458,10 @@ namespace DalraNia.Controls {
 
 		public void NewImage() {
 			NewImageForm Form = NewImageForm.Create(MyMovie);
-			// Yes means the user chose to import an image, which is delegated to the OnImport
+			// Import means the user chose to import an image, which is delegated to the OnImport
 			// listener. OK creates a blank image filled with the chosen colour.
 			DialogResult Res = Form.ShowDialog(FindForm());
-			if (Res == DialogResult.Yes) {
+			if (Res == DialogResult.Import) {
 				if (OnImport != null) {
 					OnImport();
 				}

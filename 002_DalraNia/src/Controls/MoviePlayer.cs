@@ -512,7 +512,7 @@ namespace DalraNia.Controls
 			if(!string.IsNullOrEmpty(MyMovie.Title)) Title = MyMovie.Title;                      
 			MessageForm.PromptValue = MyAlertValue;
 			DialogResult Result = MessageForm.Show(FindForm(), MyAlertMessage, Title, "Info", MessageBoxButtons.OKCancel);
-			MyAlertResult = (Result == DialogResult.Yes);
+			MyAlertResult = (Result == DialogResult.OK);
 			// A prompt that is not accepted returns null to the script instead of the default
 			// value.
 			if(MyAlertResult)

@@ -213,8 +213,8 @@ namespace DalraNia.Exporters
                             p += 4;
                         }
 
-                        // On Mac each source row ends with 32 extra bytes, which are skipped.
-                        if (Tools.IsRunningOnMac) { p += 32; }
+                        // Rows follow each other with no padding: RenderImage locks 32bpp rows of
+                        // Width * 4 bytes on every platform, as its other readers assume.
                     }
 
                     NewImage.ReleasePointerToData();

@@ -118,25 +118,24 @@ namespace DalraNia.Exporters
 
 							MyCanvas.Save(TempStream, ImageFormat.Gif);
 							byte[] NewGif = TempStream.ToArray();
+							// The header and global colour table: 781 bytes for the 256 colours
+							// GDI+ writes on Windows, fewer where the encoder sizes the table.
+							int Prefix = 13 + ((NewGif[10] & 0x80) != 0 ? 3 << ((NewGif[10] & 7) + 1) : 0);
 
-							// Only the first exported frame keeps the leading 781 bytes of its own
-							// GIF, taken to be the header and colour table, followed by the
-							// application block. The splice assumes every saved GIF has exactly
-							// that prefix length.
+							// Only the first exported frame keeps the leading Prefix bytes of its
+							// own GIF, the header and colour table, followed by the application
+							// block.
 							if (TempFrame == StartFrame)
 							{
-								MyWriter.Write(NewGif, 0, 781);
+								MyWriter.Write(NewGif, 0, Prefix);
 								MyWriter.Write(TempApplication ,0,19);
 							}
 							MyWriter.Write (TempExtension, 0, 8);
 
-							// Later frames skip the same 781-byte prefix and drop their final
-							// byte, so only one terminator is written, after EndFrame. If EndFrame
-							// lies past the movie's last frame, no terminator is written.
-							MyWriter.Write(NewGif, 781, NewGif.Length - 782);
-
-							if (TempFrame == EndFrame)
-								MyWriter.Write((byte)';');
+							// Every frame skips its prefix and drops its final byte, so only one
+							// terminator is written, after the last frame in range (EndFrame may
+							// lie past the movie's last frame, as "all frames" sets it).
+							MyWriter.Write(NewGif, Prefix, NewGif.Length - Prefix - 1);
 
 							// TempStream is reused between frames, so it is emptied here or the
 							// next save would append to the previous image.
@@ -148,6 +147,7 @@ namespace DalraNia.Exporters
 					}
 				}
 
+				MyWriter.Write((byte)';');
 				MyStream.Flush();
 				MyStream.Close();
 				MyWriter.Close();

@@ -203,6 +203,8 @@ namespace DalraNia.Exporters
                 // these calls must come before either.
                 SaveMedia(MyMovie, ImageFolder, ImageQuality, SafeImageOutputList, Fonts, Sounds, Images, ImagesBG, AudioCompression, MyImageList, App);
                 SaveMediaFiles(MyMovie, ImageFolder, ImageQuality, SafeImageOutputList, Fonts, Sounds, Images, ImagesBG, ImagesFG, AudioCompression, MyImageList, App, ref FetchImagesEndLoader);
+                // The icon files are written now, so that the cache list below finds them.
+                string IconLinks = SaveIcon(MyMovie, ImageFolder, ImageFolderName, E);
                 if (App != null && App.AllowCacheOffline)
                 {
                     StringBuilder manifest = new StringBuilder();
@@ -274,7 +276,7 @@ namespace DalraNia.Exporters
                 Page.Append("<meta name=\"Generator\" content=\"" + ZalneMex.SoftwareSettings.FullSoftwareName + " " + CurrentVer.Major + "." + CurrentVer.Minor + "\" />" + E);
                 if (!string.IsNullOrEmpty(MyMovie.Icon))
                 {
-                    Page.Append(SaveIcon(MyMovie, ImageFolder, ImageFolderName, E));
+                    Page.Append(IconLinks);
                 }
                 if (!string.IsNullOrEmpty(MyMovie.Author))
                 {

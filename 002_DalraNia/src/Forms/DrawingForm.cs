@@ -154,6 +154,10 @@ namespace DalraNia.Forms
             MyPanelDrawViewer.OnSelect += MyPanelDrawViewer_OnSelect;
 
 
+            Controls.Add(MyPanelManager);
+            // The third slot is left empty on purpose.
+            MyPanelManager.SetControls(MyPanelDrawViewer, MyPanelLayers, null, MyPanelProperties);
+
             Text = Lang.Get("Drawing");
 
             Tools.OnFocusChanged += Tools_OnFocusChanged;
@@ -228,10 +232,6 @@ namespace DalraNia.Forms
             // focused control.
             UpdateTools();
             Tools_OnFocusChanged();
-
-            Controls.Add(MyPanelManager);
-            // The third slot is left empty on purpose.
-            MyPanelManager.SetControls(MyPanelDrawViewer, MyPanelLayers, null, MyPanelProperties);
 
             MyPanelProperties.Control = MyScrollProperties;
             MyPanelProperties.TitleControl = MyPropertyTitle;
@@ -611,6 +611,9 @@ namespace DalraNia.Forms
                     break;
                 case "New":
                     MyDrawViewer.New();
+                    SetPropertyObject(MyDrawViewer.CurrentLayer, null);
+                    MyLayers.Data = MyDrawViewer.Data;
+                    MyLayers.Refresh();
                     break;
                 case "MoveShape":
                 case "RotateShape":

@@ -224,6 +224,7 @@ namespace DalraNia.Forms
 
 			AddDefaultDialogButton(DialogButtonTypes.Cancel);
 			AddDialogButton(DialogButtonTypes.Export);
+			AddDialogButton(DialogButtonTypes.OpenOutputFolder);
 
 			Controls.Add(MyTabs);
 			MyTabs.AddPage(new LangText("~HTML"), "HTML", MyHTML);

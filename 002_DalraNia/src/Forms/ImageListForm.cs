@@ -56,7 +56,7 @@ namespace DalraNia.Forms
       MyChooser.Library = NewLibrary;
       MyChooser.ImageList = NewImageList.Duplicate();
 
-      this.AddDialogButton(ZalneMex.Controls.DialogButtonTypes.OK);
+      this.AddDialogButton(ZalneMex.Controls.DialogButtonTypes.AutoOK);
       this.AddDefaultDialogButton(ZalneMex.Controls.DialogButtonTypes.Browse);
       this.SetInnerSize(new System.Drawing.Size(300, 300));
       this.CenterParent();

@@ -1505,7 +1505,7 @@ namespace DalraNia.Forms
         {
             NewImageForm Form = NewImageForm.Create(MyMovie.Movie);
             DialogResult Answer = Form.ShowDialog(this);
-            if (Answer == DialogResult.Ignore)
+            if (Answer == DialogResult.Import)
             {
                 Import();
             }
@@ -1568,7 +1568,7 @@ namespace DalraNia.Forms
                     // skips that file.
                     if (MyMovie.Movie.Library.Contains(Name))
                     {
-                        DialogResult Answer = ZalneMex.Forms.MessageForm.Show(this, Lang.Get("ErrorFileExists", Name), Lang.Get("Import"), "Import", MessageBoxButtons.OkCancel);
+                        DialogResult Answer = ZalneMex.Forms.MessageForm.Show(this, Lang.Get("ErrorFileExists", Name), Lang.Get("Import"), "Import", MessageBoxButtons.YesNo);
                         if (Answer != DialogResult.Yes) { IsValidFile = false; }
                     }
                     if (IsValidFile)
@@ -1752,7 +1752,7 @@ namespace DalraNia.Forms
                         Name = Path.GetFileNameWithoutExtension(OpenFileDialog.FileNames[i]);
                         if (MyParentMovie.Library.Contains(Name))
                         {
-                            DialogResult Answer = ZalneMex.Forms.MessageForm.Show(this, Lang.Get("ErrorFileExists", Name), Lang.Get("Import"), "Import", MessageBoxButtons.OkCancel);
+                            DialogResult Answer = ZalneMex.Forms.MessageForm.Show(this, Lang.Get("ErrorFileExists", Name), Lang.Get("Import"), "Import", MessageBoxButtons.YesNo);
                             if (Answer != DialogResult.Yes){IsValidFile = false;}
                         }
                         if (IsValidFile)

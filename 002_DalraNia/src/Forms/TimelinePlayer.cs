@@ -232,6 +232,8 @@ namespace DalraNia.Forms
             }
             MyPlayer.Movie = NewMovie;
             MyPlayer.ShowDialog(Parent);
+            // Mono raises Shown on a form's first show only, so there the player is not reused.
+            if (Tools.IsRunningOnMac && MyPlayer != null) MyPlayer.Dispose();
         }
         private static void MyPlayer_Disposed(object sender, EventArgs e)
         {

@@ -165,11 +165,9 @@ namespace DalraNia.Forms
             {
                 // The cast requires the stored zoom to be a boxed double.
                 Frames[i].ZoomX = (double)InitialWidth[i] * 0.01 * MyWidth.Value;
-                // With the ratio locked, height follows width. Once the first frame has set them
-                // equal the condition is false, so ZoomY is recomputed only for that frame and
-                // later frames get their ZoomY from the height handler that the assignment may
-                // trigger.
-                if (MyLockRatio.Value && MyHeight.Value != MyWidth.Value)
+                // With the ratio locked, height follows width for every frame. Setting the height
+                // box raises no change event, so the height handler does not do it.
+                if (MyLockRatio.Value)
                 {
                     MyHeight.Value = MyWidth.Value;
                     Frames[i].ZoomY = (double)InitialHeight[i] * 0.01 * MyHeight.Value;
@@ -193,7 +191,7 @@ namespace DalraNia.Forms
             for (int i = 0; i < Frames.Length; i++)
             {
                 Frames[i].ZoomY = (double)InitialHeight[i] * 0.01 * MyHeight.Value;
-                if (MyLockRatio.Value && MyHeight.Value != MyWidth.Value)
+                if (MyLockRatio.Value)
                 {
                     MyWidth.Value = MyHeight.Value;
                     Frames[i].ZoomX = (double)InitialWidth[i] * 0.01 * MyWidth.Value;

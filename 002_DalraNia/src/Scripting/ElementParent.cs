@@ -31,6 +31,11 @@ namespace DalraNia.Scripting
 			MyIndex = NewIndex;
 		}
 
+		public ScriptObject Owner
+		{
+			get { return MyOwner; }
+		}
+
 		public void Set(ScriptObject NewValue, RunBlock RB)
 		{
 			if (MyName != null)

@@ -618,8 +618,6 @@ namespace DalraNia.Scripting
                 ScriptErrorEventArgs NewArgs = new ScriptErrorEventArgs(E);
                 NewArgs.Message = ZalneMex.Languages.Lang.Parse("~General") + " : " + NewArgs.Message;
                 OnScriptError(NewArgs);
-
-                OnScriptError(NewArgs);
             }
             // These lines are skipped if the thread is aborted, because ThreadAbortException is
             // rethrown after the catch. Stop clears RunThread itself for that reason.

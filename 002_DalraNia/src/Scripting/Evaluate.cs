@@ -536,7 +536,8 @@ namespace DalraNia.Scripting
                             // call reached through a path gets the owning object.
                             if (BaseObject == Holding && !First)//Function all alone
                             {
-                               Holding = FO.apply(engine.global.Null, BracketToObjects((BracketBlock)Next, RB));
+                               // A name found on the with-object is called on that object.
+                               Holding = FO.apply(Parent.Owner ?? engine.global.Null, BracketToObjects((BracketBlock)Next, RB));
                             }
                             else//Function with Base Object
                             {

@@ -86,6 +86,13 @@ namespace DalraNia.Scripting
                                         Scanning = InCode.None;
                                         continue;
                                     }
+                                    // After a string literal the dot starts a member path such as ".length".
+                                    if ((PrevCh == '\'' || PrevCh == '"') && Ch == '.')
+                                    {
+                                        Hack.Append(Ch);
+                                        Scanning = InCode.Word;
+                                        continue;
+                                    }
                                 }
                                 Hack.Append(Ch);
                                 Scanning = InCode.Number;

@@ -27,6 +27,8 @@ namespace ZalneMex.Controls
         private int MyTimeLeft;
         private Point MyDownPoint = new Point(-1, -1);
         private const int FrameWidth = 8;
+        // The timeline's label column (TimelineScroll.LabelWidth): its frame strip starts there.
+        private const int TimelineLabelWidth = 225;
 
         public event VString OnSelect;
         public event VObjectInt OnTime;
@@ -191,7 +193,7 @@ namespace ZalneMex.Controls
 
         /// <summary>
         /// Shows a frame ruler in the title strip that lines up with the timeline below it:
-        /// frame t sits at x = 20 + 8t - 4 less the timeline's scroll offset.
+        /// frame t sits at x = 225 + 20 + 8t less the timeline's scroll offset.
         /// </summary>
         public void ShowTimeline(int ScrollOffsetX, int NewTime)
         {
@@ -203,7 +205,7 @@ namespace ZalneMex.Controls
 
         private int TimeFromX(int X)
         {
-            return Math.Max(0, (int) Math.Round((X - MyTimeLeft + MyTimeOffset - 20) / (double) FrameWidth));
+            return Math.Max(0, (int) Math.Round((X - TimelineLabelWidth + MyTimeOffset - 20) / (double) FrameWidth));
         }
 
         #endregion
@@ -312,7 +314,7 @@ namespace ZalneMex.Controls
                 Item.Bounds = new Rectangle(X, 1, W, H - 2);
                 X += W;
             }
-            MyTimeLeft = X;
+            MyTimeLeft = Math.Max(X, TimelineLabelWidth);
             if (MyTitleControl != null)
             {
                 MyTitleControl.Bounds = new Rectangle(X, 0, Math.Max(Width - X, 0), H);
@@ -333,9 +335,9 @@ namespace ZalneMex.Controls
                 e.Graphics.SaveState();
                 e.Graphics.ClipRectangle(new Rectangle(MyTimeLeft, 0, Width - MyTimeLeft, H), GraphicsClipTypes.Intersect);
                 int First = Math.Max(0, (MyTimeOffset - 20) / FrameWidth);
-                for (int t = First; MyTimeLeft + 20 + FrameWidth * t - MyTimeOffset < Width; t++)
+                for (int t = First; TimelineLabelWidth + 20 + FrameWidth * t - MyTimeOffset < Width; t++)
                 {
-                    int X = MyTimeLeft + 20 + FrameWidth * t - MyTimeOffset;
+                    int X = TimelineLabelWidth + 20 + FrameWidth * t - MyTimeOffset;
                     if (t % 10 == 0)
                     {
                         e.Graphics.DrawLine(ArtColors.TextPen, X, H / 2, X, H);
@@ -346,7 +348,7 @@ namespace ZalneMex.Controls
                         e.Graphics.DrawLine(ArtColors.LightShadowPen, X, H - H / 4, X, H);
                     }
                 }
-                int TX = MyTimeLeft + 20 + FrameWidth * MyTime - MyTimeOffset;
+                int TX = TimelineLabelWidth + 20 + FrameWidth * MyTime - MyTimeOffset;
                 e.Graphics.FillRectangle(ArtColors.HighlightBrush, new Rectangle(TX - FrameWidth / 2, 0, FrameWidth, H));
                 e.Graphics.RestoreState();
             }

@@ -17,16 +17,18 @@ namespace ZalneMex.Controls
         private RulerBar MyTop = new RulerBar(false);
         private RulerBar MyLeft = new RulerBar(true);
 
+        private RenderControl MyBox;
+
         public RulerControl()
         {
             HasRulers = true;
             // Hit tests go to children in order, so the rulers go before the view box (the last
             // child ScrollControl adds) to take the mouse over the canvas edge.
-            RenderControl Box = Controls[Controls.Count - 1];
-            Controls.Remove(Box);
+            MyBox = Controls[Controls.Count - 1];
+            Controls.Remove(MyBox);
             Controls.Add(MyTop);
             Controls.Add(MyLeft);
-            Controls.Add(Box);
+            Controls.Add(MyBox);
             ShowRulers(SoftwareSettings.GetBoolean("ShowRulers", false));
             GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
         }
@@ -53,6 +55,16 @@ namespace ZalneMex.Controls
             int Size = (int) (Art.TextHeight * 1.4f);
             MyTop.Bounds = new Rectangle(Size, 0, Math.Max(Width - Size - Tools.VScrollWidth, 0), Size);
             MyLeft.Bounds = new Rectangle(0, Size, Size, Math.Max(Height - Size - Tools.HScrollHeight, 0));
+            if (MyTop.Visible)
+            {
+                // The view box is drawn after the rulers, so it starts below and right of them.
+                MyBox.Bounds = new Rectangle(Size, Size, Math.Max(MyBox.Width - Size, 0), Math.Max(MyBox.Height - Size, 0));
+            }
+            else
+            {
+                MyBox.Bounds = new Rectangle(0, 0, MyBox.Width, MyBox.Height);
+            }
+            SetScales();
         }
 
         /// <summary>
@@ -61,8 +73,23 @@ namespace ZalneMex.Controls
         public void MoveScroll(int X, int Y, int Zoom)
         {
             Point P = ScreenToPoint(new Point(X, Y));
-            MyTop.SetScale(P.X - MyTop.Left, Zoom);
-            MyLeft.SetScale(P.Y - MyLeft.Top, Zoom);
+            // Kept relative to the scrolled control in the view box, which moves when the rulers
+            // are shown or hidden.
+            MyOrigin = new Point(P.X - MyBox.Left - Control.Left, P.Y - MyBox.Top - Control.Top);
+            MyZoom = Zoom;
+            SetScales();
+        }
+
+        private Point MyOrigin;
+        private int MyZoom = 100;
+
+        private void SetScales()
+        {
+            if (Control != null)
+            {
+                MyTop.SetScale(MyBox.Left + Control.Left + MyOrigin.X - MyTop.Left, MyZoom);
+                MyLeft.SetScale(MyBox.Top + Control.Top + MyOrigin.Y - MyLeft.Top, MyZoom);
+            }
         }
 
         /// <summary>

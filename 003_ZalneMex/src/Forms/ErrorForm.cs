@@ -125,7 +125,7 @@ namespace ZalneMex.Forms
             base.OnRender(e);
             Rectangle B = InnerBounds;
             Art.DrawImageInCentre(e.Graphics, ImageManager.Get("Error"), new Rectangle(B.Left + Art.Gap, B.Top + Art.Gap, MessageHeight - Art.Gap * 2, MessageHeight - Art.Gap * 2));
-            Art.DrawTextLeft(e.Graphics, Lang.Get("ErrorUnexpected") + "\r\n" + MyError.Message, Art.TextHeight, ArtColors.TextBrush, new Rectangle(B.Left + MessageHeight, B.Top + Art.Gap, B.Width - MessageHeight - Art.Gap, MessageHeight - Art.Gap * 2));
+            Art.DrawTextLeft(e.Graphics, Lang.Get("ErrorUnexpected", MyError.GetType().Name) + "\r\n" + MyError.Message, Art.TextHeight, ArtColors.TextBrush, new Rectangle(B.Left + MessageHeight, B.Top + Art.Gap, B.Width - MessageHeight - Art.Gap, MessageHeight - Art.Gap * 2));
         }
     }
 }

@@ -54,6 +54,9 @@ public HelpForm(String File, String NewImages) : base(true, true) {
    Icon = ImageManager.GetIconFromImage("Help");
    Version Version = Tools.Version;
    Text = SoftwareSettings.FullSoftwareName + " " + Version.Major + "." + Version.Minor + " " + Lang.Get("Help");
+   // The panels are in place before the toolbar grows, since each new button resizes the form.
+   Controls.Add(MyPanelManager);
+   MyPanelManager.SetControls(MyPanelContents, MyPanelDocumentViewer);
    ToolBar.OnSearch += new IntObjectString(MyToolBar_OnSearch);
    ToolBar.Add("~Print", "Print", null, ImageManager.Get("Printer"), "~TopFile", new ShortcutKey(Keys.Control, Keys.P));
    ToolBar.Add("~PrintAll", "PrintAll", null, ImageManager.Get("Printer"), "~TopFile");
@@ -75,8 +78,6 @@ public HelpForm(String File, String NewImages) : base(true, true) {
    ToolBar.AddBasicHelp();
    ToolBar.AddSearch(false);
    MyContents.BackColor = RenderColors.White;
-   Controls.Add(MyPanelManager);
-   MyPanelManager.SetControls(MyPanelContents, MyPanelDocumentViewer);
    MyDocumentViewer.BackColor = RenderColors.White;
    MyPanelContents.Control = MyScrollContents;
    MyScrollContents.Control = MyContents;

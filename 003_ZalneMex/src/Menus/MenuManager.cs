@@ -116,6 +116,15 @@ namespace ZalneMex.Menus
                     this.AddSub("RotateClockwise", Keys.Control, Keys.Shift, Keys.OemPeriod);
                     this.AddSub("RotateAnticlockwise", Keys.Control, Keys.Shift, Keys.Oemcomma);
                     return Button;
+                case CommonMenus.Align:
+                    // The align and distribute commands, one sub-item each; the form runs them on
+                    // its selected frames and enables "Align" when there are two or more.
+                    Button = this.Add("~Align", Id, null, Image, MenuGroup, default(ShortcutKey), false);
+                    foreach (string Sub in new string[] { "AlignTops", "AlignLefts", "AlignRights", "AlignBottoms", "AlignVCenters", "AlignHCenters", "AlignHeights", "AlignWidths", "AlignSize", "AlignSpaceH", "AlignSpaceV", "AlignSpaceCentersH", "AlignSpaceCentersV", "AlignCenterH", "AlignCenterV" })
+                    {
+                        this.AddSub(Sub);
+                    }
+                    return Button;
                 default:
                     return this.Add("~" + Id, Id, null, Image, MenuGroup, default(ShortcutKey), false);
             }
@@ -123,8 +132,8 @@ namespace ZalneMex.Menus
 
         private void AddSub(string Id, params Keys[] Key)
         {
-            string Parent = Id.StartsWith("Move") ? ".Move" : (Id.StartsWith("Rotate") ? ".Rotate" : ".Resize");
-            this.Add("~" + Id, Id, null, null, Parent, new ShortcutKey(Key), false);
+            string Parent = Id.StartsWith("Move") ? ".Move" : (Id.StartsWith("Rotate") ? ".Rotate" : (Id.StartsWith("Align") ? ".Align" : ".Resize"));
+            this.Add("~" + Id, Id, null, null, Parent, Key.Length == 0 ? default(ShortcutKey) : new ShortcutKey(Key), false);
         }
 
         public PushToolbarButton Add(string NewText, string NewId, string NewHelp, RenderImage NewImage, string MenuGroup)
@@ -167,7 +176,8 @@ namespace ZalneMex.Menus
             }
             if (!OnToolbar || NewImage == null)
             {
-                return null;
+                // An item in a drop popup still hands back a button for its caller's state (Hold).
+                return DropId != null ? new PushToolbarButton() : null;
             }
             PushToolbarButton Button = new PushToolbarButton();
             Button.Id = NewId;

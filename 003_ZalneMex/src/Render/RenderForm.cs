@@ -128,7 +128,7 @@ namespace ZalneMex.Render
         }
         /// <summary>
         /// The four Auto ids close the form with the matching result. Any other id is passed to
-        /// OnDialogButton, and the form stays open.
+        /// OnDialogButton.
         /// </summary>
         private void MyDialogButtons_OnClick(object Value1, string Value2)
         {
@@ -156,12 +156,30 @@ namespace ZalneMex.Render
                 this.Close();
                 return;
             }
+            // Cancel, Ok, Okay and Close close the form too: forms that add their own buttons
+            // (the scene list's add button, the option list's Add) get only those in OnDialogButton.
+            else if (Value2 == "Cancel" || Value2 == "Ok" || Value2 == "Okay" || Value2 == "Close")
+            {
+                this.DialogResult = Value2 == "Cancel" ? DialogResult.Cancel : DialogResult.OK;
+                this.Close();
+                return;
+            }
             OnDialogButton(Value2);
         }
         public virtual void OnDialogOldColor()
         { }
+        /// <summary>
+        /// OK reaches the form first, so a form that reads its inputs on OK overrides this; by
+        /// default OK closes the form with DialogResult.OK.
+        /// </summary>
         public virtual void OnDialogButton(string Id)
-        { }
+        {
+            if (Id == "OK")
+            {
+                this.DialogResult = DialogResult.OK;
+                this.Close();
+            }
+        }
         public void ClearDialogButtons()
         {
             if (MyDialogButtons != null)
@@ -355,6 +373,11 @@ namespace ZalneMex.Render
             MyRendering = 0;
             this.DialogResult = DialogResult.Cancel;
             base.ShowDialog(NewForm);
+            // Mono leaves a modal owner disabled once a dialog shown over it closes.
+            if (Tools.IsRunningOnMac && NewForm != null)
+            {
+                NewForm.Enabled = true;
+            }
             return(this.DialogResult);
         }
         /// <summary>

@@ -351,7 +351,11 @@ namespace DalraNia.Scripting.Objects
 				else if (Body is Block) // Ecma 13.2.1
 				{
 					// run the code
-					RunBlock NewRunBlock = new RunBlock((Block)Body, CurrentRunBlock);
+					// The body's scope is the running scope it was declared in, found up the caller's
+					// chain; the caller's own scope only when that one is not running.
+					RunBlock Scope = CurrentRunBlock;
+					while (Scope != null && Scope.BlockDef != ((Block)Body).ParentBlock) Scope = Scope.Parent;
+					RunBlock NewRunBlock = new RunBlock((Block)Body, Scope ?? CurrentRunBlock);
 
 					// create "this" variable
 					if (thisArg != (ScriptObject)engine.global.Null)
@@ -391,6 +395,8 @@ namespace DalraNia.Scripting.Objects
 					NewRunBlock.Set("arguments", ArgArray);
 					
 					ReturnValue = Evaluate.RunNewBlock((Block)Body, NewRunBlock);
+					// A return reaches the declaring scope rather than the caller, so it is consumed there.
+					if (NewRunBlock.Parent != null && NewRunBlock.Parent.Flow.FlowType == FlowTypes.Return) NewRunBlock.Parent.Flow = new ProgramFlow(FlowTypes.None);
 
 					NewRunBlock.Dispose();
 				}

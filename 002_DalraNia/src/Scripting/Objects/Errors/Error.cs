@@ -67,7 +67,7 @@ namespace DalraNia.Scripting.Objects.Errors
 		[Declared(DeclaredTypes.Constructor)]
 		public static ScriptObject Error(RunBlock RB,ScriptObject NewValue)
 		{
-			return new ErrorObject((ZalneMex.Languages.LangText)NewValue.GetValue(),NewValue.engine);
+			return new ErrorObject(NewValue.GetValue(),NewValue.engine);
 		}
 
 		#endregion
@@ -87,7 +87,7 @@ namespace DalraNia.Scripting.Objects.Errors
 		{
 			get
 			{
-				return new StringObject((string)this.GetValue(),this.engine);
+				return new StringObject(Convert.ToString(this.GetValue()),this.engine);
 			}
 			set
 			{

@@ -1,0 +1,536 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using DalraNia.Animation;
+using DalraNia.Controls;
+using DalraNia.Forms;
+using Xunit;
+using ZalneMex;
+using ZalneMex.CustomValues;
+using ZalneMex.Languages;
+using ZalneMex.Render;
+using ZalneMex.Utilities;
+
+namespace DalraNia.Tests
+{
+    /// <summary>
+    /// The editor's jobs on the canvas, the timeline and the scenes, run as the main window runs
+    /// them: the AnimatorForm that P.Main opens after the trial dialog, its menu commands by id,
+    /// the menus of the canvas and the timeline rows, and the result read off the movie.
+    /// </summary>
+    public class CanvasJobTests
+    {
+        static CanvasJobTests()
+        {
+            ZalneMex.Tools.IsRunningOnMac = Environment.OSVersion.Platform == PlatformID.Unix;
+        }
+
+        const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
+
+        /// <summary>
+        /// Builds the main window as P.Main does, on an STA thread, with an empty movie, and runs
+        /// the job on it.
+        /// </summary>
+        static void Run(Action<AnimatorForm, MovieEditor> Job)
+        {
+            Exception Error = null;
+            Thread Runner = new Thread(() =>
+            {
+                try
+                {
+                    SoftwareSettings.Load("DalraNiaTests", "DT");
+                    SoftwareSettings.SetString("LastFile", "");
+                    using (StreamReader Reader = new StreamReader(typeof(P).Assembly.GetManifestResourceStream("DalraNia.Languages." + LanguageNames.USEnglish + ".xml")))
+                    {
+                        Lang.Add(Reader.ReadToEnd());
+                    }
+                    Icons.Load();
+                    AnimatorForm F = new AnimatorForm(null);
+                    try
+                    {
+                        Job(F, (MovieEditor)Field(F, "MyMovie"));
+                    }
+                    finally
+                    {
+                        Detach(F);
+                        F.Dispose();
+                    }
+                }
+                catch (Exception E)
+                {
+                    Error = E;
+                }
+            });
+            Runner.SetApartmentState(ApartmentState.STA);
+            Runner.Start();
+            Runner.Join();
+            if (Error != null)
+            {
+                throw new Exception(Error.ToString());
+            }
+        }
+
+        /// <summary>
+        /// The program has one main window for its whole run; each test makes its own, so the
+        /// static events it joined (errors, changes, focus, language) let go of it afterwards.
+        /// </summary>
+        static void Detach(AnimatorForm F)
+        {
+            foreach (Assembly A in new Assembly[] { typeof(P).Assembly, typeof(RenderForm).Assembly })
+            {
+                foreach (Type T in A.GetTypes())
+                {
+                    foreach (FieldInfo Event in T.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                    {
+                        if (typeof(Delegate).IsAssignableFrom(Event.FieldType) && !T.ContainsGenericParameters && Event.GetValue(null) != null)
+                        {
+                            Delegate All = (Delegate)Event.GetValue(null);
+                            foreach (Delegate One in All.GetInvocationList())
+                            {
+                                RenderControl Control = One.Target as RenderControl;
+                                if (One.Target == F || One.Target == F.ToolBar || (Control != null && Control.Controls.HostControl == F))
+                                {
+                                    All = Delegate.Remove(All, One);
+                                }
+                            }
+                            Event.SetValue(null, All);
+                        }
+                    }
+                }
+            }
+        }
+
+        static object Field(object O, string Name)
+        {
+            return O.GetType().GetField(Name, Any).GetValue(O);
+        }
+
+        static object Call(object O, string Name, params object[] Args)
+        {
+            try
+            {
+                return O.GetType().GetMethod(Name, Any).Invoke(O, Args);
+            }
+            catch (TargetInvocationException E)
+            {
+                throw E.InnerException;
+            }
+        }
+
+        /// <summary>
+        /// Runs a menu command by id, as a click on the menu item does.
+        /// </summary>
+        static void Menu(AnimatorForm F, string Id)
+        {
+            Call(F, "OnToolBarSelect", null, Id);
+        }
+
+        static ChangeManager Change(MovieEditor M)
+        {
+            return LocalChange.Get(M.Movie);
+        }
+
+        /// <summary>
+        /// Adds a box to the library from the Shapes menu and drops it on the canvas, as a drag
+        /// from the library does.
+        /// </summary>
+        static Frame DropBox(AnimatorForm F, MovieEditor M)
+        {
+            Menu(F, "AddRectangle");
+            Library L = M.Movie.Library;
+            string Name = L[L.Count - 1];
+            System.Windows.Forms.DataObject Data = new System.Windows.Forms.DataObject(new NamedObject(Name, L[Name]));
+            M.OnDragDrop(new RenderDragEvent(new System.Windows.Forms.DragEventArgs(Data, 0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy)));
+            return (Frame)Change(M).SelectedFrame;
+        }
+
+        static TimelineLayer LayerRow(AnimatorForm F, Layer L)
+        {
+            TimelineScroll Scroll = (TimelineScroll)Field(F, "MyScrollTimeLine");
+            foreach (TimelineLayer Row in (List<TimelineLayer>)Field(Scroll.TimeLine, "MyLayers"))
+            {
+                if (Row.Layer == L)
+                {
+                    return Row;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Clicks the dialog button with the given id, as the user does.
+        /// </summary>
+        static void Click(RenderForm Form, string Id)
+        {
+            ZalneMex.Controls.PushButton Button = Find(Form.Controls, Id);
+            Button.OnMouseDown(new RenderMouseEvent(1, 1, MouseButtons.Left, 0));
+            Button.OnMouseUp(new RenderMouseEvent(1, 1, MouseButtons.Left, 0));
+        }
+
+        static ZalneMex.Controls.PushButton Find(ControlList List, string Id)
+        {
+            for (int I = 0; I < List.Count; I++)
+            {
+                ZalneMex.Controls.PushButton Button = List[I] as ZalneMex.Controls.PushButton;
+                if (Button == null || Button.Id != Id)
+                {
+                    Button = Find(List[I].Controls, Id);
+                }
+                if (Button != null)
+                {
+                    return Button;
+                }
+            }
+            return null;
+        }
+
+        static int IndexOf(Scene S, Layer L)
+        {
+            for (int i = 0; i < S.LayerCount; i++)
+            {
+                if (S[i] == L)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        [Fact]
+        public void BoxDroppedOnTheCanvasIsEditedFromItsMenuAndUndone()
+        {
+            Run((F, M) =>
+            {
+                Change(M).Time = 5;
+                Frame B = DropBox(F, M);
+                Scene S = M.Movie.CurrentScene;
+                Assert.Same(B, S[0][0][0]);
+                Assert.Equal(5, B.Time);
+                Assert.Equal(1, B.ZoomX, 6);
+
+                Call(M, "OnMenuPress", null, "FlipHorizontal");
+                Assert.Equal(-1, B.ZoomX, 6);
+                Call(M, "OnMenuPress", null, "Transition");
+                Assert.False(B.Transition);
+                Call(M, "OnMenuPress", null, "Duplicate");
+                Assert.Equal(2, S[0].Count);
+
+                Menu(F, "Undo");
+                Assert.Equal(1, S[0].Count);
+                Menu(F, "Undo");
+                Assert.True(B.Transition);
+                Menu(F, "Undo");
+                Assert.Equal(1, B.ZoomX, 6);
+                Menu(F, "Undo");
+                Assert.Equal(0, S[0].Count);
+                Menu(F, "Redo");
+                Assert.Equal(1, S[0].Count);
+            });
+        }
+
+        [Fact]
+        public void EditCommandsMoveResizeRotateDuplicateAndDelete()
+        {
+            Run((F, M) =>
+            {
+                Frame B = DropBox(F, M);
+                double X = B.X;
+                Assert.True(F.RunShortcut("MoveRight"), "MoveRight");
+                Assert.True(F.RunShortcut("MoveFastDown"), "MoveFastDown");
+                Assert.True(F.RunShortcut("IncreaseWidth"), "IncreaseWidth");
+                Assert.True(F.RunShortcut("RotateClockwise"), "RotateClockwise");
+                Assert.Equal(X + 1, B.X, 6);
+                Assert.Equal(1.01, B.ZoomX, 6);
+                Assert.NotEqual(0, (double)B.Angle);
+                Menu(F, "Undo");
+                Menu(F, "Undo");
+                Menu(F, "Undo");
+                Menu(F, "Undo");
+                Assert.Equal(X, B.X, 6);
+                Assert.Equal(1, B.ZoomX, 6);
+
+                Layer L = M.Movie.CurrentScene[0];
+                Assert.True(F.RunShortcut("Duplicate"), "Duplicate");
+                Assert.Equal(2, L.Count);
+                Menu(F, "SelectNone");
+                Assert.Null(Change(M).SelectedFrame);
+                Menu(F, "SelectAll");
+                Assert.Equal(2, Change(M).SelectedFrameCount);
+                F.RunShortcut("Delete");
+                Assert.Equal(0, L[0].Count + L[1].Count);
+                // Each deleted frame is its own undo step.
+                Menu(F, "Undo");
+                Menu(F, "Undo");
+                Assert.Equal(2, L[0].Count + L[1].Count);
+            });
+        }
+
+        [Fact]
+        public void LayersAreAddedOrderedLockedAndDeletedFromTheirMenu()
+        {
+            Run((F, M) =>
+            {
+                Scene S = M.Movie.CurrentScene;
+                Layer First = S[0];
+                Menu(F, "AddLayer");
+                Assert.Equal(2, S.LayerCount);
+                Layer Second = Change(M).SelectedLayer;
+                Assert.NotSame(First, Second);
+                int Was = IndexOf(S, Second);
+
+                Call(LayerRow(F, Second), "OnMenuPress", null, "SendToBack");
+                Assert.Same(Second, S[1]);
+                Menu(F, "Undo");
+                Assert.Equal(Was, IndexOf(S, Second));
+
+                Change(M).SelectedLayer = Second;
+                Call(LayerRow(F, Second), "OnMenuPress", null, "Duplicate");
+                Assert.Equal(3, S.LayerCount);
+                Menu(F, "Undo");
+                Assert.Equal(2, S.LayerCount);
+
+                Change(M).SelectedLayer = Second;
+                Call(LayerRow(F, Second), "OnMenuPress", null, "Lock");
+                Assert.True(Second.Lock);
+                Assert.Null(Change(M).SelectedLayer);
+
+                Change(M).SelectedLayer = First;
+                Call(LayerRow(F, First), "OnMenuPress", null, "DeleteLayer");
+                Assert.Equal(1, S.LayerCount);
+                Menu(F, "Undo");
+                Assert.Equal(2, S.LayerCount);
+                Assert.Same(First, S[Was == 0 ? 1 : 0]);
+            });
+        }
+
+        [Fact]
+        public void KeyframesAreAddedShiftedAndDeletedOnTheTimeline()
+        {
+            Run((F, M) =>
+            {
+                Frame B = DropBox(F, M);
+                Sprite S = B.Parent;
+                TimelineScroll Scroll = (TimelineScroll)Field(F, "MyScrollTimeLine");
+                TimeLine Line = (TimeLine)Field(Scroll.TimeLine, "MyLine");
+                // A right click on the sprite's row at frame 10: 20 px margin, then 8 px a frame,
+                // below the script row and the layer row.
+                Line.GetType().GetField("CurrentX", Any).SetValue(Line, 20 + 10 * Line.FrameWidth);
+                Line.GetType().GetField("CurrentY", Any).SetValue(Line, Art.TimelineItemHeight + Art.TimelineSmallItemHeight + Art.TimelineItemHeight / 2);
+                Call(Line, "OnSpriteMenuPress", null, "AddFrame");
+                Assert.Equal(2, S.Count);
+                Frame Second = S[1];
+                Assert.Equal(10, Second.Time);
+
+                Change(M).SelectedFrame = Second;
+                Call(Line, "OnSpriteMenuPress", null, "IncreaseTime");
+                Assert.Equal(11, Second.Time);
+                Call(Line, "OnSpriteMenuPress", null, "Transition");
+                Assert.NotEqual(B.Transition, Second.Transition);
+                Menu(F, "Undo");
+                Menu(F, "Undo");
+                Assert.Equal(10, Second.Time);
+
+                Change(M).SelectedFrame = Second;
+                Call(Line, "OnSpriteMenuPress", null, "DeleteFrame");
+                Assert.Equal(1, S.Count);
+                Menu(F, "Undo");
+                Assert.Equal(2, S.Count);
+            });
+        }
+
+        [Fact]
+        public void ScenesAreAddedInTheSceneListAndChosenFromTheDropDown()
+        {
+            Run((F, M) =>
+            {
+                string Refused = null;
+                string Renamed = null;
+                System.Windows.Forms.Timer Clicker = new System.Windows.Forms.Timer();
+                Clicker.Interval = 100;
+                Clicker.Tick += (s, e) =>
+                {
+                    foreach (System.Windows.Forms.Form Open in System.Windows.Forms.Application.OpenForms)
+                    {
+                        if (Open is SceneListForm && Open.Visible)
+                        {
+                            Clicker.Stop();
+                            SceneListForm Dialog = (SceneListForm)Open;
+                            Click(Dialog, "ShowList");
+                            SceneListViewer Viewer = (SceneListViewer)Field(Dialog, "MyChooser");
+                            Refused = (string)Call(Viewer, "SceneListViewer_OnRenamed", Viewer.FindObject(Dialog.SceneList[1]), "");
+                            Renamed = (string)Call(Viewer, "SceneListViewer_OnRenamed", Viewer.FindObject(Dialog.SceneList[1]), "In/tro");
+                            Click(Dialog, "Ok");
+                        }
+                    }
+                };
+                Clicker.Start();
+                Menu(F, "Scenes");
+                Clicker.Dispose();
+                // An empty name is refused and the scene keeps its own; "/" is left out.
+                Assert.Equal(Lang.Get("Scene") + "2", Refused);
+                Assert.Equal("Intro", Renamed);
+
+                Assert.Equal(2, M.Movie.SceneCount);
+                Assert.Equal("Intro", M.Movie[1].Name);
+                Assert.Equal(1, M.Movie[1].LayerCount);
+
+                Call(F, "OnSceneMenuPress", null, "Intro");
+                Assert.Same(M.Movie[1], M.Movie.CurrentScene);
+                Assert.Equal("Intro", (string)((ZalneMex.Controls.EditPanel)Field(F, "MyPanelTimeLine")).SubText);
+
+                Menu(F, "Undo");
+                Assert.Equal(1, M.Movie.SceneCount);
+            });
+        }
+
+        [Fact]
+        public void SelectedBoxesAreAlignedAndTransformedTogether()
+        {
+            Run((F, M) =>
+            {
+                Frame A = DropBox(F, M);
+                Frame B = DropBox(F, M);
+                F.RunShortcut("MoveFastRight");
+                F.RunShortcut("MoveFastDown");
+                F.RunShortcut("IncreaseWidth");
+                Menu(F, "SelectAll");
+                Menu(F, "AlignLefts");
+                Assert.Equal(A.X - A.ZoomX * 50, B.X - B.ZoomX * 50, 6);
+                Assert.NotEqual(A.Y, B.Y);
+                Menu(F, "Undo");
+                Assert.NotEqual(A.X - A.ZoomX * 50, B.X - B.ZoomX * 50);
+
+                // Transform with the ratio locked scales every selected frame both ways.
+                Menu(F, "SelectAll");
+                TransformForm T = TransformForm.Create(M.Movie);
+                ZalneMex.Controls.PropertyBoolean Lock = (ZalneMex.Controls.PropertyBoolean)Field(T, "MyLockRatio");
+                Lock.Value = true;
+                Call(Lock, "MyCheckBox_OnChanged", (object)null);
+                Call(Field(T, "MyWidth"), "MyMore_Click", null, 50);
+                T.Dispose();
+                Assert.Equal(1.5, A.ZoomX, 6);
+                Assert.Equal(1.5, A.ZoomY, 6);
+                Assert.Equal(1.515, B.ZoomX, 6);
+                Assert.Equal(1.5, B.ZoomY, 6);
+                Menu(F, "Undo");
+                Assert.Equal(1, A.ZoomY, 6);
+                Assert.Equal(1.01, B.ZoomX, 6);
+            });
+        }
+
+        [Fact]
+        public void FrameScriptsAreAddedShiftedAndTheTimeIsWalked()
+        {
+            Run((F, M) =>
+            {
+                TimelineScroll Scroll = (TimelineScroll)Field(F, "MyScrollTimeLine");
+                TimeLine Line = (TimeLine)Field(Scroll.TimeLine, "MyLine");
+                Line.GetType().GetField("CurrentX", Any).SetValue(Line, 20 + 10 * Line.FrameWidth);
+                Call(Line, "OnScriptMenuPress", null, "AddScript");
+                FrameScripts Scripts = M.Movie.CurrentScene.Scripts;
+                Assert.Equal(1, Scripts.Count);
+                Assert.Equal(10, Scripts[0].Time);
+                Call(Line, "OnScriptMenuPress", null, "IncreaseTime");
+                Assert.Equal(11, Scripts[0].Time);
+                Menu(F, "Undo");
+                Assert.Equal(10, Scripts[0].Time);
+
+                int Was = Change(M).Time;
+                Menu(F, "TimelineForward");
+                Menu(F, "TimelineForward");
+                Assert.Equal(Was + 2, Change(M).Time);
+                Menu(F, "TimelineEnd");
+                Assert.Equal(M.Movie.CurrentScene.LastTime, Change(M).Time);
+                Menu(F, "TimelineStart");
+                Menu(F, "TimelineBackward");
+                Assert.Equal(0, Change(M).Time);
+
+                Change(M).SelectedFrame = (ITimelineFrame)Scripts[0];
+                Call(Line, "OnScriptMenuPress", null, "DeleteScript");
+                Assert.Equal(0, Scripts.Count);
+                Menu(F, "Undo");
+                Assert.Equal(1, Scripts.Count);
+            });
+        }
+
+        [Fact]
+        public void GuideDraggedFromTheRulerIsKeptUnlessLockedAndCleared()
+        {
+            Run((F, M) =>
+            {
+                M.Movie.ShowGuide = true;
+                M.Movie.LockGuide = false;
+                System.Windows.Forms.DataObject Data = new System.Windows.Forms.DataObject(new ZalneMex.Controls.GuideDrag(true));
+                M.OnDragDrop(new RenderDragEvent(new System.Windows.Forms.DragEventArgs(Data, 0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy)));
+                Assert.Equal(1, M.Movie.CurrentScene.GuideCount);
+                Assert.True(M.Movie.CurrentScene.GetGuide(0).Vertical);
+
+                GuideForm G = GuideForm.Create(M.Movie);
+                ZalneMex.Controls.PropertyBoolean Lock = (ZalneMex.Controls.PropertyBoolean)Field(G, "MyLockGuide");
+                Lock.Value = true;
+                Call(Lock, "MyCheckBox_OnChanged", (object)null);
+                G.Dispose();
+                M.OnDragDrop(new RenderDragEvent(new System.Windows.Forms.DragEventArgs(Data, 0, 0, 0, System.Windows.Forms.DragDropEffects.Copy, System.Windows.Forms.DragDropEffects.Copy)));
+                Assert.Equal(1, M.Movie.CurrentScene.GuideCount);
+
+                Menu(F, "ClearGuides");
+                Assert.Equal(0, M.Movie.CurrentScene.GuideCount);
+            });
+        }
+
+        [Fact]
+        public void PreferenceIsKeptInTheSettingsFile()
+        {
+            Run((F, M) =>
+            {
+                PreferencesForm Form = PreferencesForm.Create();
+                ZalneMex.Controls.PropertyInteger Size = (ZalneMex.Controls.PropertyInteger)Field(Form, "MyMaxBase64Size");
+                Size.Value = 40;
+                Call(Size, "MyMore_Click", null, 2);
+                Form.Dispose();
+                Assert.Contains("<MaxBase64Size>42</MaxBase64Size>", File.ReadAllText(SoftwareSettings.AppDirectory + "Settings.xml"));
+            });
+        }
+
+        [Fact]
+        public void ZoomStepsByTenBetweenTwentyAndFourHundred()
+        {
+            Run((F, M) =>
+            {
+                Menu(F, "ZoomPlus");
+                Assert.Equal(110, M.Zoom);
+                Assert.Equal("110%", (string)((ZalneMex.Controls.PanelLabel)Field(F, "ZoomLabel")).Text);
+                for (int i = 0; i < 20; i++)
+                {
+                    Menu(F, "ZoomMinus");
+                }
+                Assert.Equal(20, M.Zoom);
+            });
+        }
+
+        [Fact]
+        public void GridDialogSetsSizeAndSnapsDroppedItems()
+        {
+            Run((F, M) =>
+            {
+                MovieGridForm Grid = MovieGridForm.Create(M.Movie);
+                ZalneMex.Controls.PropertyInteger Size = (ZalneMex.Controls.PropertyInteger)Field(Grid, "MyGridSize");
+                Size.Value = 28;
+                Call(Size, "MyMore_Click", null, 2);
+                ZalneMex.Controls.PropertyBoolean Snap = (ZalneMex.Controls.PropertyBoolean)Field(Grid, "MySnapToGrid");
+                Snap.Value = true;
+                Call(Snap, "MyCheckBox_OnChanged", (object)null);
+                Grid.Dispose();
+                Assert.Equal(30, M.Movie.GridSize);
+                Assert.True(M.Movie.SnapToGrid);
+
+                Frame B = DropBox(F, M);
+                // A 100 wide box on a 30 grid: 90 wide, its centre 20 past a grid line.
+                Assert.Equal(100 / 90.0, B.ZoomX, 6);
+                Assert.Equal(20, (((int)B.X) % 30 + 30) % 30);
+            });
+        }
+    }
+}
