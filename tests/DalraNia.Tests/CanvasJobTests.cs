@@ -186,6 +186,53 @@ namespace DalraNia.Tests
             return null;
         }
 
+        /// <summary>
+        /// Opens the value editor of a row of the Properties panel, as a click on the row's button
+        /// does; the dialog is changed and confirmed from a timer.
+        /// </summary>
+        static void EditRow(AnimatorForm F, string Row, Action<RenderForm> Change)
+        {
+            ZalneMex.Controls.PropertyEditor Properties = (ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties");
+            RenderControl Input = ((Dictionary<string, RenderControl>)Field(Properties, "MyHInputs"))[Row];
+            System.Windows.Forms.Timer Changer = new System.Windows.Forms.Timer();
+            Changer.Interval = 100;
+            Changer.Tick += (s, e) =>
+            {
+                foreach (System.Windows.Forms.Form Open in System.Windows.Forms.Application.OpenForms)
+                {
+                    if (Open is RenderForm && Open != F && Open.Visible)
+                    {
+                        Changer.Stop();
+                        Change((RenderForm)Open);
+                        return;
+                    }
+                }
+            };
+            Changer.Start();
+            Call(Input, Input.GetType().GetMethod("MyMore_Click", Any) != null ? "MyMore_Click" : "OnMoreClick", (object)null);
+            Changer.Dispose();
+        }
+
+        /// <summary>
+        /// Types the text into a source editor and clicks its OK button.
+        /// </summary>
+        static Action<RenderForm> Type(string Text)
+        {
+            return D =>
+            {
+                ((ZalneMex.Controls.TextBoxPlus)Field(D, "MyValue")).Text = Text;
+                Press(D, "OK");
+            };
+        }
+
+        /// <summary>
+        /// Clicks a dialog button, as the button row does.
+        /// </summary>
+        static void Press(RenderForm D, string Id)
+        {
+            typeof(RenderForm).GetMethod("MyDialogButtons_OnClick", Any).Invoke(D, new object[] { null, Id });
+        }
+
         static int IndexOf(Scene S, Layer L)
         {
             for (int i = 0; i < S.LayerCount; i++)
@@ -530,6 +577,106 @@ namespace DalraNia.Tests
                 // A 100 wide box on a 30 grid: 90 wide, its centre 20 past a grid line.
                 Assert.Equal(100 / 90.0, B.ZoomX, 6);
                 Assert.Equal(20, (((int)B.X) % 30 + 30) % 30);
+            });
+        }
+
+        [Fact]
+        public void EditPasteAddsTheClipboardImageToTheLibrary()
+        {
+            Run((F, M) =>
+            {
+                int Count = M.Movie.Library.Count;
+                ZalneMex.Render.Clipboard.SetData(System.Windows.Forms.DataFormats.Bitmap, new System.Drawing.Bitmap(12, 7));
+                // Edit > Paste, as a click on the menu item runs it.
+                ZalneMex.Menus.RenderMenuItem Item = ((ZalneMex.Menus.MenuBar)Field(F.ToolBar, "MyMenuBar"))["Paste"];
+                Item.OnClick(Item, "Paste");
+                Assert.Equal(Count + 1, M.Movie.Library.Count);
+                BitmapItem Image = (BitmapItem)M.Movie.Library[M.Movie.Library[0]];
+                Assert.Equal(12, Image.Size.X);
+            });
+        }
+
+        [Fact]
+        public void PropertyRowEditorsApplyTheirValueOnOk()
+        {
+            Run((F, M) =>
+            {
+                Frame B = DropBox(F, M);
+                EditRow(F, "Label", Type("Intro"));
+                EditRow(F, "EasingType", D => Call(D, "SB_Click", new ZalneMex.Controls.EasingTypeButton(EasingTypes.EaseOutCubic)));
+                Assert.Equal("Intro", B.Label);
+                Assert.Equal(EasingTypes.EaseOutCubic, B.EasingType);
+
+                Menu(F, "AddButton");
+                DalraNia.Animation.Button Button = (DalraNia.Animation.Button)((ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties")).GetObject();
+                EditRow(F, "Color", D =>
+                {
+                    ((ZalneMex.Forms.ColorForm)D).Color = System.Drawing.Color.FromArgb(255, 10, 20, 30);
+                    Press(D, "OK");
+                });
+                EditRow(F, "Font", D =>
+                {
+                    ((ZalneMex.Forms.FontForm)D).WebFont.FontSize = 31;
+                    Press(D, "OK");
+                });
+                EditRow(F, "IconSymbol", D => Call(D, "SB_Click", new ZalneMex.Controls.SymbolButton(Symbols.Speech)));
+                EditRow(F, "OnClick", Type("stop();"));
+                Assert.Equal(System.Drawing.Color.FromArgb(255, 10, 20, 30), Button.Color);
+                Assert.Equal(31, Button.Font.FontSize);
+                Assert.Equal(Symbols.Speech, Button.IconSymbol);
+                Assert.Equal("stop();", Button.OnClick.Value);
+
+                Menu(F, "AddHTML");
+                HTMLItem Html = (HTMLItem)((ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties")).GetObject();
+                EditRow(F, "HTML", Type("<b>Hi</b>"));
+                Assert.Equal("<b>Hi</b>", Html.HTML.Value);
+
+                Menu(F, "CSSFile");
+                CSSFile Css = (CSSFile)((ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties")).GetObject();
+                EditRow(F, "CSS", Type("b { color: red; }"));
+                Menu(F, "XMLFile");
+                XMLFile Xml = (XMLFile)((ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties")).GetObject();
+                EditRow(F, "XML", Type("<a/>"));
+                Assert.Equal("b { color: red; }", Css.CSS.Value);
+                Assert.Equal("<a/>", Xml.XML.Value);
+
+                Menu(F, "AddInputSelect");
+                InputSelect Select = (InputSelect)((ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties")).GetObject();
+                int Options = Select.OptionList.Count;
+                EditRow(F, "OptionList", D =>
+                {
+                    Press(D, "Add");
+                    Press(D, "Close");
+                });
+                Assert.Equal(Options + 1, Select.OptionList.Count);
+
+                BitmapItem Picture = M.Movie.Library.Add(new RenderImage(4, 4), null);
+                Menu(F, "AddImageSequence");
+                ImageSequence Sequence = (ImageSequence)((ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties")).GetObject();
+                int Images = Sequence.ImageList.Count;
+                EditRow(F, "ImageList", D =>
+                {
+                    System.Windows.Forms.Timer Chooser = new System.Windows.Forms.Timer();
+                    Chooser.Interval = 100;
+                    Chooser.Tick += (s, e) =>
+                    {
+                        foreach (System.Windows.Forms.Form Open in System.Windows.Forms.Application.OpenForms)
+                        {
+                            if (Open is ImageChooserForm && Open.Visible)
+                            {
+                                Chooser.Stop();
+                                ((ZalneMex.Controls.Nest)Field(Open, "MyChooser")).FindObject(Picture).Chosen = true;
+                                Press((RenderForm)Open, "Select");
+                                return;
+                            }
+                        }
+                    };
+                    Chooser.Start();
+                    Press(D, "Browse");
+                    Chooser.Dispose();
+                    Press(D, "AutoOK");
+                });
+                Assert.Equal(Images + 1, Sequence.ImageList.Count);
             });
         }
     }

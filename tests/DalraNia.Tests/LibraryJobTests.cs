@@ -462,6 +462,28 @@ namespace DalraNia.Tests
         }
 
         [Fact]
+        public void ScriptAndSoundItemsSaveOutAsTheSaveCommandWritesThem()
+        {
+            string Dir = Folder();
+            File.WriteAllText(Dir + "s.js", "var A = 1;");
+            typeof(P).Assembly.GetType("DalraNia.Exporters.Lame").GetField("MyFilename", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Path.Combine(Path.GetDirectoryName(typeof(P).Assembly.Location), "lame"));
+            Run((F, Lib, L) =>
+            {
+                Call(F, "Import", new object[] { new[] { Dir + "s.js", MakeWav(Dir + "f.wav") } });
+                // The Save command's writes, once its file dialog has returned the name.
+                ZalneMex.Tools.Save(Dir + "out.js", ((ZalneMex.CustomValues.Script)Lib["s"].Value).Value);
+                Assert.Equal("var A = 1;", File.ReadAllText(Dir + "out.js").TrimEnd());
+                byte[] Mp3 = (byte[])Lib["f"].Value;
+                ZalneMex.Tools.SaveBytes(Dir + "out.mp3", Mp3);
+                Assert.Equal(Mp3, File.ReadAllBytes(Dir + "out.mp3"));
+                DalraNia.Exporters.Lame.MP3ToWav(Dir + "out.mp3", Dir + "out.wav");
+                double Seconds = 0;
+                new DalraNia.Exporters.WaveFile(Dir + "out.wav").GetDrawData(ref Seconds);
+                Assert.InRange(Seconds, 0.9, 1.2);
+            });
+        }
+
+        [Fact]
         public void NewImageOpensABlankBitmapInTheImageEditor()
         {
             Answers.Enqueue("OK");

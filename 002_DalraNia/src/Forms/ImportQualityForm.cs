@@ -86,13 +86,14 @@ namespace DalraNia.Forms {
   }
 
   /// <summary>
-  /// Every dialog button, whatever its Id, lands here and saves the value as OK.
+  /// RenderForm closes the form with OK for both dialog buttons; the value is saved then.
   /// </summary>
-  public override void OnDialogButton(string Id) {
-   DialogResult = ZalneMex.Render.DialogResult.OK;
-   SoftwareSettings.SetInteger("DrawingQuality", (int)MyWidth.Value);
-   SoftwareSettings.Save();
-   Close();
+  protected override void OnClosing(System.ComponentModel.CancelEventArgs e) {
+   if (DialogResult == ZalneMex.Render.DialogResult.OK) {
+    SoftwareSettings.SetInteger("DrawingQuality", (int)MyWidth.Value);
+    SoftwareSettings.Save();
+   }
+   base.OnClosing(e);
   }
 
   protected override void OnResize(EventArgs e) {

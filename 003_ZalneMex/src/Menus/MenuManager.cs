@@ -347,10 +347,7 @@ namespace ZalneMex.Menus
                 case "Cut":
                 case "Copy":
                 case "Paste":
-                    if (Tools.ActiveControl != null)
-                    {
-                        Tools.ActiveControl.ProcessCmdKey(this.MyMenuBar[NewId].Shortcut);
-                    }
+                    this.MyParent.RunCmdKey(this.MyMenuBar[NewId].Shortcut);
                     return;
                 case "Help":
                     string Name = Assembly.GetEntryAssembly().GetName().Name;

@@ -379,6 +379,12 @@ namespace ZalneMex.Render {
         protected virtual bool OnBaseCmdKeyPressed(ZalneMex.Menus.ShortcutKey keyData) {
             return false;
         }
+        /// <summary>
+        /// Runs a command key as if it were pressed (menu items that stand for a key)
+        /// </summary>
+        public bool RunCmdKey(ZalneMex.Menus.ShortcutKey keyData) {
+            return OnBaseCmdKeyPressed(keyData);
+        }
         protected override void OnMouseMove(System.Windows.Forms.MouseEventArgs e) {
             OnBaseMouseMove(new RenderMouseEvent(e.X, e.Y, (MouseButtons)e.Button, e.Delta));
         }

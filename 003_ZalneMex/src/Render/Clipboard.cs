@@ -9,6 +9,10 @@ namespace ZalneMex.Render
     /// <summary>Clipboard management</summary>
     public class Clipboard
     {
+        // Mono's X11 clipboard says it holds an image but gives none back, so the last one set
+        // here is kept for GetImage.
+        private static System.Drawing.Image MyImage;
+
         /// <summary>Does the clipboard contain text? Risky because clipboard not be available</summary>
         /// <returns>If the clipboard contains text</returns>
         public static bool ContainsText()
@@ -67,6 +71,7 @@ namespace ZalneMex.Render
             try
             {
                 System.Windows.Forms.Clipboard.SetData(Name, Value);
+                MyImage = Value as System.Drawing.Image;
             }
             catch (Exception e)
             {
@@ -131,7 +136,7 @@ namespace ZalneMex.Render
             {
                 // When the clipboard has no image, a null is passed on to RenderImage rather than
                 // returning null directly.
-                return new RenderImage((System.Drawing.Bitmap)System.Windows.Forms.Clipboard.GetImage());
+                return new RenderImage((System.Drawing.Bitmap)(System.Windows.Forms.Clipboard.GetImage() ?? MyImage));
             }
             catch (Exception e)
             {
