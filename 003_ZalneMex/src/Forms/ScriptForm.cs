@@ -9,8 +9,8 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Forms
 {
     /// <summary>
-    /// Stands in for the missing ScriptForm: the script editor opened from PropertyScript, built
-    /// like ScriptForm (single instance, a caret position per id, OK commits). A null id keeps no
+    /// The script editor opened from PropertyScript, built
+    /// like TXTForm (single instance, a caret position per id, OK commits). A null id keeps no
     /// position.
     /// </summary>
     public class ScriptForm : RenderForm
