@@ -188,12 +188,20 @@ namespace DalraNia.Tests
 
         /// <summary>
         /// Opens the value editor of a row of the Properties panel, as a click on the row's button
-        /// does; the dialog is changed and confirmed from a timer.
+        /// does.
         /// </summary>
         static void EditRow(AnimatorForm F, string Row, Action<RenderForm> Change)
         {
             ZalneMex.Controls.PropertyEditor Properties = (ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties");
             RenderControl Input = ((Dictionary<string, RenderControl>)Field(Properties, "MyHInputs"))[Row];
+            Answer(F, Change, () => Call(Input, Input.GetType().GetMethod("MyMore_Click", Any) != null ? "MyMore_Click" : "OnMoreClick", (object)null));
+        }
+
+        /// <summary>
+        /// Runs Opener, which shows a dialog; the dialog is changed and confirmed from a timer.
+        /// </summary>
+        static void Answer(AnimatorForm F, Action<RenderForm> Change, Action Opener)
+        {
             System.Windows.Forms.Timer Changer = new System.Windows.Forms.Timer();
             Changer.Interval = 100;
             Changer.Tick += (s, e) =>
@@ -209,7 +217,7 @@ namespace DalraNia.Tests
                 }
             };
             Changer.Start();
-            Call(Input, Input.GetType().GetMethod("MyMore_Click", Any) != null ? "MyMore_Click" : "OnMoreClick", (object)null);
+            Opener();
             Changer.Dispose();
         }
 
@@ -231,6 +239,14 @@ namespace DalraNia.Tests
         static void Press(RenderForm D, string Id)
         {
             typeof(RenderForm).GetMethod("MyDialogButtons_OnClick", Any).Invoke(D, new object[] { null, Id });
+        }
+
+        /// <summary>
+        /// Presses the keys on the main window, as the form gets them from WinForms.
+        /// </summary>
+        static bool PressKey(AnimatorForm F, Keys Key)
+        {
+            return (bool)Call(F, "OnBaseCmdKeyPressed", ZalneMex.Menus.ShortcutKey.Parse(Key));
         }
 
         static int IndexOf(Scene S, Layer L)
@@ -677,6 +693,73 @@ namespace DalraNia.Tests
                     Press(D, "AutoOK");
                 });
                 Assert.Equal(Images + 1, Sequence.ImageList.Count);
+            });
+        }
+
+        [Fact]
+        public void ArrowKeyMovesTheSpriteSelectedOnTheCanvas()
+        {
+            Run((F, M) =>
+            {
+                Frame B = DropBox(F, M);
+                double X = B.X;
+                Assert.True(PressKey(F, Keys.Right));
+                Assert.Equal(X + 1, B.X, 6);
+            });
+        }
+
+        [Fact]
+        public void AltShiftArrowResizesTheSelectedSprite()
+        {
+            Run((F, M) =>
+            {
+                Frame B = DropBox(F, M);
+                Assert.True(PressKey(F, Keys.Alt | Keys.Shift | Keys.Right));
+                Assert.Equal(1.01, B.ZoomX, 6);
+            });
+        }
+
+        [Fact]
+        public void ControlTOpensTransform()
+        {
+            Run((F, M) =>
+            {
+                DropBox(F, M);
+                RenderForm Shown = null;
+                bool Handled = false;
+                Answer(F, D =>
+                {
+                    Shown = D;
+                    D.Close();
+                }, () => Handled = PressKey(F, Keys.Control | Keys.T));
+                Assert.True(Handled);
+                Assert.IsType<TransformForm>(Shown);
+                Shown.Dispose();
+            });
+        }
+
+        [Fact]
+        public void SpriteTurnsWithTheRotateHandleDraggedClockwise()
+        {
+            Run((F, M) =>
+            {
+                Frame B = DropBox(F, M);
+                RenderGraphics Canvas = RenderGraphics.FromImage(new RenderImage(M.Width, M.Height));
+                M.OnRender(new RenderEvent(Canvas, new System.Drawing.Rectangle(0, 0, M.Width, M.Height)));
+                Canvas.Dispose();
+                // The handle stands 20 px above the 100 px box; it is dragged a quarter turn
+                // clockwise round the centre, after the 0.2 s in which a move is taken for the
+                // jitter of the press. The sprite follows a little behind the mouse.
+                System.Drawing.Point C = B.Parent.CenterGrab;
+                M.OnMouseMove(new RenderMouseEvent(C.X, C.Y - 70, MouseButtons.None, 0));
+                M.OnMouseDown(new RenderMouseEvent(C.X, C.Y - 70, MouseButtons.Left, 0));
+                Thread.Sleep(250);
+                for (int A = 3; A <= 90; A += 3)
+                {
+                    M.OnMouseMove(new RenderMouseEvent(C.X + (int)Math.Round(70 * Math.Sin(A * Math.PI / 180)), C.Y - (int)Math.Round(70 * Math.Cos(A * Math.PI / 180)), MouseButtons.Left, 0));
+                }
+                M.OnMouseUp(new RenderMouseEvent(C.X + 70, C.Y, MouseButtons.Left, 0));
+                Assert.InRange((double)B.Angle, 60, 90);
             });
         }
     }

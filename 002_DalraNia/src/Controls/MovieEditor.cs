@@ -1153,7 +1153,8 @@ namespace DalraNia.Controls
 
 						double FJ = 0;
 						if (CurrentOver.Type == GrabType.Rotate) {
-							FJ = GetAng(CurrentOver.Sprite.CenterGrab.X,CurrentOver.Sprite.CenterGrab.Y, MX, MY);
+							// The handle stands above the centre, a quarter turn back from the frame's x axis.
+							FJ = GetAng(CurrentOver.Sprite.CenterGrab.X,CurrentOver.Sprite.CenterGrab.Y, MX, MY) + 90;
 						}
 						else {
 							FJ = GetAng(LastGrab.X, LastGrab.Y, MX, MY);
@@ -2064,7 +2065,7 @@ namespace DalraNia.Controls
 						return KeyControlTypes.Menu;
 				}
 				else {
-					return KeyControlTypes.Menu | KeyControlTypes.Shortcut | KeyControlTypes.Letter | KeyControlTypes.Number | KeyControlTypes.Control;
+					return KeyControlTypes.All;
 				}
 			}
 		}

@@ -106,16 +106,18 @@ namespace ZalneMex.Menus
                     return Button;
                 case CommonMenus.Resize:
                     Button = this.Add("~Resize", Id, null, null, MenuGroup, default(ShortcutKey), false);
-                    this.AddSub("IncreaseWidth", Keys.Alt, Keys.Shift, Keys.Right);
-                    this.AddSub("DecreaseWidth", Keys.Alt, Keys.Shift, Keys.Left);
-                    this.AddSub("IncreaseHeight", Keys.Alt, Keys.Shift, Keys.Down);
-                    this.AddSub("DecreaseHeight", Keys.Alt, Keys.Shift, Keys.Up);
+                    this.AddSub("IncreaseWidth", Keys.Shift, Keys.Alt, Keys.Right);
+                    this.AddSub("DecreaseWidth", Keys.Shift, Keys.Alt, Keys.Left);
+                    this.AddSub("IncreaseHeight", Keys.Shift, Keys.Alt, Keys.Down);
+                    this.AddSub("DecreaseHeight", Keys.Shift, Keys.Alt, Keys.Up);
                     return Button;
                 case CommonMenus.Rotate:
                     Button = this.Add("~Rotate", Id, null, null, MenuGroup, default(ShortcutKey), false);
                     this.AddSub("RotateClockwise", Keys.Control, Keys.Shift, Keys.OemPeriod);
                     this.AddSub("RotateAnticlockwise", Keys.Control, Keys.Shift, Keys.Oemcomma);
                     return Button;
+                case CommonMenus.Transform:
+                    return this.Add("~Transform", Id, null, Image, MenuGroup, new ShortcutKey(Keys.Control, Keys.T), false);
                 case CommonMenus.Align:
                     // The align and distribute commands, one sub-item each; the form runs them on
                     // its selected frames and enables "Align" when there are two or more.
