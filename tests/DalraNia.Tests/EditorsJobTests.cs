@@ -366,6 +366,23 @@ namespace DalraNia.Tests
         }
 
         [Fact]
+        public void ImageCutoutKeepsOnlyWhatLiesInsideTheBox()
+        {
+            Run(F =>
+            {
+                EditNewImage(F, Color.Red, (I, E) =>
+                {
+                    Menu(I, "Cutout");
+                    E.ToolProperties.Shape = ImageCuts.DrawBox;
+                    Drag(E, 10, 10, 30, 20);
+                    Assert.Equal(new Size(40, 30), new Size(E.FinalImage.Width, E.FinalImage.Height));
+                    AssertColor(Color.Red, E.FinalImage, 20, 15);
+                    Assert.Equal(0, E.FinalImage.GetColor(5, 5).A);
+                });
+            });
+        }
+
+        [Fact]
         public void ImageFiltersChangeThePixelsAsTheirDialogsSay()
         {
             Run(F =>

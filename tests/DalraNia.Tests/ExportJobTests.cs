@@ -205,7 +205,7 @@ namespace DalraNia.Tests
         }
 
         [Fact]
-        public void GifExportHoldsOneImagePerMovieFrame()
+        public void GifExportHoldsOneImagePerMovieFrameAtTheMoviesSpeed()
         {
             string Out = NewOut();
             Movie M = MakeMovie();
@@ -220,6 +220,11 @@ namespace DalraNia.Tests
             while (Gif[At] != ';')
             {
                 Assert.True(Gif[At] == 0x21 || Gif[At] == 0x2C, "block at " + At);
+                if (Gif[At] == 0x21 && Gif[At + 1] == 0xF9)
+                {
+                    // Each frame waits 8 hundredths of a second: the movie's 12 frames a second.
+                    Assert.Equal(8, BitConverter.ToInt16(Gif, At + 4));
+                }
                 if (Gif[At] == 0x2C)
                 {
                     Images++;

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -259,6 +260,46 @@ namespace DalraNia.Tests
             }, 1500, P =>
             {
                 Assert.Equal("Bob\r\n", Field(P, "MyDebugText").ToString());
+            });
+        }
+
+        [Fact]
+        public void ALinkDrawsItsTextInItsOverColourWhenHoveredAndAnHTMLItemItsText()
+        {
+            string Movie = Hani("loop=\"True\" autoplay=\"True\"",
+                "<Link name=\"L\" color=\"#0000FF\" overcolor=\"#FF0000\" usemouseover=\"True\" fontsize=\"20\">Open page</Link><HTML name=\"H\" color=\"#FFFF00\">&lt;b&gt;Hello&lt;/b&gt; &lt;i&gt;italic&lt;/i&gt;</HTML>",
+                Scene("S", "<Sprite item=\"L\">" + Frame(0, 300, 200, true) + Frame(100, 300, 200, false) + "</Sprite><Sprite item=\"H\">" + Frame(0, 300, 320, true) + Frame(100, 300, 320, false) + "</Sprite>", ""));
+            Play<Player>(Movie, F => Menu(F, "Play"), 1000, P =>
+            {
+                MoviePlayer M = (MoviePlayer)Field(P, "MyMovie");
+                Func<Func<Color, bool>, Rectangle> Find = Match =>
+                {
+                    // What the player draws, and the box around the pixels that match.
+                    RenderImage Image = new RenderImage(M.Width, M.Height);
+                    RenderGraphics Canvas = RenderGraphics.FromImage(Image);
+                    M.OnRender(new RenderEvent(Canvas, new Rectangle(0, 0, M.Width, M.Height)));
+                    Canvas.Dispose();
+                    Rectangle Box = Rectangle.Empty;
+                    for (int X = 0; X < M.Width; X++)
+                    {
+                        for (int Y = 0; Y < M.Height; Y++)
+                        {
+                            if (Match(Image.GetColor(X, Y)))
+                            {
+                                Box = Box.IsEmpty ? new Rectangle(X, Y, 1, 1) : Rectangle.Union(Box, new Rectangle(X, Y, 1, 1));
+                            }
+                        }
+                    }
+                    return Box;
+                };
+                Assert.False(Find(C => C.B > 200 && C.R < 60 && C.G < 60).IsEmpty);
+                Rectangle Fill = Find(C => C.R > 240 && C.G > 240 && C.B < 20);
+                Rectangle Text = Find(C => C.R < 60 && C.G < 60 && C.B < 60);
+                Assert.True(Fill.Contains(Text) && !Text.IsEmpty, Fill + " " + Text);
+                RenderMouseEvent Centre = new RenderMouseEvent(M.Width / 2, M.Height / 2, MouseButtons.Left, 0);
+                M.OnMouseMove(Centre);
+                Assert.False(Find(C => C.R > 200 && C.G < 60 && C.B < 60).IsEmpty);
+                Assert.True(Find(C => C.B > 200 && C.R < 60 && C.G < 60).IsEmpty);
             });
         }
 

@@ -769,6 +769,16 @@ namespace DalraNia.Animation
                 case LibraryItemTypes.ImageSequence:
                     RenderImageList(Canvas, LibItem, Lib, Box, Alpha, Edit);
                     break;
+                case LibraryItemTypes.Link:
+                    Link L = (Link)LibItem;
+                    Color LinkColor = MyPressed ? L.PressColor : (MyOver ? L.OverColor : L.Color);
+                    RenderBrush LinkBrush = new RenderBrush(Color.FromArgb((int)(LinkColor.A * Alpha), LinkColor));
+                    L.Font.Render(Canvas, L.Content, LinkBrush, Box, ZoomY, false, false, false, true);
+                    LinkBrush.Dispose();
+                    break;
+                case LibraryItemTypes.HTML:
+                    RenderHTML(Canvas, (HTMLItem)LibItem, Box, Math.Min(Math.Abs(ZoomX), Math.Abs(ZoomY)), Alpha, Edit);
+                    break;
                 case LibraryItemTypes.Timeline:
                     Timeline T = (Timeline)LibItem;
                     double TimelineTime = Edit ? 0 : T.GetIdDetails(this).Frame;
@@ -841,6 +851,31 @@ namespace DalraNia.Animation
             if (B == null) return;
             Canvas.ClipRectangle(Box, GraphicsClipTypes.Intersect);
             DrawImage(Canvas, (RenderImage)B.Value, Box, Scale, Alpha);
+        }
+
+        /// <summary>
+        /// An HTML item shows its fill, its border and its text with the tags left out; in the
+        /// player, the content a script has set for its id.
+        /// </summary>
+        void RenderHTML(RenderGraphics Canvas, HTMLItem Item, Rectangle Box, double Zoom, float Alpha, bool Edit)
+        {
+            if (Item.FillType == BasicFillTypes.Solid)
+            {
+                RenderBrush Back = new RenderBrush(Color.FromArgb((int)(Item.Color.A * Alpha), Item.Color));
+                Canvas.FillRectangle(Back, Box);
+                Back.Dispose();
+            }
+            if (Item.BorderType != BorderTypes.None && Item.BorderWidth > 0)
+            {
+                RenderPen Pen = new RenderPen(Color.FromArgb((int)(Item.BorderColor.A * Alpha), Item.BorderColor), (float)Math.Max(1, Item.BorderWidth * Zoom));
+                Canvas.DrawRectangle(Pen, Box);
+                Pen.Dispose();
+            }
+            string Html = (Edit ? Item.HTML.Value : Item.GetContent(MyScriptId)) ?? "";
+            RenderBrush TextBrush = new RenderBrush(Color.FromArgb((int)(255 * Alpha), Color.Black));
+            Box.Inflate(-(int)(Item.Padding * Zoom), -(int)(Item.Padding * Zoom));
+            ZalneMex.Utilities.Art.DrawTextLeft(Canvas, System.Text.RegularExpressions.Regex.Replace(Html, "<[^>]*>", ""), (float)(ZalneMex.Utilities.Art.TextHeight * Zoom), TextBrush, Box);
+            TextBrush.Dispose();
         }
 
         /// <summary>

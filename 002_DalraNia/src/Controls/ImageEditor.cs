@@ -265,7 +265,7 @@ namespace DalraNia.Controls {
 						}
 						break;
 				}
-				Canvas.ClipPath(NewPath, GraphicsClipTypes.Include);
+				Canvas.ClipPath(NewPath, GraphicsClipTypes.Intersect);
 				Canvas.DrawImage(MyImage, 0, 0, MyImage.Width, MyImage.Height);
 				Canvas.Dispose();
 				AddHistory(NewImage, MyImage, "Cutout");

@@ -62,6 +62,8 @@ namespace DalraNia.Exporters
 
 				// These are a 19-byte application extension block and an 8-byte graphic control
 				// extension. Both are written as fixed bytes and inserted into each frame's data.
+				// The extension's delay (bytes 4 and 5, low first) is 8 hundredths of a second,
+				// the nearest to the movie's 12 frames a second.
 				byte[] TempApplication = new byte[19];
 
 				byte[] TempExtension = new byte[8];
@@ -90,8 +92,8 @@ namespace DalraNia.Exporters
 				TempExtension[1] = 0xF9;
 				TempExtension[2] = 0x04;
 				TempExtension[3] = 0x09;
-				TempExtension[4] = 0x0A;
-				TempExtension[5] = 0x03;
+				TempExtension[4] = 0x08;
+				TempExtension[5] = 0x00;
 				TempExtension[6] = 0xFF;
 				TempExtension[7] = 0x00;
 
