@@ -747,18 +747,18 @@ namespace DalraNia.Tests
                 RenderGraphics Canvas = RenderGraphics.FromImage(new RenderImage(M.Width, M.Height));
                 M.OnRender(new RenderEvent(Canvas, new System.Drawing.Rectangle(0, 0, M.Width, M.Height)));
                 Canvas.Dispose();
-                // The handle stands 20 px above the 100 px box; it is dragged a quarter turn
+                // The handle stands 20 px right of the 100 px box; it is dragged a quarter turn
                 // clockwise round the centre, after the 0.2 s in which a move is taken for the
                 // jitter of the press. The sprite follows a little behind the mouse.
                 System.Drawing.Point C = B.Parent.CenterGrab;
-                M.OnMouseMove(new RenderMouseEvent(C.X, C.Y - 70, MouseButtons.None, 0));
-                M.OnMouseDown(new RenderMouseEvent(C.X, C.Y - 70, MouseButtons.Left, 0));
+                M.OnMouseMove(new RenderMouseEvent(C.X + 70, C.Y, MouseButtons.None, 0));
+                M.OnMouseDown(new RenderMouseEvent(C.X + 70, C.Y, MouseButtons.Left, 0));
                 Thread.Sleep(250);
                 for (int A = 3; A <= 90; A += 3)
                 {
-                    M.OnMouseMove(new RenderMouseEvent(C.X + (int)Math.Round(70 * Math.Sin(A * Math.PI / 180)), C.Y - (int)Math.Round(70 * Math.Cos(A * Math.PI / 180)), MouseButtons.Left, 0));
+                    M.OnMouseMove(new RenderMouseEvent(C.X + (int)Math.Round(70 * Math.Cos(A * Math.PI / 180)), C.Y + (int)Math.Round(70 * Math.Sin(A * Math.PI / 180)), MouseButtons.Left, 0));
                 }
-                M.OnMouseUp(new RenderMouseEvent(C.X + 70, C.Y, MouseButtons.Left, 0));
+                M.OnMouseUp(new RenderMouseEvent(C.X, C.Y + 70, MouseButtons.Left, 0));
                 Assert.InRange((double)B.Angle, 60, 90);
             });
         }

@@ -46,8 +46,8 @@ namespace DalraNia.Animation
         bool MyIsLine;
 
         /// <summary>
-        /// Half the side of a grab handle in pixels, and the distance of the rotate handle above
-        /// the top edge.
+        /// Half the side of a grab handle in pixels, and the distance of the rotate handle from
+        /// the right edge, on the frame's x axis that the editor measures its angle from.
         /// </summary>
         const int GrabSize = 4;
         const int RotateGap = 20;
@@ -1012,7 +1012,7 @@ namespace DalraNia.Animation
             Handles.Add(new KeyValuePair<GrabType, PointF>(GrabType.Left, new PointF(-W, 0)));
             if (RotateDivision != 360)
             {
-                Handles.Add(new KeyValuePair<GrabType, PointF>(GrabType.Rotate, new PointF(0, -H - RotateGap)));
+                Handles.Add(new KeyValuePair<GrabType, PointF>(GrabType.Rotate, new PointF(W + RotateGap, 0)));
             }
             return Handles;
         }
@@ -1084,7 +1084,7 @@ namespace DalraNia.Animation
                     Rectangle R = new Rectangle(Tools.RoundDouble(C.X) - GrabSize, Tools.RoundDouble(C.Y) - GrabSize, GrabSize * 2, GrabSize * 2);
                     if (Handle.Key == GrabType.Rotate)
                     {
-                        Canvas.DrawLine(Pen, ToScreen(0, Handle.Value.Y + RotateGap), C);
+                        Canvas.DrawLine(Pen, ToScreen(Handle.Value.X - RotateGap, 0), C);
                         Canvas.FillEllipse(Fill, R);
                         Canvas.DrawEllipse(Pen, R);
                     }

@@ -1153,8 +1153,7 @@ namespace DalraNia.Controls
 
 						double FJ = 0;
 						if (CurrentOver.Type == GrabType.Rotate) {
-							// The handle stands above the centre, a quarter turn back from the frame's x axis.
-							FJ = GetAng(CurrentOver.Sprite.CenterGrab.X,CurrentOver.Sprite.CenterGrab.Y, MX, MY) + 90;
+							FJ = GetAng(CurrentOver.Sprite.CenterGrab.X,CurrentOver.Sprite.CenterGrab.Y, MX, MY);
 						}
 						else {
 							FJ = GetAng(LastGrab.X, LastGrab.Y, MX, MY);
