@@ -634,7 +634,12 @@ namespace DalraNia
                 if (Answer == DialogResult.Yes)
                 {
                     ZalneMex.Forms.Update Up = ZalneMex.Forms.Update.Create(true);
-                    Up.ShowDialog(this);
+                    // Yes: the installer has started. Under Mono an exit from inside the dialog's
+                    // loop would not end Application.Run, so the program ends here.
+                    if (Up.ShowDialog(this) == DialogResult.Yes)
+                    {
+                        System.Windows.Forms.Application.Exit();
+                    }
                 }
             }
             catch
@@ -2556,6 +2561,7 @@ namespace DalraNia
         {
             Rendering = false;
             MyMovie.LoadLibrary(FileName);
+            LocalChange.Saved = false;
             SetPropertyObject(null, null);
             SetPropertyObject(MyMovie.Movie, null);
             MyLibrary.Library = MyMovie.Movie.Library;

@@ -305,7 +305,7 @@ namespace DalraNia.Tests
         }
 
         [Fact]
-        public void ImportLibraryAddsTheOtherMoviesItemsAndKeepsTheScenes()
+        public void ImportLibraryAddsTheOtherMoviesItemsKeepsTheScenesAndMarksTheMovieChanged()
         {
             Run(() =>
             {
@@ -315,8 +315,12 @@ namespace DalraNia.Tests
                 Call(Form, "OnToolBarSelect", null, "AddRectangle");
                 Place(Form, "Rectangle1", 3);
                 string Scenes = Describe(MovieOf(Form));
+                MovieOf(Form).Filename = Path.Combine(Folder, Guid.NewGuid().ToString("N") + ".hani");
+                Call(Form, "Save", false);
 
                 Call(Form, "LoadLibrary", Other);
+                // The imported items are a change to save.
+                Assert.False(LocalChange.Saved);
                 Movie M = MovieOf(Form);
                 Assert.Equal(5, M.Library.Count);
                 Assert.Equal(LibraryItemTypes.Sound, M.Library["Tone"].Type);

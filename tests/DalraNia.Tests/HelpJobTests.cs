@@ -245,18 +245,20 @@ namespace DalraNia.Tests
         }
 
         /// <summary>
-        /// A PAD file naming a newer version makes the main window ask; Yes opens the update
-        /// dialog, which downloads the installer the file names.
+        /// A PAD file naming a newer version makes the main window, run as P.Main runs it, ask
+        /// after the background check; Yes opens the update dialog, which downloads the installer
+        /// the file names, and OK on "ready to install" starts it and ends Application.Run.
         /// </summary>
         [Fact]
-        public void UpdateIsAnnouncedAndDownloaded()
+        public void UpdateIsAnnouncedDownloadedAndItsInstallerEndsTheEditor()
         {
             string Files = Path.Combine(Path.GetTempPath(), "HelpJobTests" + Guid.NewGuid().ToString("N"));
             string Installer = Path.Combine(ZalneMex.Render.SystemInformation.TempFolder, "HelpJobTestsSetup.exe");
             string Newer = new Version(Tools.Version.Major, Tools.Version.Minor + 1, 0).ToString();
             Directory.CreateDirectory(Path.Combine(Files, "Downloads"));
             File.WriteAllText(Path.Combine(Files, "Downloads", "DalraNia" + Tools.Version.Major + "PAD.xml"), "<XML_DIZ_INFO><Program_Info><Program_Version>" + Newer + "</Program_Version></Program_Info><Web_Info><Download_URLs><Primary_Download_URL>http://updates.example/Downloads/HelpJobTestsSetup.exe</Primary_Download_URL></Download_URLs></Web_Info></XML_DIZ_INFO>");
-            File.WriteAllText(Path.Combine(Files, "Downloads", "HelpJobTestsSetup.exe"), "Installer");
+            // A managed file with no entry point: mono starts it and it ends at once.
+            File.Copy(typeof(Update).Assembly.Location, Path.Combine(Files, "Downloads", "HelpJobTestsSetup.exe"));
             Reply = Text => "AutoYes";
             Answer = Form =>
             {
@@ -264,16 +266,21 @@ namespace DalraNia.Tests
                 {
                     return false;
                 }
-                Form.Close();
+                ((Update)Form).OnDialogButton("OK");
                 return true;
             };
             try
             {
                 UseProxy(StartServer(Files));
                 SoftwareSettings.UpdateUrl = "http://updates.example/Download.aspx?Name=Downloads/DalraNia" + Tools.Version.Major + "PAD.xml";
-                Run(F => typeof(AnimatorForm).GetMethod("Update_OnUpdateFound", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(F, new object[] { Update.Check() }));
+                SoftwareSettings.SetString("LastUpdateCheck", "2000.01.01 00:00:00");
+                Run(F =>
+                {
+                    Update.BackgroundCheck();
+                    System.Windows.Forms.Application.Run(F);
+                });
                 Assert.Equal(new string[] { Lang.Get("Update") + " " + Newer + "\r\n\r\n" + Lang.Get("UpdateAvailable") }, Messages);
-                Assert.Equal("Installer", File.ReadAllText(Installer));
+                Assert.Equal(File.ReadAllBytes(typeof(Update).Assembly.Location), File.ReadAllBytes(Installer));
             }
             finally
             {
@@ -281,6 +288,29 @@ namespace DalraNia.Tests
                 Stop();
                 Directory.Delete(Files, true);
                 File.Delete(Installer);
+            }
+        }
+
+        /// <summary>
+        /// Ticking "Use proxy" in the preferences shows its address and port rows below it at once.
+        /// </summary>
+        [Fact]
+        public void UseProxyShowsItsRowsWhenTicked()
+        {
+            try
+            {
+                Run(F =>
+                {
+                    DalraNia.Forms.PreferencesForm Form = DalraNia.Forms.PreferencesForm.Create();
+                    PropertyBoolean Proxy = (PropertyBoolean)Field(Form, "MyOverrideProxy");
+                    Proxy.Value = true;
+                    Assert.True(((RenderControl)Field(Form, "MyProxyAddress")).Top > Proxy.Top);
+                    Form.Dispose();
+                });
+            }
+            finally
+            {
+                Stop();
             }
         }
 

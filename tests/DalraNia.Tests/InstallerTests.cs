@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -45,6 +46,9 @@ namespace DalraNia.Tests
 				Assert.Contains("EInstaller.Files.Uninstall.exe", Files);
 				foreach (string Each in Files)
 					Assert.True(File.Exists(Path.Combine(Folder, Each.Substring("EInstaller.Files.".Length))), Each);
+				// The editor runs the encoder from beside itself, so it must run from there.
+				Process Lame = Process.Start(new ProcessStartInfo(Path.Combine(Folder, "lame"), "--version") { UseShellExecute = false, RedirectStandardOutput = true });
+				Assert.Contains("LAME", Lame.StandardOutput.ReadToEnd());
 			}
 			finally
 			{

@@ -4,6 +4,7 @@
 // removes, in the manner of that dialog.
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Threading;
@@ -121,6 +122,9 @@ namespace EInstaller
 					{
 						Source.CopyTo(Target);
 					}
+					// lame, the encoder the editor runs from beside itself, stays executable off Windows.
+					if (MyFiles[i] == FilePrefix + "lame" && Environment.OSVersion.Platform == PlatformID.Unix)
+						Process.Start("chmod", "755 \"" + Path.Combine(MyFolder, "lame").Replace('\\', '/') + "\"").WaitForExit();
 					MyProgress.Value++;
 					Application.DoEvents();
 				}

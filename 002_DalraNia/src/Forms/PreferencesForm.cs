@@ -391,7 +391,7 @@ namespace DalraNia.Forms
             MyAuthPassword.Visible = MyOverrideAuth.Value;
             // Username and password are shown only while the override is on; the resize reflows
             // the list so hidden fields leave no gap.
-            base.OnResize(null);
+            OnResize(null);
         }
 
         void MyOverrideProxy_OnChanged(object Value)
@@ -402,7 +402,7 @@ namespace DalraNia.Forms
             MyProxyPort.Visible = MyOverrideProxy.Value;
             // Address and port follow the override flag the same way the constructor sets them,
             // and the resize reflows the list.
-            base.OnResize(null);
+            OnResize(null);
         }
 
         protected override void OnShown(EventArgs e)
@@ -422,7 +422,7 @@ namespace DalraNia.Forms
 
         void Art_OnInterfaceSizeChanged()
         {
-            base.OnResize(null);
+            OnResize(null);
         }
 
         void MyInterfaceSize_OnChanged(object Value)
@@ -519,7 +519,7 @@ namespace DalraNia.Forms
             SoftwareSettings.Save();
             ZalneMex.GlobalChange.ChangeValue(null, "AutoSave");
             MyAutoSaveMinutes.Visible = MyAutoSave.Value;
-            base.OnResize(null);
+            OnResize(null);
         }
 
         void MyAutoBackup_OnChanged(object Value)
@@ -533,7 +533,7 @@ namespace DalraNia.Forms
             // The folder field depends on two flags: it shows only when backups are on and the
             // movie folder option is off; the same rule is used in the constructor and the movie
             // folder handler.
-            base.OnResize(null);
+            OnResize(null);
         }
 
         void MyAutoBackupMovieFolder_OnChanged(object Value)
@@ -557,7 +557,7 @@ namespace DalraNia.Forms
                 catch { }
             }
 
-            base.OnResize(null);
+            OnResize(null);
         }
 
         void MyAutoBackupFolder_OnChanged(object Value)
@@ -638,7 +638,7 @@ namespace DalraNia.Forms
             // bar the box is 283 wide.
             int Width = Math.Max(225, InnerBounds.Width - SystemInformation.VerticalScrollBarWidth);
             // The height depends on the width and on which inputs are currently visible, so every
-            // handler that toggles Visible calls base.OnResize afterwards to rebuild this layout.
+            // handler that toggles Visible calls OnResize afterwards to rebuild this layout.
             int Height = LM.GetFormHeight(Width);
             MyBox.Size = new Size(Width, Height);
             LM.Arrange(new Rectangle(0, 0, Width, Height));

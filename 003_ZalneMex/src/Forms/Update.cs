@@ -221,7 +221,8 @@ namespace ZalneMex.Forms
 
         /// <summary>
         /// OK moves the dialog on: check, install (after OnCheckSave agrees) or open the product
-        /// page; on the other pages it closes.
+        /// page; on the other pages it closes. Install closes it with Yes, upon which the caller
+        /// ends the program.
         /// </summary>
         public override void OnDialogButton(string Id)
         {
@@ -240,9 +241,8 @@ namespace ZalneMex.Forms
                         return;
                     }
                     Process.Start(new ProcessStartInfo(MyDownload.Filename) { UseShellExecute = true });
-                    DialogResult = DialogResult.OK;
+                    DialogResult = DialogResult.Yes;
                     Close();
-                    System.Windows.Forms.Application.Exit();
                     return;
                 case UpdatePage.MajorUpdate:
                     if (!string.IsNullOrEmpty(MyInfoUrl))
