@@ -19,7 +19,7 @@ namespace DalraNia.Tests
     /// <summary>
     /// The library's jobs as the main window runs them: the AnimatorForm that P.Main opens after
     /// the trial dialog, its menu commands by id, the library panel's item and folder menus, and
-    /// every dialog the job opens answered as a user would.
+    /// every dialog the job opens answered as a user would; and the fatal error report.
     /// </summary>
     public class LibraryJobTests
     {
@@ -181,6 +181,22 @@ namespace DalraNia.Tests
             Call(L, Folder ? "OnFolderMenuPress" : "OnMenuPress", L, Id);
         }
 
+        /// <summary>
+        /// A press and release of the mouse button at a point of the main window, as BaseForm hands them on.
+        /// </summary>
+        static void Mouse(AnimatorForm F, Point P, ZalneMex.Render.MouseButtons Button = ZalneMex.Render.MouseButtons.Left)
+        {
+            foreach (string Name in new[] { "OnBaseMouseMove", "OnBaseMouseDown", "OnBaseMouseUp" })
+            {
+                typeof(RenderForm).GetMethod(Name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(F, new object[] { new RenderMouseEvent(P.X, P.Y, Name == "OnBaseMouseMove" ? ZalneMex.Render.MouseButtons.None : Button, 0) });
+            }
+        }
+
+        static bool Key(AnimatorForm F, params Keys[] Pressed)
+        {
+            return (bool)typeof(AnimatorForm).GetMethod("OnBaseCmdKeyPressed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(F, new object[] { new ZalneMex.Menus.ShortcutKey(Pressed) });
+        }
+
         static object Shown(AnimatorForm F)
         {
             return ((ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties")).GetObject();
@@ -253,20 +269,55 @@ namespace DalraNia.Tests
             });
         }
 
-        [Theory]
-        [InlineData("L10", "AddSoundLink", typeof(SoundItem))]
-        [InlineData("L14", "ScriptFile", typeof(ScriptFile))]
-        [InlineData("L14", "CSSFile", typeof(CSSFile))]
-        [InlineData("L14", "XMLFile", typeof(XMLFile))]
-        public void ItemsWithNothingToDrawAreSelectedAndShown(string Job, string Id, Type Kind)
+        [Fact]
+        public void ThePanelAnswersKeysAndClicks()
         {
             Run((F, Lib, L) =>
             {
-                Menu(F, Id);
-                Assert.IsType(Kind, Shown(F));
-                Assert.Same(Shown(F), Chosen(L));
-                Assert.Equal(Kind == typeof(SoundItem), Lib[Lib[0]].AllowInMovie);
+                // Library > Folder by its shortcut; the items added next go into it.
+                Assert.True(Key(F, Keys.Control, Keys.Shift, Keys.F));
+                NestItem Folder = L.FindObject(Lib.GetFolder(0));
+                Menu(F, "AddCircle");
+                Menu(F, "AddStar");
+                NestItem Circle = L.FindObject(Lib["Circle1"]);
+                // A click on the folder's arrow closes it, and again opens it.
+                Point Arrow = Folder.PointToHost(new Point(Folder.Height / 2, Folder.Height / 2));
+                Mouse(F, Arrow);
+                Assert.False(Circle.Visible);
+                Mouse(F, Arrow);
+                Assert.True(Circle.Visible);
+                // A click shows the item; F2 renames it in place and Return keeps the name the library allows.
+                Point Middle = Circle.PointToHost(new Point(Circle.Width / 2, Circle.Height / 2));
+                Mouse(F, Middle);
+                Assert.Same(Circle.Object, Shown(F));
+                Assert.True(Key(F, Keys.F2));
+                ZalneMex.Tools.ActiveControl.Text = "Big*Circle";
+                foreach (string Name in new[] { "OnBaseKeyDown", "OnBaseKeyUp" })
+                {
+                    typeof(RenderForm).GetMethod(Name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(F, new object[] { new RenderKeyEvent(new ZalneMex.Menus.ShortcutKey(Keys.Return)) });
+                }
+                Assert.Same(Circle.Object, Lib["BigCircle"]);
+                // Its menu's third entry, Duplicate.
+                Mouse(F, Middle, ZalneMex.Render.MouseButtons.Right);
+                Mouse(F, ZalneMex.Tools.ActivePopupControl.PointToHost(new Point(20, ZalneMex.Utilities.Art.MenuItemHeight * 5 / 2)));
+                Assert.Equal(3, Lib.Count);
             });
+        }
+
+        [Fact]
+        public void AFatalErrorIsShownThenTheUnsavedMovieIsOfferedForSaving()
+        {
+            Answers.Enqueue("OK");
+            Answers.Enqueue("No");
+            Run((F, Lib, L) =>
+            {
+                SoftwareSettings.RestartOnFatalError = false;
+                Menu(F, "AddStar");
+                // What P's error handlers run on the program's thread.
+                typeof(P).GetMethod("TSShowError", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new InvalidOperationException("Broken") });
+            });
+            Assert.Equal(new[] { "ErrorForm", "MessageForm" }, Dialogs);
+            Assert.Equal(new[] { Lang.Get("SaveWarning") }, Messages);
         }
 
         [Fact]

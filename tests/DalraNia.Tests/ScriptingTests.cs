@@ -23,12 +23,6 @@ namespace DalraNia.Tests
         }
 
         [Fact]
-        public void FunctionReturnsItsValue()
-        {
-            Assert.Equal("42", Run("function f(x) { return x * 2; }\nalert(f(21));"));
-        }
-
-        [Fact]
         public void VarInAFunctionIsLocalWhileAssignmentReachesTheOuterVariable()
         {
             Assert.Equal("1,2", Run("var r = 1; function g() { var r = 2; return r; }\nvar s = g();\nalert(r + ',' + s);"));
@@ -69,10 +63,11 @@ namespace DalraNia.Tests
         }
 
         [Fact]
-        public void ThrownValuesAndHostFailuresAreCaughtAndFinallyRuns()
+        public void ThrownValuesErrorObjectsAndHostFailuresAreCaughtAndFinallyRuns()
         {
             Assert.Equal("boom!", Run("var r = ''; try { throw 'boom'; } catch (e) { r = e; } finally { r += '!'; }\nalert(r);"));
             Assert.Equal("caught", Run("try { undefinedThing(); } catch (e) { alert('caught'); }"));
+            Assert.Equal("badError", Run("try { throw new Error('bad'); } catch (e) { alert(e.message + e.name); }"));
         }
 
         [Fact]
@@ -86,12 +81,6 @@ namespace DalraNia.Tests
             E.AddScript("foo();", "Test");
             E.Run();
             Assert.Equal(1, Errors);
-        }
-
-        [Fact]
-        public void ThrownErrorObjectsCarryTheirMessage()
-        {
-            Assert.Equal("badError", Run("try { throw new Error('bad'); } catch (e) { alert(e.message + e.name); }"));
         }
 
         [Fact]

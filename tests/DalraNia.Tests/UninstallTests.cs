@@ -128,6 +128,7 @@ namespace DalraNia.Tests
 		{
 			string Name = Prepare();
 			string Shortcut = Environment.GetFolderPath(Environment.SpecialFolder.Desktop) + "\\" + Name + ".lnk";
+			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.Desktop));
 			File.WriteAllText(Shortcut, "");
 			try
 			{

@@ -907,7 +907,7 @@ namespace DalraNia.Exporters {
                         MyStringBuilder.Append("B+=\"var InnerWidth=Div.clientWidth-" + MyImageViewer.Padding * 2 + ";" + ER + "\";" + E);
                         MyStringBuilder.Append("B+=\"var InnerHeight=Div.clientHeight-" + MyImageViewer.Padding * 2 + ";" + ER + "\";" + E);
 
-                        // CutCut has no animation, so none of the Tran code is emitted and only
+                        // None has no animation, so none of the Tran code is emitted and only
                         // the final placement further down is used.
                         if (MyImageViewer.ImageTransition != ImageViewTransition.None)
                         {

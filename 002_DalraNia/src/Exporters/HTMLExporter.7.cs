@@ -447,10 +447,10 @@ namespace DalraNia.Exporters
 
 			if(HasOuterBorder)
 			{
-				// Circles and rectangles draw their border inside the given size. The box is
+				// Shape-type sprites draw their border inside the given size. The box is
 				// shrunk by the border on each side and moved back by one border, so the outer
 				// edge stays where the animation put it.
-				B.Append("B+=\"if(Type==" + (int)ShowHideTypes.Shape + "||Type==" + (int)ShowHideTypes.Shape + "){X-=BorderWidth;Y-=BorderWidth;Width-=BorderWidth*2;Height-=BorderWidth*2;}" + ER + "\";" + E);
+				B.Append("B+=\"if(Type==" + (int)ShowHideTypes.Shape + "){X-=BorderWidth;Y-=BorderWidth;Width-=BorderWidth*2;Height-=BorderWidth*2;}" + ER + "\";" + E);
 			}
 
 			// Writing cssText only when it differs avoids a style reset on every frame for a
@@ -480,9 +480,9 @@ namespace DalraNia.Exporters
 
 			if(HasText)
 			{
-				// Inner cells of text, rectangle and circle sprites are sized to match their box.
+				// Inner cells of Normal and Shape-type sprites are sized to match their box.
 				// The search walks down first children only and stops at the first TD or DIV.
-				B.Append("B+=\"if((IE==-1||IE>=9)&&(Type==" + (int)ShowHideTypes.Normal + "||Type==" + (int)ShowHideTypes.Shape + "||Type==" + (int)ShowHideTypes.Shape + ")){var IDiv=Div.firstChild;while(IDiv!=null){if(IDiv.nodeName.toUpperCase()=='TD'||IDiv.nodeName.toUpperCase()=='DIV'){IDiv.style.width=Width.toFixed(2)+" + GetVariableName("PX") + ";IDiv.style.height=Height.toFixed(2)+" + GetVariableName("PX") + ";break;}IDiv=IDiv.firstChild;}}" + ER + "\";" + E);
+				B.Append("B+=\"if((IE==-1||IE>=9)&&(Type==" + (int)ShowHideTypes.Normal + "||Type==" + (int)ShowHideTypes.Shape + ")){var IDiv=Div.firstChild;while(IDiv!=null){if(IDiv.nodeName.toUpperCase()=='TD'||IDiv.nodeName.toUpperCase()=='DIV'){IDiv.style.width=Width.toFixed(2)+" + GetVariableName("PX") + ";IDiv.style.height=Height.toFixed(2)+" + GetVariableName("PX") + ";break;}IDiv=IDiv.firstChild;}}" + ER + "\";" + E);
 			}
 
 			B.Append("B+=\"Div.style.display=" + GetVariableName("DisplayBlock") + ";" + ER + "\";" + E);

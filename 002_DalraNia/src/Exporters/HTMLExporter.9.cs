@@ -36,7 +36,7 @@ namespace DalraNia.Exporters
 			for(int S=0;S<MyMovie.SceneCount;S++)
 			{
 				Scene CurrentKeyframe=MyMovie[S];
-				// Scene ids such as "C0" are listed only when ChangeName is false.
+				// Scene ids such as "C0" are listed only for a movie, not for a nested timeline.
 				if(MyMovie.ChangeName==ISceneNames.Movie)
 				{
 					// A null list means nothing has been written yet, so the first id gets no

@@ -96,21 +96,14 @@ namespace DalraNia.Forms
             }
         }
         /// <summary>
-        /// Cancel closes without saving; any other button saves the sizes and reports OK.
+        /// OK saves the sizes and reports OK; RenderForm closes on Cancel before this is called.
         /// </summary>
         public override void OnDialogButton(string Id)
         {
-            if (Id == "Cancel")
-            {
-                DialogResult = ZalneMex.Render.DialogResult.Cancel;
-            }
-            else
-            {
-                DialogResult = ZalneMex.Render.DialogResult.OK;
-                SoftwareSettings.SetInteger("ConvertToImageWidth", MyWidth.Value);
-                SoftwareSettings.SetInteger("ConvertToImageHeight", MyHeight.Value);
-                SoftwareSettings.Save();
-            }
+            DialogResult = ZalneMex.Render.DialogResult.OK;
+            SoftwareSettings.SetInteger("ConvertToImageWidth", MyWidth.Value);
+            SoftwareSettings.SetInteger("ConvertToImageHeight", MyHeight.Value);
+            SoftwareSettings.Save();
             Close();
         }
         ZalneMex.Utilities.LayoutManager LM = new ZalneMex.Utilities.LayoutManager();

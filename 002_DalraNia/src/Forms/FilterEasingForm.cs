@@ -91,20 +91,13 @@ namespace DalraNia.Forms
             }
         }
         /// <summary>
-        /// Cancel closes without saving; any other button saves the strength and reports OK.
+        /// OK saves the strength and reports OK; RenderForm closes on Cancel before this is called.
         /// </summary>
         public override void OnDialogButton(string Id)
         {
-            if (Id == "Cancel")
-            {
-                DialogResult = ZalneMex.Render.DialogResult.Cancel;
-            }
-            else
-            {
-                DialogResult = ZalneMex.Render.DialogResult.OK;
-                SoftwareSettings.SetInteger("Filter" + MyFilterName + "Strength", NewStrength);
-                SoftwareSettings.Save();
-            }
+            DialogResult = ZalneMex.Render.DialogResult.OK;
+            SoftwareSettings.SetInteger("Filter" + MyFilterName + "Strength", NewStrength);
+            SoftwareSettings.Save();
             Close();
         }
         ZalneMex.Utilities.LayoutManager LM = new ZalneMex.Utilities.LayoutManager();

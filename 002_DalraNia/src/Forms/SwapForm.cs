@@ -90,11 +90,11 @@ namespace DalraNia.Forms
         }
 
         /// <summary>
-        /// OK with an item picked reports OK; Cancel, or OK with nothing picked, reports Cancel.
+        /// OK with an item picked reports OK, with nothing picked Cancel; RenderForm closes on Cancel itself.
         /// </summary>
         public override void OnDialogButton(string Id)
         {
-            if (Id != "Cancel" && !string.IsNullOrEmpty(MyValue))
+            if (!string.IsNullOrEmpty(MyValue))
             {
                 DialogResult = ZalneMex.Render.DialogResult.OK;
             }

@@ -245,11 +245,6 @@ namespace ZalneMex.Controls
             this.Invalidate();
         }
 
-        public bool Renaming
-        {
-            get { return this.MyRename != null; }
-        }
-
         private void MyRename_OnEnterPressed(object Sender)
         {
             this.StopRename(true);
