@@ -366,7 +366,7 @@ namespace DalraNia.Tests
         }
 
         [Fact]
-        public void ImageCutoutKeepsOnlyWhatLiesInsideTheBox()
+        public void ImageCutoutAndCircleCropKeepOnlyWhatLiesInside()
         {
             Run(F =>
             {
@@ -378,6 +378,13 @@ namespace DalraNia.Tests
                     Assert.Equal(new Size(40, 30), new Size(E.FinalImage.Width, E.FinalImage.Height));
                     AssertColor(Color.Red, E.FinalImage, 20, 15);
                     Assert.Equal(0, E.FinalImage.GetColor(5, 5).A);
+                    Menu(I, "Undo");
+                    Menu(I, "Crop");
+                    E.ToolProperties.Shape = ImageCuts.DrawCircle;
+                    Drag(E, 10, 0, 30, 20);
+                    Assert.Equal(new Size(20, 20), new Size(E.FinalImage.Width, E.FinalImage.Height));
+                    AssertColor(Color.Red, E.FinalImage, 10, 10);
+                    Assert.Equal(0, E.FinalImage.GetColor(1, 1).A);
                 });
             });
         }

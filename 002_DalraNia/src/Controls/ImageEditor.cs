@@ -213,7 +213,7 @@ namespace DalraNia.Controls {
 							}
 							break;
 					}
-					Canvas.ClipPath(NewPath, GraphicsClipTypes.Exclude);
+					Canvas.ClipPath(NewPath, GraphicsClipTypes.Intersect);
 				}
 				// Copies only the Damn region of the source into the new image, pixel for pixel.
 				Canvas.DrawImage(MyImage, new Rectangle(0, 0, Damn.Width, Damn.Height), Damn, GraphicsUnit.Pixel);
