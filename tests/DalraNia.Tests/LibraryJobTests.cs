@@ -535,6 +535,39 @@ namespace DalraNia.Tests
         }
 
         [Fact]
+        public void AnImportedSoundsRowShowsItsNameOverMostOfTheRow()
+        {
+            string Dir = Folder();
+            typeof(P).Assembly.GetType("DalraNia.Exporters.Lame").GetField("MyFilename", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Path.Combine(Path.GetDirectoryName(typeof(P).Assembly.Location), "lame"));
+            Run((F, Lib, L) =>
+            {
+                Call(F, "Import", new object[] { new[] { MakeWav(Dir + "Beep.wav") } });
+                L.Refresh();
+                NestItem Row = L.FindObject(Lib["Beep"]);
+                RenderImage Image = new RenderImage(Row.Width, Row.Height);
+                RenderGraphics G = RenderGraphics.FromImage(Image);
+                Row.OnRender(new RenderEvent(G, new Rectangle(0, 0, Row.Width, Row.Height)));
+                G.Dispose();
+                // The lines of the row that hold any ink: name and quoted id, not a few pixels.
+                Bitmap B = Image.GetNative();
+                int First = -1, Last = -1;
+                for (int Y = 0; Y < B.Height; Y++)
+                {
+                    for (int X = 0; X < B.Width; X++)
+                    {
+                        if (B.GetPixel(X, Y).A > 0)
+                        {
+                            First = First < 0 ? Y : First;
+                            Last = Y;
+                        }
+                    }
+                }
+                Image.Dispose();
+                Assert.True(Last - First > Row.Height / 2, "ink from " + First + " to " + Last + " of " + Row.Height);
+            });
+        }
+
+        [Fact]
         public void NewImageOpensABlankBitmapInTheImageEditor()
         {
             Answers.Enqueue("OK");
