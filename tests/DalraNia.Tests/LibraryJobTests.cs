@@ -301,6 +301,12 @@ namespace DalraNia.Tests
                 Mouse(F, Middle, ZalneMex.Render.MouseButtons.Right);
                 Mouse(F, ZalneMex.Tools.ActivePopupControl.PointToHost(new Point(20, ZalneMex.Utilities.Art.MenuItemHeight * 5 / 2)));
                 Assert.Equal(3, Lib.Count);
+                // A text item's row has no label to rename: F2 opens no rename box on it.
+                Menu(F, "AddText");
+                NestItem Text = L.FindObject(Lib["Text1"]);
+                Mouse(F, Text.PointToHost(new Point(Text.Width / 2, Text.Height / 2)));
+                Key(F, Keys.F2);
+                Assert.IsNotType<ZalneMex.Controls.TextBoxPlus>(ZalneMex.Tools.ActiveControl);
             });
         }
 

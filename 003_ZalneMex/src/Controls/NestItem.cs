@@ -224,11 +224,12 @@ namespace ZalneMex.Controls
 
         /// <summary>
         /// Opens a text box over the label; Return accepts the name through OnRenamed, whose
-        /// answer becomes the new text, and Escape cancels.
+        /// answer becomes the new text, and Escape cancels. A row without a label (an item that
+        /// cannot be renamed) has nothing to rename.
         /// </summary>
         public void StartRename()
         {
-            if (this.MyRename != null)
+            if (this.MyRename != null || this.MyText == null)
             {
                 return;
             }
