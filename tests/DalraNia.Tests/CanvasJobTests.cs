@@ -12,6 +12,7 @@ using ZalneMex.CustomValues;
 using ZalneMex.Languages;
 using ZalneMex.Render;
 using ZalneMex.Utilities;
+using static DalraNia.Tests.Reach;
 
 namespace DalraNia.Tests
 {
@@ -102,11 +103,6 @@ namespace DalraNia.Tests
             }
         }
 
-        static object Field(object O, string Name)
-        {
-            return O.GetType().GetField(Name, Any).GetValue(O);
-        }
-
         static object Call(object O, string Name, params object[] Args)
         {
             try
@@ -117,14 +113,6 @@ namespace DalraNia.Tests
             {
                 throw E.InnerException;
             }
-        }
-
-        /// <summary>
-        /// Runs a menu command by id, as a click on the menu item does.
-        /// </summary>
-        static void Menu(AnimatorForm F, string Id)
-        {
-            Call(F, "OnToolBarSelect", null, Id);
         }
 
         static ChangeManager Change(MovieEditor M)
@@ -167,23 +155,6 @@ namespace DalraNia.Tests
             ZalneMex.Controls.PushButton Button = Find(Form.Controls, Id);
             Button.OnMouseDown(new RenderMouseEvent(1, 1, MouseButtons.Left, 0));
             Button.OnMouseUp(new RenderMouseEvent(1, 1, MouseButtons.Left, 0));
-        }
-
-        static ZalneMex.Controls.PushButton Find(ControlList List, string Id)
-        {
-            for (int I = 0; I < List.Count; I++)
-            {
-                ZalneMex.Controls.PushButton Button = List[I] as ZalneMex.Controls.PushButton;
-                if (Button == null || Button.Id != Id)
-                {
-                    Button = Find(List[I].Controls, Id);
-                }
-                if (Button != null)
-                {
-                    return Button;
-                }
-            }
-            return null;
         }
 
         /// <summary>
@@ -748,9 +719,10 @@ namespace DalraNia.Tests
                 M.OnRender(new RenderEvent(Canvas, new System.Drawing.Rectangle(0, 0, M.Width, M.Height)));
                 Canvas.Dispose();
                 // The handle stands 20 px right of the 100 px box; it is dragged a quarter turn
-                // clockwise round the centre, after the 0.2 s in which a move is taken for the
-                // jitter of the press. The sprite follows a little behind the mouse.
+                // clockwise round the centre. Moves in the 0.2 s after the drop or the press are
+                // taken for the jitter of a click. The sprite follows a little behind the mouse.
                 System.Drawing.Point C = B.Parent.CenterGrab;
+                Thread.Sleep(250);
                 M.OnMouseMove(new RenderMouseEvent(C.X + 70, C.Y, MouseButtons.None, 0));
                 M.OnMouseDown(new RenderMouseEvent(C.X + 70, C.Y, MouseButtons.Left, 0));
                 Thread.Sleep(250);

@@ -14,6 +14,7 @@ using ZalneMex;
 using ZalneMex.CustomValues;
 using ZalneMex.Languages;
 using ZalneMex.Render;
+using static DalraNia.Tests.Reach;
 
 namespace DalraNia.Tests
 {
@@ -108,19 +109,6 @@ namespace DalraNia.Tests
         static void Step<T>(Action<T> Job) where T : RenderForm
         {
             MySteps.Enqueue(new KeyValuePair<Type, Action<RenderForm>>(typeof(T), F => Job((T)F)));
-        }
-
-        static object Field(object O, string Name)
-        {
-            return O.GetType().GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(O);
-        }
-
-        /// <summary>
-        /// Runs a menu command by id, as a click on the menu item does.
-        /// </summary>
-        static void Menu(object F, string Id)
-        {
-            F.GetType().GetMethod("OnToolBarSelect", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(F, new object[] { null, Id });
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ using ZalneMex;
 using ZalneMex.Controls;
 using ZalneMex.CustomValues;
 using ZalneMex.Render;
+using static DalraNia.Tests.Reach;
 
 namespace DalraNia.Tests
 {
@@ -93,11 +94,6 @@ namespace DalraNia.Tests
             Movie Opened = new Movie();
             Opened.Load(null, Hani);
             return Opened;
-        }
-
-        static object Field(Export Form, string Name)
-        {
-            return typeof(Export).GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
         }
 
         /// <summary>

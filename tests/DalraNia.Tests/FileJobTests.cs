@@ -14,6 +14,7 @@ using ZalneMex.Controls;
 using ZalneMex.Forms;
 using ZalneMex.Languages;
 using ZalneMex.Render;
+using static DalraNia.Tests.Reach;
 
 namespace DalraNia.Tests
 {
@@ -84,19 +85,6 @@ namespace DalraNia.Tests
                 ExceptionDispatchInfo.Capture(Error).Throw();
             }
             return Shown;
-        }
-
-        static PushButton Find(ControlList List, string Id)
-        {
-            for (int I = 0; I < List.Count; I++)
-            {
-                PushButton Inner = List[I] is PushButton && ((PushButton)List[I]).Id == Id ? (PushButton)List[I] : Find(List[I].Controls, Id);
-                if (Inner != null)
-                {
-                    return Inner;
-                }
-            }
-            return null;
         }
 
         /// <summary>

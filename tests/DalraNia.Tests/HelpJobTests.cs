@@ -14,6 +14,7 @@ using ZalneMex.Controls;
 using ZalneMex.Forms;
 using ZalneMex.Languages;
 using ZalneMex.Render;
+using static DalraNia.Tests.Reach;
 
 namespace DalraNia.Tests
 {
@@ -146,24 +147,6 @@ namespace DalraNia.Tests
                 Server.Kill();
                 Server.WaitForExit();
             }
-        }
-
-        static object Field(object O, string Name)
-        {
-            for (Type T = O.GetType(); T != null; T = T.BaseType)
-            {
-                FieldInfo I = T.GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance);
-                if (I != null)
-                {
-                    return I.GetValue(O);
-                }
-            }
-            return null;
-        }
-
-        static void Menu(AnimatorForm F, string Id)
-        {
-            typeof(AnimatorForm).GetMethod("OnToolBarSelect", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(F, new object[] { null, Id });
         }
 
         static T Find<T>(ControlList List) where T : RenderControl

@@ -13,6 +13,7 @@ using ZalneMex.Forms;
 using ZalneMex.Languages;
 using ZalneMex.Render;
 using NestItem = ZalneMex.Controls.NestItem;
+using static DalraNia.Tests.Reach;
 
 namespace DalraNia.Tests
 {
@@ -132,19 +133,6 @@ namespace DalraNia.Tests
             return null;
         }
 
-        static object Field(object O, string Name)
-        {
-            for (Type T = O.GetType(); T != null; T = T.BaseType)
-            {
-                FieldInfo I = T.GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance);
-                if (I != null)
-                {
-                    return I.GetValue(O);
-                }
-            }
-            return null;
-        }
-
         static object Call(object O, string Name, params object[] Args)
         {
             Type[] Types = Array.ConvertAll(Args, A => A.GetType());
@@ -156,14 +144,6 @@ namespace DalraNia.Tests
             {
                 throw E.InnerException;
             }
-        }
-
-        /// <summary>
-        /// Runs a menu command by id, as a click on the menu item does.
-        /// </summary>
-        static void Menu(AnimatorForm F, string Id)
-        {
-            typeof(AnimatorForm).GetMethod("OnToolBarSelect", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(F, new object[] { null, Id });
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ using Xunit;
 using ZalneMex;
 using ZalneMex.Languages;
 using ZalneMex.Render;
+using static DalraNia.Tests.Reach;
 
 namespace DalraNia.Tests
 {
@@ -56,11 +57,6 @@ namespace DalraNia.Tests
             File.WriteAllText(Path.Combine(Folder, "Animation.xml"), "<Movie width=\"600\" height=\"400\" scale=\"Fit\" " + Attributes + ">\r\n<Library>" + Library + "</Library>\r\n" + Scenes + "</Movie>");
             new FastZip().CreateZip(Folder + ".hani", Folder, true, null);
             return Folder + ".hani";
-        }
-
-        static object Field(object O, string Name)
-        {
-            return O.GetType().GetField(Name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(O);
         }
 
         static void Call(object O, string Name, params object[] Args)
@@ -128,28 +124,6 @@ namespace DalraNia.Tests
             Assert.True(Runner.Join(60000), "the player did not close");
             Assert.Null(Error);
             Assert.True(Checked, "no player was shown");
-        }
-
-        static void Menu(AnimatorForm F, string Id)
-        {
-            Call(F, "OnToolBarSelect", null, Id);
-        }
-
-        static ZalneMex.Controls.PushButton Find(ControlList List, string Id)
-        {
-            for (int I = 0; I < List.Count; I++)
-            {
-                ZalneMex.Controls.PushButton Button = List[I] as ZalneMex.Controls.PushButton;
-                if (Button == null || Button.Id != Id)
-                {
-                    Button = Find(List[I].Controls, Id);
-                }
-                if (Button != null)
-                {
-                    return Button;
-                }
-            }
-            return null;
         }
 
         static ScriptMovie Script(Player P)
