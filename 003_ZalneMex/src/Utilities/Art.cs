@@ -465,12 +465,13 @@ namespace ZalneMex.Utilities
         private static RenderFont FitText(RenderGraphics Canvas, string Text, float FontSize, bool Bold, Rectangle Box, RenderSFormat SF, bool SingleWordOneLine, out SizeF Size)
         {
             RenderFont F = Bold ? GetFontBold(FontSize) : GetFont(FontSize);
-            float Max = (SingleWordOneLine && Text.IndexOfAny(new[] { ' ', '\n' }) == -1) ? Math.Min(Box.Height, FontSize * 1.3f) : Box.Height;
+            bool OneLine = SingleWordOneLine && Text.IndexOfAny(new[] { ' ', '\n' }) == -1;
+            float Max = OneLine ? Math.Min(Box.Height, FontSize * 1.3f) : Box.Height;
             Size = Canvas.MeasureString(Text, F, Box.Width, SF);
             while (FontSize > 4 && (Size.Height > Max || Size.Width > Box.Width))
             {
                 FontSize = FontSize * 0.9f;
-                if (SingleWordOneLine && Text.IndexOfAny(new[] { ' ', '\n' }) == -1) { Max = Math.Min(Box.Height, FontSize * 1.3f); }
+                if (OneLine) { Max = Math.Min(Box.Height, FontSize * 1.3f); }
                 F = Bold ? GetFontBold(FontSize) : GetFont(FontSize);
                 Size = Canvas.MeasureString(Text, F, Box.Width, SF);
             }
