@@ -29,7 +29,7 @@ namespace Drarevex.Installer
       catch( System.Exception e ) {
         // Any failure lands here, including a missing resource, type or method, and is shown as a
         // message box.
-        MessageBox.Show( e.Message, "Drarevex Installer", MessageBoxButtons.OK, MessageBoxIcon.Error );
+        MessageBox.Show( ( e is TargetInvocationException && e.InnerException != null ) ? e.InnerException.Message : e.Message, "Drarevex Installer", MessageBoxButtons.OK, MessageBoxIcon.Error );
       }
       return 0;
     }
