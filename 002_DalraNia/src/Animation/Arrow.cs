@@ -73,7 +73,7 @@ namespace DalraNia.Animation
             // the upper barb, back to the tip.
             NewElements.Add(new ShapeLine(100, 50, 100 - ksize2, 50 + ksize3));
             NewElements.Add(new ShapeLine(100 - ksize2, 50 + ksize3, 100 - ksize2, 50 + ksize));
-            NewElements.Add(new ShapeLine(100 - ksize2, 50 + ksize, 50 - ksize3, 50 + ksize));
+            NewElements.Add(new ShapeLine(100 - ksize2, 50 + ksize, 0, 50 + ksize));
             NewElements.Add(new ShapeLine(0, 50 + ksize, 0, 50 - ksize));
             NewElements.Add(new ShapeLine(0, 50 - ksize, 100 - ksize2, 50 - ksize));
             NewElements.Add(new ShapeLine(100 - ksize2, 50 - ksize, 100 - ksize2, 50 - ksize3));
