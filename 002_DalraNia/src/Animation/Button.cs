@@ -2167,7 +2167,7 @@ namespace DalraNia.Animation
 			{
 				B.Append(" iconalign=\"" + MyIconAlign.ToString() + "\"");
 			}
-			if (MyIconSymbol != Symbols.RightCaret)
+			if (MyToggle || MyIconSymbol != Symbols.RightCaret)
 			{
 				B.Append(" iconsymbol=\"" + MyIconSymbol.ToString() + "\"");
 			}
