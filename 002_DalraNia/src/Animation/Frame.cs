@@ -806,15 +806,15 @@ namespace DalraNia.Animation
                     int Div = MyParent.RotateDivision;
                     double TheA = MyAngle.Value;
                     // A RotateDivision of 360 means no rotation at all. A division of 90 snaps the
-                    // angle to quarter turns. Example: 200 gives (200-45)/90 = 1.72, truncated to
-                    // 1, so the result is 90. Any other division returns the raw angle.
+                    // angle to the nearest quarter turn. Example: 200 gives (200+45)/90 = 2.72,
+                    // floored to 2, so the result is 180. Any other division returns the raw angle.
                     if (Div == 360)
                     {
                         return new Degrees(0);
                     }
                     else if (Div == 90)
                     {
-                        return new Degrees(90 * (int)((TheA - (double)45) / (double)90));
+                        return new Degrees(90 * (int)Math.Floor((TheA + (double)45) / (double)90));
                     }
                 }
                 return MyAngle;
