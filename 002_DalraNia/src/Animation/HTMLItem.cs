@@ -398,13 +398,16 @@ namespace DalraNia.Animation
 			Rectangle BackBox = new Rectangle(Box.Left + 1, Box.Top + 1, Box.Height - 2, Box.Height - 2);
             if (this.FillType != BasicFillTypes.None)
             {
-                // Only Solid creates a brush. Any other fill type apart from None reaches
-                // FillRectangle and Dispose with B still null.
+                // Only Solid creates a brush. Any other fill type apart from None leaves B null
+                // and draws no fill.
                 RenderBrush B = null;
                 if (this.FillType == BasicFillTypes.Solid)
                     B = new RenderBrush(this.Color);
-                Canvas.FillRectangle(B, BackBox);
-                B.Dispose();
+                if (B != null)
+                {
+                    Canvas.FillRectangle(B, BackBox);
+                    B.Dispose();
+                }
             }
 			if (BorderType != BorderTypes.None)
 			{
