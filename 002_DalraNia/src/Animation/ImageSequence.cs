@@ -461,6 +461,13 @@ namespace DalraNia.Animation
 		public void ClearUrls() 
 		{
 			MyImageList.ClearUrls();
+			lock (this)
+			{
+				foreach (ImageViewerState S in MyDetails.Values)
+				{
+					S.List.ClearUrls();
+				}
+			}
 		}
 
 		public void Update(double TimeChange)
@@ -479,7 +486,7 @@ namespace DalraNia.Animation
 						{
 							// Time only builds up while the sprite is visible and the sequence can
 							// still move forward.
-							if (Loop || S.CurrentImage<S.List.Count-1)
+							if (Loop || (S.Speed>=0 ? S.CurrentImage<S.List.Count-1 : S.CurrentImage>0))
 							{
 								// With speed 0.5 and a TimeChange of 1, each call adds 0.5, so the
 								// image advances every second call.
