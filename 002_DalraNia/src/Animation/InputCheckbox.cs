@@ -981,7 +981,7 @@ namespace DalraNia.Animation
                 return false;
             }
 
-            return (NewInputCheckbox.UseNativeStyle == UseNativeStyle) ||
+            return (NewInputCheckbox.UseNativeStyle && UseNativeStyle) ||
                    (NewInputCheckbox.CheckedColor == this.CheckedColor) &&
                    (NewInputCheckbox.ForeColor == this.ForeColor) &&
                    (NewInputCheckbox.BorderColor == this.BorderColor) &&
@@ -1005,7 +1005,7 @@ namespace DalraNia.Animation
                 return false;
             }
 
-            return (NewInputCheckbox.UseNativeStyle == UseNativeStyle) ||
+            return (NewInputCheckbox.UseNativeStyle && UseNativeStyle) ||
                    (NewInputCheckbox.CheckedOverColor == this.CheckedOverColor) &&
                    (NewInputCheckbox.ForeOverColor == this.ForeOverColor) &&
                    (NewInputCheckbox.BorderOverColor == this.BorderOverColor) &&
@@ -1029,7 +1029,7 @@ namespace DalraNia.Animation
                 return false;
             }
 
-            return (NewInputCheckbox.UseNativeStyle == UseNativeStyle) ||
+            return (NewInputCheckbox.UseNativeStyle && UseNativeStyle) ||
                    (NewInputCheckbox.CheckedFocusColor == this.CheckedFocusColor) &&
                    (NewInputCheckbox.ForeFocusColor == this.ForeFocusColor) &&
                    (NewInputCheckbox.BorderFocusColor == this.BorderFocusColor) &&
@@ -1172,8 +1172,8 @@ namespace DalraNia.Animation
             {
                 B.Append(" borderwidth=\"" + MyBorderWidth.ToString() + "\"");
             }
-            // Padding is compared with 10, the field initializer.
-            if (MyPadding != 10)
+            // Padding is compared with the load default: 25 for an option, 10 otherwise.
+            if (MyPadding != (MyOption ? 25 : 10))
             {
                 B.Append(" padding=\"" + MyPadding.ToString() + "\"");
             }
@@ -1293,8 +1293,8 @@ namespace DalraNia.Animation
         private bool MyUseFocus = false;
         private bool MyShadows   = false;
         /// <summary>
-        /// The saved-default check in ToXml uses 10. Options start at 25 from the constructors
-        /// instead.
+        /// The saved-default check in ToXml uses 10, or 25 for options, which start at 25 from
+        /// the constructors instead.
         /// </summary>
         private int MyPadding       = 10;
         private BorderTypes MyBorderType    = BorderTypes.None;
