@@ -671,17 +671,17 @@ namespace DalraNia.Animation
 
 		public bool MatchesStyle(InputSelect NewInputSelect)
 		{
-			return NewInputSelect.UseNativeStyle == UseNativeStyle || (NewInputSelect.Font.Matches(Font) && NewInputSelect.FontColor == FontColor && NewInputSelect.BorderColor == BorderColor && NewInputSelect.BackColor == BackColor && NewInputSelect.ScaleFontSize == ScaleFontSize && NewInputSelect.BorderType == BorderType && NewInputSelect.BorderWidth == BorderWidth);
+			return NewInputSelect.UseNativeStyle == UseNativeStyle && (UseNativeStyle || (NewInputSelect.Font.Matches(Font) && NewInputSelect.FontColor == FontColor && NewInputSelect.BorderColor == BorderColor && NewInputSelect.BackColor == BackColor && NewInputSelect.ScaleFontSize == ScaleFontSize && NewInputSelect.BorderType == BorderType && NewInputSelect.BorderWidth == BorderWidth));
 		}
 
 		public bool MatchesOverStyle(InputSelect NewInputSelect)
 		{
-			return NewInputSelect.UseNativeStyle == UseNativeStyle || (NewInputSelect.Font.Matches(Font) && NewInputSelect.FontOverColor == FontOverColor && NewInputSelect.BorderOverColor == BorderOverColor && NewInputSelect.BackOverColor == BackOverColor && NewInputSelect.ScaleFontSize == ScaleFontSize && NewInputSelect.BorderType == BorderType && NewInputSelect.BorderWidth == BorderWidth);
+			return NewInputSelect.UseNativeStyle == UseNativeStyle && (UseNativeStyle || (NewInputSelect.Font.Matches(Font) && NewInputSelect.FontOverColor == FontOverColor && NewInputSelect.BorderOverColor == BorderOverColor && NewInputSelect.BackOverColor == BackOverColor && NewInputSelect.ScaleFontSize == ScaleFontSize && NewInputSelect.BorderType == BorderType && NewInputSelect.BorderWidth == BorderWidth));
 		}
 
 		public bool MatchesFocusStyle(InputSelect NewInputSelect)
 		{
-			return NewInputSelect.UseNativeStyle == UseNativeStyle || (NewInputSelect.Font.Matches(Font) && NewInputSelect.FontFocusColor == FontFocusColor && NewInputSelect.BorderFocusColor == BorderFocusColor && NewInputSelect.BackFocusColor == BackFocusColor && NewInputSelect.ScaleFontSize == ScaleFontSize && NewInputSelect.BorderType == BorderType && NewInputSelect.BorderWidth == BorderWidth);
+			return NewInputSelect.UseNativeStyle == UseNativeStyle && (UseNativeStyle || (NewInputSelect.Font.Matches(Font) && NewInputSelect.FontFocusColor == FontFocusColor && NewInputSelect.BorderFocusColor == BorderFocusColor && NewInputSelect.BackFocusColor == BackFocusColor && NewInputSelect.ScaleFontSize == ScaleFontSize && NewInputSelect.BorderType == BorderType && NewInputSelect.BorderWidth == BorderWidth));
 		}
 
 		public RenderImage GetEditorImage()
