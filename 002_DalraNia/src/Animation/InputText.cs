@@ -298,7 +298,7 @@ namespace DalraNia.Animation
     public bool MatchesStyle(InputText NewInputText)
     {
       return
-          NewInputText.UseNativeStyle == UseNativeStyle
+          (NewInputText.UseNativeStyle && UseNativeStyle)
           || (NewInputText.Font.Matches(this.Font)
           && NewInputText.FontColor == this.FontColor
           && NewInputText.BorderColor == this.BorderColor
@@ -311,11 +311,11 @@ namespace DalraNia.Animation
     public bool MatchesOverStyle(InputText NewInputText)
     {
       return
-        NewInputText.UseNativeStyle == UseNativeStyle
+        (NewInputText.UseNativeStyle && UseNativeStyle)
         || (NewInputText.Font.Matches(this.Font)
         && NewInputText.FontOverColor == this.FontOverColor
         && NewInputText.BorderOverColor == this.BorderOverColor
-        && NewInputText.BackOverColor == this.BackColor
+        && NewInputText.BackOverColor == this.BackOverColor
         && NewInputText.ScaleFontSize == this.ScaleFontSize
         && NewInputText.BorderType == BorderType
         && NewInputText.BorderWidth == BorderWidth);
@@ -324,11 +324,11 @@ namespace DalraNia.Animation
     public bool MatchesFocusStyle(InputText NewInputText)
     {
       return
-        NewInputText.UseNativeStyle == UseNativeStyle
+        (NewInputText.UseNativeStyle && UseNativeStyle)
         || (NewInputText.Font.Matches(this.Font)
         && NewInputText.FontFocusColor == this.FontFocusColor
         && NewInputText.BorderFocusColor == this.BorderFocusColor
-        && NewInputText.BackFocusColor == this.BackColor
+        && NewInputText.BackFocusColor == this.BackFocusColor
         && NewInputText.ScaleFontSize == this.ScaleFontSize
         && NewInputText.BorderType == BorderType
         && NewInputText.BorderWidth == BorderWidth);
@@ -482,7 +482,7 @@ namespace DalraNia.Animation
         // them.
         FontBrush.Dispose();
         BackBrush.Dispose();
-        if (BorderType != BorderTypes.Solid && BorderWidth > 0)
+        if (BorderType != BorderTypes.None && BorderWidth > 0)
         {
           // The border width is mapped onto a thin preview pen. Widths 1 to 3 draw at 1 pixel, 4
           // to 7 at 2 pixels, and 8 or more at 3 pixels. For example, a width of 5 draws a 2-pixel
