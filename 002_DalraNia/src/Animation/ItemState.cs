@@ -17,8 +17,8 @@ namespace DalraNia.Animation
 		private double MyY = 0;
 		private double MySkewX = 0;
 		private double MySkewY = 0;
-		private double MyWidth = 1;
-		private double MyHeight = 1;
+		private double MyWidth = 100;
+		private double MyHeight = 100;
 		private double MyOpacity = 100;
 		private bool MyVisible = true;
 	
