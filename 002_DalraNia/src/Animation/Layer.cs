@@ -222,6 +222,7 @@ namespace DalraNia.Animation
                 MySprites.Add(newS);
                 if (newS.LastTime > MyLastTime) MyLastTime = newS.LastTime;
             }
+            GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
         }
 
         public bool Open
