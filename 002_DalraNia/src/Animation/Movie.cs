@@ -310,6 +310,7 @@ namespace DalraNia.Animation
                 MyAmbientColor = RenderColors.White;
                 MyLoader = new Loader();
                 MyCurrentScene = null;
+                MyTransparentBackground = false;
                 MyClip = true;
                 MyAllowGestures = true;
                 MyTrace = true;
@@ -489,6 +490,7 @@ namespace DalraNia.Animation
                 MessageForm.Show(NewParent, Lang.Get("ErrorLoadMovie", Path.GetFileName(NewFilename))
                     + "\r\n\r\n" + Except.Message, "Load Movie", "Open", MessageBoxButtons.OK);
             }
+            if (MyCurrentScene == null) CheckSceneExists();
             // The temp folder is removed whether or not the load succeeded, and a failed delete is
             // ignored so it cannot hide the earlier outcome.
             try
@@ -1952,12 +1954,12 @@ namespace DalraNia.Animation
                         {
                             if (!HasFrames || MyScenes[Scene][L][F].Count > 0) return true;
                         }
-                        else if (MyLibrary.Contains(Name))
+                        else if (MyLibrary.Contains(MyScenes[Scene][L][F].ItemName))
                         {
                             if (!HasFrames || MyScenes[Scene][L][F].Count > 0)
                             {
                                 //Look through the children.
-                                ILibraryItem Item = MyLibrary[Name];
+                                ILibraryItem Item = MyLibrary[MyScenes[Scene][L][F].ItemName];
                                 switch (Item.Type)
                                 {
                                     case LibraryItemTypes.Timeline:
