@@ -98,7 +98,7 @@ namespace DalraNia.Animation
             }
             MyScripts = OldScene.Scripts.Duplicate(this);
 
-
+            GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
         }
 
         public Scene Duplicate()
