@@ -435,7 +435,7 @@ namespace DalraNia.Animation
         }
 
         /// <summary>Gets the path of the object</summary>
-        public RenderPath GetPath(int Index, Rectangle Box, double Ratio)
+        public virtual RenderPath GetPath(int Index, Rectangle Box, double Ratio)
         {
             // The base has no path; children that render must override this overload.
             return null;
