@@ -143,6 +143,9 @@ namespace DalraNia.Animation {
 			set {
 				if (MySound != value) {
 					MySound = value;
+					MyWaveImage = null;
+					MySeconds = 0;
+					Drawn = false;
 					GlobalChange.ChangeValue(this, "Sound");
 				}
 			}
