@@ -63,6 +63,7 @@ namespace DalraNia.Animation
 			MyWidth = OldTimeline.Width;
 			MyHeight = OldTimeline.Height;
 			MyGridSize = OldTimeline.GridSize;
+			MyLastFrame = OldTimeline.LastFrame;
 			MyAutoPlay = OldTimeline.AutoPlay;
 			MyLoop = OldTimeline.Loop;
 			MySpeed = OldTimeline.Speed;
@@ -111,6 +112,8 @@ namespace DalraNia.Animation
 			if (MyHeight != OldTimeline.Height)
 				return false;
 			if (MyGridSize != OldTimeline.GridSize)
+				return false;
+			if (MyLastFrame != OldTimeline.LastFrame)
 				return false;
 			if (MyLoop != OldTimeline.Loop)
 				return false;
