@@ -1993,6 +1993,10 @@ namespace DalraNia
                                         // Cancelling the quality dialog leaves the whole import.
                                         // Remaining files are skipped and the library is not
                                         // refreshed.
+                                        if (NewItem != null)
+                                        {
+                                            LocalChange.Saved = false;
+                                        }
                                         return;
                                     }
                                     Quality = QualityDialog.NewQuality;
@@ -2631,9 +2635,9 @@ namespace DalraNia
                     UpdateTitle();
                     MyMovie.Focus();
                     // The new name, recent list and title are updated before the file is written.
-                    Save(false);
+                    bool Saved = Save(false);
                     Invalidate();
-                    return true;
+                    return Saved;
                 }
                 return false;
             }
@@ -2740,6 +2744,7 @@ namespace DalraNia
                 }
                 Tools.Track(Tools.PlatformCode + " Exception (" + Tools.Version.Build + ") Save-" + Danger.ToString());
                 MessageForm.Show(this, Lang.Get("ErrorSave") + "\r\n\r\n" + Danger.Message, Lang.Get("Save"), "Save", MessageBoxButtons.OK);
+                return false;
             }
             UpdateTitle();
             Tools.WriteLine("Save");
