@@ -193,6 +193,7 @@ namespace DalraNia.AudioVideo
                     {
                         m_objMediaControl.Stop();
                         m_objMediaPosition.CurrentPosition = 0;
+                        MyLastPositionD = 0;
                         m_CurrentStatus = MediaStatus.Stopped;
                         Running = false;
                         if (OnStopping != null)
@@ -351,7 +352,10 @@ namespace DalraNia.AudioVideo
                         Volume = 100;
 
                         // Get & Set Video Size 
-                        m_objVideoWindow.GetMaxIdealImageSize(out width, out height);
+                        if (m_objVideoWindow != null)
+                        {
+                            m_objVideoWindow.GetMaxIdealImageSize(out width, out height);
+                        }
                         MyVideoSize = new Size(width, height);
 
 
@@ -444,9 +448,9 @@ namespace DalraNia.AudioVideo
                     OnPositionChanged(this);
                 }
                 MyLastPosition = Position;
-                // Stores the tenths value, not seconds. For example, 12.3 s is stored as 123, and
-                // that is what CurrentPosition returns while stopped.
-                MyLastPositionD = Position;
+                // Stores the position in seconds, rounded to tenths. For example, 12.3 s is stored
+                // as 12.3, and that is what CurrentPosition returns while stopped.
+                MyLastPositionD = Position / 10.0;
             }
             if (Running == true)
             {
