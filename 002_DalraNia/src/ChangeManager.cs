@@ -329,7 +329,7 @@ namespace DalraNia
 
                 if (NewFrame != null)
                 {
-                    SelectedLayer = ((Sprite)NewFrame.Parent).Parent;
+                    SelectedLayer = NewFrame.IsScript ? null : ((Sprite)NewFrame.Parent).Parent;
                 }
             }
             else
