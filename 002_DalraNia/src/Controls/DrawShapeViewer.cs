@@ -445,7 +445,7 @@ namespace DalraNia.Controls
 					MyData.Add(D);
 					MyCurrentLayer = D;
 					D.Name = Lang.Get("Shape")+1;
-					LocalChange.DrawingUndo.AddItem(MyData, 0, D);
+					LocalChange.DrawingUndo.AddItem(MyData, MyData.Count-1, D);
 
 					if (OnRefreshLayers!=null) OnRefreshLayers(D);
 					return D;
