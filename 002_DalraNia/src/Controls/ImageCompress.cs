@@ -170,7 +170,13 @@ namespace DalraNia.Controls
                             else
                                 ColorList.Add(C, 2);
                         }
-                        else ColorList[C]++;
+                        else
+                        {
+                            ColorList[C]++;
+                            if (C.A < 255 && !(Export == ImageExport.ImageExportAuto &&
+                                (i == 0 || j == 0 || i == Width - 1 || j == Height - 1) && C.A >= 100))
+                                HasAlpha = true;
+                        }
                         // Each row is assumed to be exactly Width * 4 bytes, with no stride
                         // padding.
                         Ptr += 4;
