@@ -142,6 +142,18 @@ namespace DalraNia.Controls {
                     int ImageHeight = (int)Math.Round(MyImageGrid.ImageHeight * ZoomY);
                     int ImageSpacing = (int)Math.Round(MyImageGrid.ImageSpacing * ZoomY);
 
+                    // Leave space for the scroll bar as DrawGridImage does.
+                    int LayoutWidth = TextArea.Width;
+                    int LayoutHeight = TextArea.Height;
+                    if (MyImageGrid.ArrangeType == GridArrangeTypes.VerticalScroll)
+                        LayoutWidth -= Tools.VScrollWidth;
+                    else if (MyImageGrid.ArrangeType == GridArrangeTypes.HorizontalScroll)
+                        LayoutHeight -= Tools.HScrollHeight;
+                    if (LayoutWidth < 0)
+                        LayoutWidth = 0;
+                    if (LayoutHeight < 0)
+                        LayoutHeight = 0;
+
                     for (int i = 0; i < MyImages.Count; i++) {
                         CurrentRect = new Rectangle(CurrentX, CurrentY, ImageWidth, ImageHeight);
 
@@ -155,13 +167,13 @@ namespace DalraNia.Controls {
                             // Wrap to a new row once the next image would not fit fully in the
                             // width. In the column layout, the same check on height starts a new
                             // column.
-                            if (CurrentX > TextArea.Width - ImageWidth) {
+                            if (CurrentX > LayoutWidth - ImageWidth) {
                                 CurrentX = 0;
                                 CurrentY += ImageHeight + ImageSpacing;
                             }
                         } else {
                             CurrentY += ImageHeight + ImageSpacing;
-                            if (CurrentY > TextArea.Height - ImageHeight) {
+                            if (CurrentY > LayoutHeight - ImageHeight) {
                                 CurrentY = 0;
                                 CurrentX += ImageWidth + ImageSpacing;
                             }
@@ -239,8 +251,8 @@ namespace DalraNia.Controls {
                 MyPath.AddLine(TextArea.Right, TextArea.Bottom, TextArea.Left, TextArea.Bottom);
                 MyPath.CloseAllFigures();
 
-                // Only Solid creates a brush. Any other fill type leaves Brush null before it is
-                // used.
+                // Only Solid creates a brush. Any other fill type leaves Brush null, and nothing
+                // is filled.
                 if (MyImageGrid.FillType != BasicFillTypes.None) {
                     RenderBrush Brush = null;
                     switch (MyImageGrid.FillType) {
@@ -248,8 +260,10 @@ namespace DalraNia.Controls {
                             Brush = new RenderBrush(MyImageGrid.Color);
                             break;
                     }
-                    e.Graphics.FillPath(Brush, MyPath);
-                    Brush.Dispose();
+                    if (Brush != null) {
+                        e.Graphics.FillPath(Brush, MyPath);
+                        Brush.Dispose();
+                    }
                 }
 
                 if (MyImageGrid.BorderType != BorderTypes.None) {
@@ -261,13 +275,11 @@ namespace DalraNia.Controls {
                     e.Graphics.DrawPath(Pen, MyPath);
                     Pen.Dispose();
 
-                    // Inset once more so the images sit inside the stroke's inner edge. Images are
-                    // drawn only inside this border branch, so a grid with BorderType None draws
-                    // no images.
+                    // Inset once more so the images sit inside the stroke's inner edge.
                     TextArea = new Rectangle(TextArea.Left + Thick, TextArea.Top + Thick, TextArea.Width - Thick - Thick, TextArea.Height - Thick - Thick);
-                    if (MyImageGrid.ImageList.Count > 0) {
-                        DrawGridImage(e.Graphics, TextArea);
-                    }
+                }
+                if (MyImageGrid.ImageList.Count > 0) {
+                    DrawGridImage(e.Graphics, TextArea);
                 }
                 e.Graphics.RestoreState();
             }
