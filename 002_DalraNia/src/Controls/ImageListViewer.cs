@@ -100,6 +100,8 @@ namespace DalraNia.Controls
                 if (MyLibrary!=value)
                 {
                     MyLibrary = value;
+                    Reload();
+                    Refresh();
                 }
             }
         }
