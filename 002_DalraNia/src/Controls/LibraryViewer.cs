@@ -228,7 +228,7 @@ namespace DalraNia.Controls
                     if (R == DialogResult.Yes)
                     {
                         if (OnDelete != null)
-                            OnDelete(CurrentItem);
+                            OnDelete(CurrentNestItem.Object);
                         MyLibrary.RemoveFolder(CurrentId);
                         Refresh();
                         ZalneMex.GlobalChange.ChangeValue(MyLibrary, "Remove");
@@ -846,6 +846,7 @@ namespace DalraNia.Controls
             {
                 Controls.HostControl.Rendering = false;
                 ((ILibraryItem)C).Folder = ((NestItem)sender).Id;
+                LocalChange.Saved = false;
                 Reload();
                 Refresh();
                 // The moved item is selected only if its new folder is open. Otherwise its node is
