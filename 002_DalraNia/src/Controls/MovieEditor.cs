@@ -820,11 +820,11 @@ namespace DalraNia.Controls
 				return null;
 			}
 
-			// Ends with the last frame, in list order, whose time is before the current time. If
+			// Ends with the last frame, in list order, whose time is at or before the current time. If
 			// there is none, the first frame is used.
 			Frame BestFrame = null;
 			for (int i = 0; i < NewSprite.Count; i++) {
-				if (BestFrame == null || NewSprite[i].Time < LocalChange.Get(Movie).Time) {
+				if (BestFrame == null || NewSprite[i].Time <= LocalChange.Get(Movie).Time) {
 					BestFrame = NewSprite[i];
 				}
 			}
