@@ -76,6 +76,10 @@ namespace DalraNia.Controls
                 if (MyControl!=null)
                 {
                     Controls.Add(MyControl);
+                    MyControl.Left = 0;
+                    MyControl.Top = 0;
+                    MyScroll.Value = 0;
+                    OnResize();
                 }
             }
         }
