@@ -170,6 +170,7 @@ namespace DalraNia.Controls
                         Controls.Add(MyViewer);
                         Controls.Add(MyScroll);
                     }
+                    MyScroll.Visible = ShowScrollbars;
                     MyViewer.Url = MyUrl;
                     MyViewer.Post(Post);
                     if (MyUrl == null || MyUrl.ToLower() == "about:blank")
