@@ -99,6 +99,7 @@ namespace DalraNia.Controls
 				if (CanScale == true && MyFont.FontSize != value)
 				{
 					MyFont.FontSize = value;
+					this.OnResize();
 					this.Invalidate();
 				}
 			}
