@@ -926,12 +926,12 @@ namespace DalraNia.Controls
 									double Angle = (Details.StartAngle + (Details.SweepAngle * TimePer)) * (Math.PI / 180d);
 									F.X = Details.Center.X + Details.Radius * Math.Cos(Angle);
 									F.Y = Details.Center.Y + Details.Radius * Math.Sin(Angle);
-									// The curve is split between the two segments. The old frame
-									// keeps the same scaled curve value as the new frame, and undo
-									// is recorded before the old frame is changed.
+									// The curve is split between the two segments by each one's
+									// share of the arc, and undo is recorded before the old frame
+									// is changed.
 									F.Curve = new Easing( OldFrame.Curve.Value * (1d - TimePer) );
 									LocalChange.Get(MyMovie).Undo.ChangeProperty(OldFrame, "Curve");
-									OldFrame.Curve = new Easing(OldFrame.Curve.Value * (1d - TimePer));
+									OldFrame.Curve = new Easing(OldFrame.Curve.Value * TimePer);
 								}
 								else
 								{
@@ -1205,6 +1205,7 @@ namespace DalraNia.Controls
 				else if (KeyboardInfo.IsRemovePressed)
 				{
 					LocalChange.Get(MyMovie).DeselectFrame(OverFrame);
+					AddOffsets = MyFrameTimeOffsets == null;
 					Invalidate();
 				}
 				else
@@ -1303,11 +1304,11 @@ namespace DalraNia.Controls
 							break;
 						}
 					}
-					// Increase is offered when the next frame is more than 1/12 of a frame away.
+					// Increase is offered when the next frame is more than one frame away.
 					// Because times are whole numbers, this means any gap of at least one free
 					// frame.
-					MySpriteMenu[3].Visible = CurFrame.Time < MaxFrame / 12 && ( NextFrame == null ||  NextFrame.Time > CurFrame.Time + (1d / 12d));
-					MySpriteMenu[4].Visible = CurFrame.Time > 0.001 && (LastFrame == null || LastFrame.Time < CurFrame.Time - (1d / 12d));
+					MySpriteMenu[3].Visible = CurFrame.Time < MaxFrame / 12 && ( NextFrame == null ||  NextFrame.Time > CurFrame.Time + 1);
+					MySpriteMenu[4].Visible = CurFrame.Time > 0.001 && (LastFrame == null || LastFrame.Time < CurFrame.Time - 1);
 					MySpriteMenu[5].Visible = true;
 					MySpriteMenu[6].Visible = true;
 					MySpriteMenu[6].Checked = CurFrame.Transition;
@@ -1356,8 +1357,8 @@ namespace DalraNia.Controls
 						break;
 					}
 				}
-				MyScriptMenu[3].Visible = CurFrame.Time < MaxFrame / 12 && ( NextFrame == null || NextFrame.Time > CurFrame.Time + (1d / 12d));
-				MyScriptMenu[4].Visible = CurFrame.Time > 0.001 && (LastFrame == null || LastFrame.Time < CurFrame.Time - (1d / 12d));
+				MyScriptMenu[3].Visible = CurFrame.Time < MaxFrame / 12 && ( NextFrame == null || NextFrame.Time > CurFrame.Time + 1);
+				MyScriptMenu[4].Visible = CurFrame.Time > 0.001 && (LastFrame == null || LastFrame.Time < CurFrame.Time - 1);
 			}
 			else
 			{
