@@ -148,7 +148,7 @@ namespace DalraNia.Controls
                 {
                     xml = (string)ZalneMex.Render.Clipboard.GetData("Drarevex.Frames");
                 }
-                catch { return; }
+                catch { Controls.HostControl.Rendering = true; return; }
                 //Load doc
                 System.Xml.XmlDocument Doc = new System.Xml.XmlDocument();
                 Doc.LoadXml(xml);
