@@ -428,6 +428,7 @@ namespace DalraNia.Controls
                     }
                 }
             }
+            NewFrames.Sort(delegate(Frame A, Frame B) { return A.Time.CompareTo(B.Time); });
             Frame[] Result = new Frame[NewFrames.Count];
             for (int i = 0; i < NewFrames.Count; i++)
             {
