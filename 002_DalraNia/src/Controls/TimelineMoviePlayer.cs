@@ -803,6 +803,10 @@ namespace DalraNia.Controls {
         /// still plays; only values above it wrap.
         /// </summary>
         public override void OnRender(RenderEvent e) {
+            if (MyMovie == null) {
+                base.OnRender(e);
+                return;
+            }
             if (!ExitLoop) {
                 if (Playing) {
                     if (Frame > MyMovie.CurrentScene.LastTime) {
