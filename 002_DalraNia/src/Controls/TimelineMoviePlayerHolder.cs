@@ -53,6 +53,7 @@ namespace DalraNia.Controls
                 if (this.MyControl != null)
                 {
                     base.Controls.Add(this.MyControl);
+                    this.OnResize();
                 }
             }
         }
