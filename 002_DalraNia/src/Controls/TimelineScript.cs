@@ -138,10 +138,10 @@ namespace DalraNia.Controls
 
                 // A script may move one frame (1/12 of a second) later only if it stays below the
                 // timeline end and does not reach the next script.
-                MySpriteMenu[2].Visible = Current.Time < TimeLine.MaxFrame / 12 && (Next == null || Next.Time > Current.Time + 1.0 / 12);
+                MySpriteMenu[2].Visible = Current.Time < TimeLine.MaxFrame / 12 && (Next == null || Next.Time > Current.Time + 1);
                 // A script may move earlier only if it is above zero by more than a rounding
                 // margin and does not reach the previous script.
-                MySpriteMenu[3].Visible = Current.Time > 0.001 && (Last == null || Last.Time < Current.Time - 1.0 / 12);
+                MySpriteMenu[3].Visible = Current.Time > 0.001 && (Last == null || Last.Time < Current.Time - 1);
             }
             else
             {
