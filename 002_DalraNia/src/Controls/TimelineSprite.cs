@@ -181,7 +181,7 @@ namespace DalraNia.Controls
             Sprite MovingSprite = this.Sprite;
             Layer OldLayer = MovingSprite.Parent;
             Layer NewLayer = MyMovie.CurrentScene[newParent];
-            LocalChange.Get(MyMovie).Undo.MoveFolderItem(OldLayer, NewLayer, newParent, 0, MovingSprite);
+            LocalChange.Get(MyMovie).Undo.MoveFolderItem(OldLayer, NewLayer, Index, 0, MovingSprite);
             OldLayer.RemoveSprite(MovingSprite);
             MovingSprite.ParentItem = NewLayer;
             // A Sprite moved to another layer always goes to position 0 of that layer.
@@ -412,11 +412,11 @@ namespace DalraNia.Controls
                     }
                 }
                 // IncreaseTime shows only when the selected frame is below TimeLine.MaxFrame / 12
-                // and the next frame is more than 1/12 ahead. DecreaseTime needs Time above 0.001,
-                // which allows for float error at zero, and the previous frame more than 1/12
-                // behind.
-                MySpriteMenu[8].Visible = (!MyLock) && MyUseTimeline != false && Frame.Time < TimeLine.MaxFrame / 12 && (NextFrame == null || NextFrame.Time > Frame.Time + 1.0 / 12);
-                MySpriteMenu[9].Visible = (!MyLock) && MyUseTimeline != false && Frame.Time > 0.001 && (PrevFrame == null || PrevFrame.Time < Frame.Time - 1.0 / 12);
+                // and the next frame is more than one frame ahead. DecreaseTime needs Time above
+                // 0.001, which allows for float error at zero, and the previous frame more than one
+                // frame behind.
+                MySpriteMenu[8].Visible = (!MyLock) && MyUseTimeline != false && Frame.Time < TimeLine.MaxFrame / 12 && (NextFrame == null || NextFrame.Time > Frame.Time + 1);
+                MySpriteMenu[9].Visible = (!MyLock) && MyUseTimeline != false && Frame.Time > 0.001 && (PrevFrame == null || PrevFrame.Time < Frame.Time - 1);
             }
             else
             {
