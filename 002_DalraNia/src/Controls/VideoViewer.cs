@@ -180,6 +180,7 @@ namespace DalraNia.Controls
                 // as already playing.
                 PlayingUrl = null;
                 MyUrl = null;
+                Download = null;
                 MyVideo.Stop();
                 Controls.Remove(MyVideo);
                 MyVideo.Dispose();
