@@ -110,7 +110,7 @@ namespace DalraNia.Exporters
 	        int aviMovieSize = (frameBufferSize + RIFFindexSize) * frameCount + RIFFheaderSize;
             // Fixed length of everything from the "AVI " tag to the movi list; it has to match the
             // header fields written below.
-            int headerSize = 304;
+            int headerSize = 204;
             int riffSize = headerSize + aviMovieSize + AVIindexSize;
 
              ccOut("RIFF");
