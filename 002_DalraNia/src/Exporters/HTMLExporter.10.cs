@@ -62,7 +62,7 @@ namespace DalraNia.Exporters
                 if (i > 0) { Data.Append(","); }
                 // Each name is wrapped in quotes escaped for both string levels, so it appears as
                 // a quoted string literal in the page.
-                Data.Append("\\\"" + MyMovie[i].Name.Replace("\"", "\\\"\\\"") + "\\\"");
+                Data.Append("\\\"" + MyMovie[i].Name.Replace("\"", "\\\\\\\"") + "\\\"");
             }
             Data.Append(");" + ER + "\";" + E);
 
@@ -303,10 +303,9 @@ namespace DalraNia.Exporters
             // passed to handlers.
             Data.Append("B+=\"function " + GetFunctionName("GetEvent") + "(e){if(window.event){return window.event;}else{return e;}}" + ER + "\";" + E);
 
-            // Subtracting 45 before rounding moves each multiple of 90 to the lower end of its
-            // range. 100 gives round(0.61)=1, so 90. 30 gives round(-0.17)=0, so 0. 180 gives
-            // round(1.5)=2, so 180.
-            Data.Append("B+=\"function " + GetFunctionName("ToNinety") + "(Angle){return 90*Math.round((Angle-45)/90);}" + ER + "\";" + E);
+            // Rounding snaps to the nearest multiple of 90, as the editor draws it. 100 gives
+            // round(1.11)=1, so 90. 30 gives round(0.33)=0, so 0. 60 gives round(0.67)=1, so 90.
+            Data.Append("B+=\"function " + GetFunctionName("ToNinety") + "(Angle){return 90*Math.round(Angle/90);}" + ER + "\";" + E);
 
             if (HasState)
             {
