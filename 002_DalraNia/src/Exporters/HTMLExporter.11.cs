@@ -82,7 +82,7 @@ namespace DalraNia.Exporters {
                             // sprites from last to first. Sprites with a Count of 0, with no item
                             // name, or whose name is not in the library are skipped and do not
                             // claim the name.
-                            if (!AddedSprites.ContainsKey(MySprite.ItemName) && MySprite.Count > 0 && !string.IsNullOrEmpty(MySprite.ItemName) && MyMovie.Library.Contains(MySprite.ItemName)) {
+                            if (!string.IsNullOrEmpty(MySprite.ItemName) && !AddedSprites.ContainsKey(MySprite.ItemName) && MySprite.Count > 0 && MyMovie.Library.Contains(MySprite.ItemName)) {
                                 MyLibraryItem = MyMovie.Library[MySprite.ItemName];
                                 AddedSprites[MySprite.ItemName] = true;
                                 switch (MyLibraryItem.Type) {
