@@ -298,7 +298,7 @@ namespace DalraNia.Exporters
 
 			if (HasKeys)
 			{
-				if (MyMovie.UseRelease && !string.IsNullOrEmpty(MyMovie.OnClick))
+				if (MyMovie.UseRelease && !string.IsNullOrEmpty(MyMovie.OnRelease) && !string.IsNullOrEmpty(MyMovie.OnClick))
 				{
 					// focus() gives the body keyboard focus on a click so that the key handlers
 					// receive events.
@@ -311,7 +311,7 @@ namespace DalraNia.Exporters
 			}
 			else
 			{
-				if (MyMovie.UseRelease && !string.IsNullOrEmpty(MyMovie.OnClick))
+				if (MyMovie.UseRelease && !string.IsNullOrEmpty(MyMovie.OnRelease) && !string.IsNullOrEmpty(MyMovie.OnClick))
 				{
 					B.Append(" \"+MouseDown+\"=\\\"var m=" + GetFunctionName("GetMouse") + "(event);var X=m.X,Y=m.Y,MouseButton=" + GetFunctionName("GetButton") + "(event);" + GetMouseButtonFunction("Movie_OnClick", MyMovie.OnClick) + GestureCode + "\\\"");
 				}
