@@ -16,16 +16,16 @@ namespace DalraNia.Exporters
 			// which is why attribute quotes appear as \\\" here. E ends a JavaScript statement,
 			// and ER is appended inside each string after the markup.
 			StringBuilder B = new StringBuilder();
-			// Counts the shape templates emitted by this call. Each new shape gets its own
-			// JavaScript variable S1, S2 and so on, so the number must grow by one for every
-			// template written and must never be reused within this call.
+			// Numbers the shape templates, continuing after those already registered in
+			// MySourceIds, including ones written by nested calls. Each new shape gets its own
+			// JavaScript variable S1, S2 and so on, so the number must grow for every
+			// template written and must never be reused.
 			int MostShapes = 0;
 			bool HasForm = false;
 			// Maps an option group name to the content of its checked option, or null when none is
 			// checked. Filled by non-native grouped options and turned into one hidden input per
 			// group after the layers of a scene are written. It is declared outside the scene
-			// loop, so entries from earlier scenes are still present when later scenes are
-			// written.
+			// loop and emptied after each scene's group inputs are written.
 			Dictionary<string, string> CheckGroups = new Dictionary<string, string>();
 			// Runs once per scene. The scene index C goes into every element id, so the same
 			// sprite position in two scenes still gets distinct ids.
@@ -936,10 +936,10 @@ namespace DalraNia.Exporters
 													}
 													else
 													{
-														// This branch and the one on line 754 do not clear
-														// the hidden value when the box is unchecked, unlike
-														// the focus-aware branches.
-														Item = Item + " \"+MouseUp+\"=\\\"C" + C + "L" + L + "S" + S + "Checked=!C" + C + "L" + L + "S" + S + "Checked;var Hidden=" + GetFunctionName("GetElement") + "('C" + C + "L" + L + "S" + S + "Hidden');if(C" + C + "L" + L + "S" + S + "Checked){Hidden.value=Hidden.alt;this.src=" + Tools.AttEncode(MouseChecked) + ";}else{this.src=" + Tools.AttEncode(Hidden) + ";}" + GetButtonFunction(MySprite.ItemName + "_OnChange", IC.OnChange, true) + "\\\"";
+														// This branch and the one below clear the hidden
+														// value when the box is unchecked, like the
+														// focus-aware branches.
+														Item = Item + " \"+MouseUp+\"=\\\"C" + C + "L" + L + "S" + S + "Checked=!C" + C + "L" + L + "S" + S + "Checked;var Hidden=" + GetFunctionName("GetElement") + "('C" + C + "L" + L + "S" + S + "Hidden');if(C" + C + "L" + L + "S" + S + "Checked){Hidden.value=Hidden.alt;this.src=" + Tools.AttEncode(MouseChecked) + ";}else{Hidden.value='';this.src=" + Tools.AttEncode(Hidden) + ";}" + GetButtonFunction(MySprite.ItemName + "_OnChange", IC.OnChange, true) + "\\\"";
 													}
 												}
 												else if (IC.UseFocus)
@@ -948,7 +948,7 @@ namespace DalraNia.Exporters
 												}
 												else
 												{
-													Item = Item + " \"+MouseUp+\"=\\\"C" + C + "L" + L + "S" + S + "Checked=!C" + C + "L" + L + "S" + S + "Checked;var Hidden=" + GetFunctionName("GetElement") + "('C" + C + "L" + L + "S" + S + "Hidden');if(C" + C + "L" + L + "S" + S + "Checked){Hidden.value=Hidden.alt;this.src=" + Tools.AttEncode(Checked) + ";}else{this.src=" + Tools.AttEncode(Mouse) + ";}" + GetButtonFunction(MySprite.ItemName + "_OnChange", IC.OnChange, true) + "\\\"";
+													Item = Item + " \"+MouseUp+\"=\\\"C" + C + "L" + L + "S" + S + "Checked=!C" + C + "L" + L + "S" + S + "Checked;var Hidden=" + GetFunctionName("GetElement") + "('C" + C + "L" + L + "S" + S + "Hidden');if(C" + C + "L" + L + "S" + S + "Checked){Hidden.value=Hidden.alt;this.src=" + Tools.AttEncode(Checked) + ";}else{Hidden.value='';this.src=" + Tools.AttEncode(Mouse) + ";}" + GetButtonFunction(MySprite.ItemName + "_OnChange", IC.OnChange, true) + "\\\"";
 												}
 												if (IC.UseFocus)
 												{
@@ -1114,7 +1114,7 @@ namespace DalraNia.Exporters
 									{
 										Timeline T = (Timeline)LI;
 										// A nested timeline is written by calling this method
-										// again with the prefix "C{C}L{L}S{S}". Every element id
+										// again with the prefix ParentId + "C{C}L{L}S{S}". Every element id
 										// inside it starts with the parent sprite's position, for
 										// example C0L2S1C0L0S0. A timeline with no scenes writes
 										// nothing.
@@ -1123,7 +1123,7 @@ namespace DalraNia.Exporters
 											// The style, image and shape maps are passed down, so
 											// shapes already written in the parent can be reused
 											// inside the nested timeline.
-											B.Append(GetSceneHolderBody(T.TimelineData, "C" + C + "L" + L + "S" + S, RepeatStyle, RepeatButtons, RepeatCheckboxes, MySourceIds, ImageDetails, App, E, ER));
+											B.Append(GetSceneHolderBody(T.TimelineData, ParentId + "C" + C + "L" + L + "S" + S, RepeatStyle, RepeatButtons, RepeatCheckboxes, MySourceIds, ImageDetails, App, E, ER));
 										}
 									}
 									else if (LI.Type == LibraryItemTypes.Page)
@@ -1167,7 +1167,7 @@ namespace DalraNia.Exporters
 										}
 										if (!IsDone)
 										{
-											MostShapes++;
+											MostShapes = Math.Max(MostShapes, MySourceIds.Count) + 1;
 											B.Append("var S" + MostShapes + "=\"\";" + E);
 											Shape OS = (Shape)LI;
 											B.Append("if(IE>-1&&IE<9){" + E);
@@ -1353,7 +1353,7 @@ namespace DalraNia.Exporters
 										}
 										if (!IsDone)
 										{
-											MostShapes++;
+											MostShapes = Math.Max(MostShapes, MySourceIds.Count) + 1;
 											B.Append("var S" + MostShapes + "=\"\";" + E);
 											Shapes MultiShape = (Shapes)LI;
 											B.Append("if(IE>-1&&IE<9){" + E);
@@ -1550,6 +1550,7 @@ namespace DalraNia.Exporters
 					{
 						B.Append("B+=\"<input id=\\\"" + ParentId + "C" + C + Tools.AttEncode(E1.Current.Key) + "Hidden\\\" name=\\\"" + Tools.AttEncode(E1.Current.Key) + "\\\" type=\\\"hidden\\\" value=\\\"" + Tools.AttEncode(E1.Current.Value) + "\\\" />" + ER + "\";" + E);
 					}
+					CheckGroups.Clear();
 				}
 				if (ParentId == null)
 				{
