@@ -39,7 +39,7 @@ namespace DalraNia.Exporters {
                         if(MySprite.Count > 0 && !string.IsNullOrEmpty(MySprite.ItemName) && MyMovie.Library.Contains(MySprite.ItemName)) {
                             ILibraryItem MyItem = MyMovie.Library[MySprite.ItemName];
                             if(MyItem.Type == LibraryItemTypes.Timeline) {
-                                B.Append(GetElements(((Timeline)MyItem).TimelineData, "C" + C + "L" + L + "S" + S));
+                                B.Append(GetElements(((Timeline)MyItem).TimelineData, ParentId + "C" + C + "L" + L + "S" + S));
                             } else if(MyItem.Type != LibraryItemTypes.Sound && MyItem.Type != LibraryItemTypes.SoundLink) {
                                 B.Append(ParentId + "C" + C + "L" + L + "S" + S + "=" + GetFunctionName("GetElement") + "(\\\"" + ParentId + "C" + C + "L" + L + "S" + S + "\\\");");
                             }
