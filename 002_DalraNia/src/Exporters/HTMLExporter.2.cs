@@ -311,11 +311,11 @@ namespace DalraNia.Exporters {
                             {
                                 MySprite = MyScene[l][s];
 
-                                if (MySprite.Count > 0)
+                                if ((MySprite.Count > 0) && (!String.IsNullOrEmpty(MySprite.ItemName)) && (MyMovie.Library.Contains(MySprite.ItemName)))
                                 {
                                     ILibraryItem MyItem = MyMovie.Library[MySprite.ItemName];
 
-                                    if ((MyItem.Type == LibraryItemTypes.Sound) || (MyItem.Type == LibraryItemTypes.SoundLink))
+                                    if ((MyItem != null) && ((MyItem.Type == LibraryItemTypes.Sound) || (MyItem.Type == LibraryItemTypes.SoundLink)))
                                     {
                                         // Every frame of a sound sprite becomes one cue at that
                                         // frame's time: play, looped or not, or stop.
