@@ -172,12 +172,12 @@ namespace DalraNia.Exporters
             return Ret;
         }
         /// <summary>
-        /// The inner cast truncates toward zero before scaling, so 200 gives 90 * (int)1.72 = 90,
-        /// and 100 gives 0.
+        /// The inner cast truncates toward zero before scaling, so 200 gives 90 * (int)2.72 = 180,
+        /// and 100 gives 90.
         /// </summary>
         private static int ToNinety(double Angle)
         {
-            return (int)(90 * (int)((Angle - 45) / 90));
+            return (int)(90 * (int)((Angle + 45) / 90));
         }
     }
 }
