@@ -72,8 +72,8 @@ namespace DalraNia.Exporters
             SB.Append("B+=\"var r=new XMLHttpRequest();if(Url==null){r.open('GET',MF+'Sound_'+Sound+'.mp3',true);}else{r.open('GET',Url,true);}r.responseType='arraybuffer';r.onload=function(){" + GetVariableName("AudioContext") + ".decodeAudioData(r.response, function(buffer){" + GetFunctionName("SoundLoaded") + "(Sound);Details.Buffer=buffer;Details.Gain=" + GetVariableName("AudioContext") + ".createGain();}, null);};r.send();}" + ER + "\";" + E);
 
             // Timer>0 is the guard that stops LoaderIndex from being counted twice for one sound;
-            // it stays set after clearing, so this relies on the cleared timer not firing again.
-            SB.Append("B+=\"function " + GetFunctionName("SoundLoaded") + "(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Timer>0){window.clearTimeout(Details.Timer);" + GetVariableName("LoaderIndex") + "++;}}" + ER + "\";" + E);
+            // it is reset to 0 once the sound has been counted.
+            SB.Append("B+=\"function " + GetFunctionName("SoundLoaded") + "(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Timer>0){window.clearTimeout(Details.Timer);Details.Timer=0;" + GetVariableName("LoaderIndex") + "++;}}" + ER + "\";" + E);
 
             // Any playing source is stopped first, since a buffer source can be started only once
             // and a new one is made per play. Pause is reset so a later resume starts from the new
@@ -83,19 +83,18 @@ namespace DalraNia.Exporters
             // Pause is the elapsed seconds since Start, wrapped by the buffer length so a looping
             // sound resumes inside the clip: 7.5 s elapsed on a 3 s buffer gives 1.5. The
             // duration>0 test keeps an empty buffer from looping forever.
-            SB.Append("B+=\"function SoundPause(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Source!=null){Details.Source.stop(0);Details.Source=null;}var End=new Date();Details.Pause=(End.getTime()-Details.Start.getTime())/1000;while(Details.Pause>Details.Buffer.duration&&Details.Buffer.duration>0){Details.Pause-=Details.Buffer.duration;}}" + ER + "\";" + E);
+            SB.Append("B+=\"function SoundPause(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Source!=null){Details.Loop=Details.Source.loop;Details.Source.stop(0);Details.Source=null;}var End=new Date();Details.Pause=(End.getTime()-Details.Start.getTime())/1000;while(Details.Pause>Details.Buffer.duration&&Details.Buffer.duration>0){Details.Pause-=Details.Buffer.duration;}}" + ER + "\";" + E);
             // Start is moved back by Pause seconds so a later pause measures from the clip's real
-            // origin; setSeconds takes whole seconds, so a fractional Pause is cut. Loop is kept
-            // only when a source still exists, which SoundPause always clears first, so a resume
-            // after a pause plays once.
-            SB.Append("B+=\"function SoundResume(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);var Loop=false;if(Details.Source!=null){Loop=Details.Source.loop;Details.Source.stop(0);};Details.Source=" + GetVariableName("AudioContext") + ".createBufferSource();Details.Source.buffer=Details.Buffer;Details.Source.connect(Details.Gain);Details.Gain.connect(" + GetVariableName("AudioContext") + ".destination);Details.Source.loop=Loop;Details.Source.start(0,Details.Pause);Details.Start=new Date();Details.Start.setSeconds(Details.Start.getSeconds()-Details.Pause);Details.Pause=0;}" + ER + "\";" + E);
+            // origin. Loop is taken from a source that still exists, or else from the flag that
+            // SoundPause saved when it cleared the source.
+            SB.Append("B+=\"function SoundResume(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);var Loop=Details.Loop==true;Details.Loop=false;if(Details.Source!=null){Loop=Details.Source.loop;Details.Source.stop(0);};Details.Source=" + GetVariableName("AudioContext") + ".createBufferSource();Details.Source.buffer=Details.Buffer;Details.Source.connect(Details.Gain);Details.Gain.connect(" + GetVariableName("AudioContext") + ".destination);Details.Source.loop=Loop;Details.Source.start(0,Details.Pause);Details.Start=new Date(new Date().getTime()-Details.Pause*1000);Details.Pause=0;}" + ER + "\";" + E);
 
             SB.Append("}else if(HasAudio){" + E);
 
-            SB.Append("B+=\"function " + GetFunctionName("LoadSound") + "(Sound,Url,Wait){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);Details.Timer=window.setTimeout(\\\"" + GetFunctionName("SoundLoaded") + "('\\\"+Sound+\\\"');\\\",Wait);if(Details.Element.addEventListener){Details.Element.addEventListener('loadeddata',new function(){" + GetFunctionName("SoundLoaded") + "(Sound);},false);Details.Element.addEventListener('error',new function(){" + GetFunctionName("SoundLoaded") + "(Sound);},false);}" +
+            SB.Append("B+=\"function " + GetFunctionName("LoadSound") + "(Sound,Url,Wait){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);Details.Timer=window.setTimeout(\\\"" + GetFunctionName("SoundLoaded") + "('\\\"+Sound+\\\"');\\\",Wait);if(Details.Element.addEventListener){Details.Element.addEventListener('loadeddata',function(){" + GetFunctionName("SoundLoaded") + "(Sound);},false);Details.Element.addEventListener('error',function(){" + GetFunctionName("SoundLoaded") + "(Sound);},false);}" +
                                           "if(Url==null){Details.Element.src=MF+'Sound_'+Sound+'.mp3';}else{Details.Element.src=Url;}}" + ER + "\";" + E);
 
-            SB.Append("B+=\"function " + GetFunctionName("SoundLoaded") + "(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Timer>0){window.clearTimeout(Details.Timer);" + GetVariableName("LoaderIndex") + "++;if(Details.Element.removeEventListener){Details.Element.removeEventListener('loadeddata'," + GetFunctionName("SoundLoaded") + ",false);Details.Element.removeEventListener('error'," + GetFunctionName("SoundLoaded") + ",false);}}};" + ER + "\";" + E);
+            SB.Append("B+=\"function " + GetFunctionName("SoundLoaded") + "(Sound){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Timer>0){window.clearTimeout(Details.Timer);Details.Timer=0;" + GetVariableName("LoaderIndex") + "++;if(Details.Element.removeEventListener){Details.Element.removeEventListener('loadeddata'," + GetFunctionName("SoundLoaded") + ",false);Details.Element.removeEventListener('error'," + GetFunctionName("SoundLoaded") + ",false);}}};" + ER + "\";" + E);
             // Where the element has no loop property, looping is emulated by restarting on the
             // ended event. Setting currentTime can throw before data is loaded, which is ignored.
             SB.Append("B+=\"function SoundPlay(Sound,Loop){var Details=" + GetFunctionName("GetAudioObject") + "(Sound);if(Details.Element.loop!=undefined){Details.Element.loop=Loop;}else{" +
