@@ -483,6 +483,10 @@ namespace DalraNia.Exporters
                                                     {
                                                         b.Append(",0");
                                                     }
+                                                    else if (o1.RotateDivision == 360)
+                                                    {
+                                                        b.Append(",0");
+                                                    }
                                                     else if (o1.RotateDivision == 0)
                                                     {
                                                         if (f0.Rotations == 0)
