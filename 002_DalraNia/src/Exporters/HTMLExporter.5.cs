@@ -242,6 +242,8 @@ namespace DalraNia.Exporters
 													if (MyItem.Type==LibraryItemTypes.TextBox && ((TextBox)MyItem).Scroll==true)
 													{
 														Content.Append(",0"); // No rotation for scrolling text!
+													} else if (MyItem.RotateDivision==360) {
+														Content.Append(",0");
 													} else if (MyItem.RotateDivision==0) {
 														// With no extra turns, the angle tweens straight to
 														// the normalised EndAngle. Otherwise whole turns are
