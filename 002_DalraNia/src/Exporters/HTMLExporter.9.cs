@@ -77,7 +77,7 @@ namespace DalraNia.Exporters
 							{
 								// The nested call receives this sprite's own id as its prefix, and
 								// it appends to the same ObjectList through ref.
-								CSSBuilder.Append(GetStyles(((Timeline)MyItem).TimelineData,"C"+S.ToString()+"L"+L.ToString()+"S"+I.ToString(),StylesAdded,RepeatStyle,ref ObjectList,ImageFolderName,E,ER));
+								CSSBuilder.Append(GetStyles(((Timeline)MyItem).TimelineData,ParentId+"C"+S.ToString()+"L"+L.ToString()+"S"+I.ToString(),StylesAdded,RepeatStyle,ref ObjectList,ImageFolderName,E,ER));
 							}
 							else if(MyItem.Type==LibraryItemTypes.Text)
 							{
