@@ -65,8 +65,8 @@ namespace DalraNia.Exporters
 		{
 			if (m_Data != null && m_Data.NumSamples > 0)
 			{
-				// Integer division, so 16-bit audio gives 1 and 8-bit gives 0.
-				int size = m_Fmt.BitsPerSample / 16;
+				// Sample width relative to 16 bits, so 16-bit audio gives 1 and 8-bit gives 0.5.
+				double size = m_Fmt.BitsPerSample / 16.0;
 				int skip = 30;
 
 				short samp = m_Data[0];
@@ -86,11 +86,10 @@ namespace DalraNia.Exporters
                 Canvas.Smooth();
 
                 Canvas.DrawLine(IconColors.BluePen, 0, yOffset / 2, totalWidth, yOffset / 2);
-				// Samples per pixel column. When this is below 2, skip / 2 is 0 and the loop step
-				// stops advancing.
+				// Samples per pixel column. When this is below 2, the loop step falls back to 1.
 				skip = m_Data.NumSamples / totalWidth;
 
-				for (int i = 0; i < m_Data.NumSamples; i += skip / 2)
+				for (int i = 0; i < m_Data.NumSamples; i += Math.Max(1, skip / 2))
 				{
 					samp = m_Data[i];
 					// Maps -32768..32767 onto 0..yOffset, so 0 lands at the middle line.
@@ -112,7 +111,7 @@ namespace DalraNia.Exporters
 			List<int> Ret = new List<int>();
 			if (m_Data != null && m_Data.NumSamples > 0)
 			{
-				int size = m_Fmt.BitsPerSample / 16;
+				double size = m_Fmt.BitsPerSample / 16.0;
 				int skip = 30;
 
 				short samp = m_Data[0];
@@ -124,7 +123,7 @@ namespace DalraNia.Exporters
 				int totalWidth = 600 / 2;
 				skip = m_Data.NumSamples / totalWidth;
 
-				for (int i = 0; i < m_Data.NumSamples; i += skip / 2)
+				for (int i = 0; i < m_Data.NumSamples; i += Math.Max(1, skip / 2))
 				{
 					samp = m_Data[i];
 					int yy = ((samp + 32768) * yOffset) / 65536;
@@ -142,18 +141,18 @@ namespace DalraNia.Exporters
 			List<int> Ret = new List<int>();
 			if (m_Data != null && m_Data.NumSamples > 0)
 			{
-				int size = m_Fmt.BitsPerSample / 16;
+				double size = m_Fmt.BitsPerSample / 16.0;
 				int skip = 30;
 
 				short samp = m_Data[0];
 				int yOffset = 200;
 
 				Seconds = (double)m_Data.NumSamples / (m_Fmt.SamplesPerSec * m_Fmt.Channels * size);
-				// 100 columns per second, so a clip shorter than 5 ms rounds to zero width.
-				int totalWidth = (int)Math.Round(Seconds * 100);
+				// 100 columns per second, with at least one column for a very short clip.
+				int totalWidth = Math.Max(1, (int)Math.Round(Seconds * 100));
 				skip = m_Data.NumSamples / totalWidth;
 
-				for (int i = 0; i < m_Data.NumSamples; i += skip / 2)
+				for (int i = 0; i < m_Data.NumSamples; i += Math.Max(1, skip / 2))
 				{
 					samp = m_Data[i];
 					int yy = ((samp + 32768) * yOffset) / 65536;
@@ -258,9 +257,8 @@ namespace DalraNia.Exporters
 				BinaryReader br = new BinaryReader(inFS);
 
 				m_DataSize = br.ReadUInt32();
-				// Sample data is assumed to start at byte 40, right after the data size field of a
-				// plain 44-byte header.
-				inFS.Seek(40, SeekOrigin.Begin);
+				// Sample data starts right after the data size field, wherever the fmt chunk ended.
+				inFS.Seek(0, SeekOrigin.Current);
 				long available = Math.Max(0L, inFS.Length - inFS.Position);
 				// The sample count is capped by the bytes actually left in the file, so a
 				// truncated file still gives an array that fits.
