@@ -464,6 +464,7 @@ namespace DalraNia.Forms
 
         protected override void Dispose(bool disposing)
         {
+            Tools.OnFocusChanged -= Tools_OnFocusChanged;
             MyDrawViewer.Dispose();
             LocalChange.DrawingUndo.Clear();
             if (MyTrace != null)
