@@ -91,9 +91,12 @@ namespace DalraNia.Forms {
 			MyGridColor.OnChanged+=MyGridColor_OnChanged;
 			AddDefaultDialogButton(DialogButtonTypes.Close);
 			SetInnerSize(new System.Drawing.Size(300,LM.GetFormHeight(300)));
-			// Subscribes to a static event, so the handler holds a reference to this window while
-			// the event exists.
+			// Subscribes to a static event, so the handler holds a reference to this window until
+			// the window is disposed.
 			ZalneMex.Utilities.Art.OnInterfaceSizeChanged+=new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged);
+			Disposed+=delegate(object sender,EventArgs e) {
+				ZalneMex.Utilities.Art.OnInterfaceSizeChanged-=new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged);
+			};
 		}
 		void Art_OnInterfaceSizeChanged() {
 			SetInnerSize(new System.Drawing.Size(300,LM.GetFormHeight(300)));
