@@ -518,6 +518,13 @@ namespace DalraNia.Forms
 
 			Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
 			DalreTo.OnLanguageChanged += DalreTo_OnLanguageChanged;
+			Disposed += Export_Disposed;
+		}
+
+		void Export_Disposed(object sender, EventArgs e)
+		{
+			Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+			DalreTo.OnLanguageChanged -= DalreTo_OnLanguageChanged;
 		}
 
 
