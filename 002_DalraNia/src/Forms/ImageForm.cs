@@ -364,7 +364,14 @@ namespace DalraNia.Forms
 				{
 					SoftwareSettings.SetString("LastSaveDir",Path.GetDirectoryName(SaveDialog.FileName));
 					SoftwareSettings.Save();
-					FinalImage.Save(SaveDialog.FileName);
+					try
+					{
+						FinalImage.Save(SaveDialog.FileName);
+					}
+					catch(Exception e)
+					{
+						MessageForm.Show(this,Lang.Get("ErrorSaveImage") + "\r\n\r\n" + e.Message,Lang.Get("Image"),"Image",MessageBoxButtons.OK);
+					}
 				}
 			}
 		}
