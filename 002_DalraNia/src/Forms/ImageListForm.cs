@@ -63,6 +63,12 @@ namespace DalraNia.Forms
       this.LoadMax(true);
 
       ZalneMex.Utilities.Art.OnInterfaceSizeChanged += new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged);
+      this.Disposed += new EventHandler(ImageListForm_Disposed);
+    }
+
+    private void ImageListForm_Disposed(object sender, EventArgs e)
+    {
+      ZalneMex.Utilities.Art.OnInterfaceSizeChanged -= new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged);
     }
 
     private void Art_OnInterfaceSizeChanged()
