@@ -45,7 +45,9 @@ namespace DalraNia.Forms
     public void SetLoader(DalraNia.Animation.Movie NewMovie, DalraNia.Animation.Loader NewLoader, System.Drawing.Color NewMovieBackColor)
     {
       MyMovie = NewMovie;
+      MyLoader.OnChanged -= new ZalneMex.VObject(MyLoader_OnChanged);
       MyLoader = NewLoader;
+      MyLoader.OnChanged += new ZalneMex.VObject(MyLoader_OnChanged);
       MyMovieBackColor = NewMovieBackColor;
       MyMovieBackBrush.Dispose();
       MyMovieBackBrush = new RenderBrush(NewMovieBackColor);
