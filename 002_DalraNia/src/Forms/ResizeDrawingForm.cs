@@ -41,7 +41,7 @@ namespace DalraNia.Forms {
 
    // The limit is how many times the drawing fits into the scene, clamped to 4 to 20, then used as
    // a percent: a 100 px drawing in an 800 px scene allows 800%.
-   int max = Math.Min(NewMovie.Width/bounds.Width, NewMovie.Height/bounds.Height);
+   int max = Math.Min(NewMovie.Width/Math.Max(1, bounds.Width), NewMovie.Height/Math.Max(1, bounds.Height));
    if (max<4) max=4;
    if (max>20) max=20;
    MyWidth.Max = max*100;
@@ -66,7 +66,7 @@ namespace DalraNia.Forms {
    Rectangle bounds = NewImage.GetBounds();
 
    // Unlike SetMovie, the constructor has no upper clamp of 20.
-   int max = Math.Min(NewMovie.Width/bounds.Width, NewMovie.Height/bounds.Height);
+   int max = Math.Min(NewMovie.Width/Math.Max(1, bounds.Width), NewMovie.Height/Math.Max(1, bounds.Height));
    if (max<4) max=4;
 
    this.Controls.Add(MyWidth);
