@@ -27,6 +27,7 @@ namespace DalraNia.Forms
         PropertyInteger MyHeight = new ZalneMex.Controls.PropertyInteger();
         object[] InitialWidth;
         object[] InitialHeight;
+        ITimelineFrame[] InitialFrames;
         LayoutManager LM = new ZalneMex.Utilities.LayoutManager();
 
         /// <summary>
@@ -67,9 +68,9 @@ namespace DalraNia.Forms
         {
             MyMovie = NewMovie;
             ITimelineFrame[] Frames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
-            // Index i here must match index i of GetSelectedFrames in the change handlers; if the
-            // selection changes while the dialog is open, the arrays and frames can differ in
-            // length.
+            // The captured frames are kept with their starting values, so index i in the change
+            // handlers always refers to the same frame even if the selection changes.
+            InitialFrames = Frames;
             InitialWidth = new object[Frames.Length];
             InitialHeight = new object[Frames.Length];
             for (int i = 0; i < Frames.Length; i++)
@@ -92,6 +93,7 @@ namespace DalraNia.Forms
             MyMovie = NewMovie;
             Icon = ZalneMex.Utilities.ImageManager.GetIconFromImage("ResizeMovie");
             ITimelineFrame[] Frames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+            InitialFrames = Frames;
             InitialWidth = new object[Frames.Length];
             InitialHeight = new object[Frames.Length];
             for (int i = 0; i < Frames.Length; i++)
@@ -155,7 +157,7 @@ namespace DalraNia.Forms
             // change.
             DalreTo.StartRender();
             Rendering = false;
-            ITimelineFrame[] Frames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+            ITimelineFrame[] Frames = InitialFrames;
 
             // The undo record always holds the starting zoom, so undo returns frames to their
             // state from before the dialog, not to the previous slider step.
@@ -184,7 +186,7 @@ namespace DalraNia.Forms
         {
             DalreTo.StartRender();
             Rendering = false; 
-            ITimelineFrame[] Frames = LocalChange.Get(MyMovie).GetSelectedFrames(true);
+            ITimelineFrame[] Frames = InitialFrames;
 
             LocalChange.Get(MyMovie).Undo.ChangeTwoProperties(Frames, "ZoomX", InitialWidth, "ZoomY", InitialHeight);
 
