@@ -21,6 +21,7 @@ namespace DalraNia.SVG
     private double MyStartOpacity = 1;
     private double MyEndOpacity = 1;
     private double MyAngle;
+    private bool MyOwnAngle;
 
     //UPDATED VIA LINK
     private string MyLink;
@@ -44,14 +45,15 @@ namespace DalraNia.SVG
 
     /// <summary>
     /// Copies colours and opacities from the linked gradient after resolving that gradient's own
-    /// link first. A radial source leaves the angle unchanged. MyLink is cleared afterwards, so
-    /// later calls do nothing.
+    /// link first. A radial source leaves the angle unchanged. MyLink is cleared before that, so
+    /// later calls, and a cycle back to this gradient, do nothing.
     /// </summary>
     public void UpdateLink(SVGStyleSheet SS)
     {
       if (!string.IsNullOrEmpty(MyLink))
       {
         ISVGObject link = SS.GetObject(MyLink);
+        MyLink = null;
         if (link != null && link.Type == SVGObjectTypes.LinearGradient)
         {
           SVGLinearGradient linlink = (SVGLinearGradient)link;
@@ -60,7 +62,10 @@ namespace DalraNia.SVG
           this.MyEndColor = linlink.EndColor;
           this.MyStartOpacity = linlink.StartOpacity;
           this.MyEndOpacity = linlink.EndOpacity;
-          this.MyAngle = linlink.Angle;
+          if (!MyOwnAngle)
+          {
+            this.MyAngle = linlink.Angle;
+          }
         }
         else if (link != null && link.Type == SVGObjectTypes.RadialGradient)
         {
@@ -133,6 +138,7 @@ namespace DalraNia.SVG
       if (useang)
       {
         MyAngle = GetAng(x2 - x1, y2 - y1);
+        MyOwnAngle = true;
       }
 
       XmlNode n = Node.FirstChild;
