@@ -489,6 +489,8 @@ namespace DalraNia.SVG {
 
 			double CurX = 0;
 			double CurY = 0;
+			double StartX = 0;
+			double StartY = 0;
 			List<DrawingLine> MyLines = new List<DrawingLine>();
 			bool Closed = false;
 
@@ -509,6 +511,9 @@ namespace DalraNia.SVG {
 							MyLines = new List<DrawingLine>();
 							Closed = true;
 						}
+						CurX = StartX;
+						CurY = StartY;
+						LastP = new PointF((float)CurX, (float)CurY);
 						break;
 					case SVGElementTypes.Move:
 						if(MyLines.Count > 0) {
@@ -518,9 +523,9 @@ namespace DalraNia.SVG {
 								}
 							}
 							if(!Closed) {
-								// An earlier subpath with any fill colour, fill opacity or fill
+								// An earlier subpath with a visible fill colour or a fill
 								// reference is kept as a shape so that it can be filled.
-								if(Style.FillOpacity > 0 || Style.Fill.A > 0 || !string.IsNullOrEmpty(Style.FillId)) {
+								if(Style.FillOpacity > 0 && Style.Fill.A > 0 || !string.IsNullOrEmpty(Style.FillId)) {
 									Closed = true;
 								}
 							}
@@ -542,6 +547,8 @@ namespace DalraNia.SVG {
 								CurX = SME[0].X;
 								CurY = SME[0].Y;
 							}
+							StartX = CurX;
+							StartY = CurY;
 
 							for(int j = 1; j < SME.Count; j++) {
 								if(MyElement.Relative) {
@@ -969,7 +976,7 @@ namespace DalraNia.SVG {
 			if(Quality > 50) {
 				return Guess - (Guess - HQ) * ((Quality - 50) / 50);
 			} else {
-				return Guess + (LQ - Guess) * (Quality / 50);
+				return Guess + (LQ - Guess) * ((50 - Quality) / 50);
 			}
 		}
 
@@ -1040,7 +1047,7 @@ namespace DalraNia.SVG {
 		private void AddArc(List<DrawingLine> MyLines, ConvertState State, ref double X, ref double Y, ArcPart Arc, PointF Center, float StartAngle, float SweepAngle, int Quality) {
 			if(Arc.RX > Arc.RY - 1 && Arc.RX < Arc.RY + 1) {
 				StartAngle = (StartAngle + (float)Arc.Rotation) / 180 * (float)Math.PI;
-				SweepAngle = (SweepAngle + (float)Arc.Rotation) / 180 * (float)Math.PI;
+				SweepAngle = SweepAngle / 180 * (float)Math.PI;
 				double EndAngle = StartAngle + SweepAngle;
 				PointF[] NextP = new PointF[3];
 				double MidAngle = 0;
@@ -1109,7 +1116,7 @@ namespace DalraNia.SVG {
 
 		/// <summary>
 		/// Needs at least two points. The first pair becomes a straight line, then each next pair
-		/// is a control point and an end point of a curved line. When the count is even, the last
+		/// is a control point and an end point of a curved line. When the count is odd, the last
 		/// point is left over and joined with a straight line.
 		/// </summary>
 		private void AddPointCurve(List<DrawingLine> MyLines, List<PointF> NewPoints) {
@@ -1124,7 +1131,7 @@ namespace DalraNia.SVG {
 					PY = NewPoints[N + 1].Y;
 				}
 			}
-			if(NewPoints.Count > 0 && NewPoints.Count % 2 == 0) {
+			if(NewPoints.Count > 0 && NewPoints.Count % 2 == 1) {
 				MyLines.Add(new DrawingLine(new PointF((float)PX, (float)PY), NewPoints[NewPoints.Count - 1]));
 				PX = NewPoints[NewPoints.Count - 1].X;
 				PY = NewPoints[NewPoints.Count - 1].Y;
