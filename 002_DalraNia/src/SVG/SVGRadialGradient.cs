@@ -40,14 +40,15 @@ namespace DalraNia.SVG
         }
         /// <summary>
         /// Resolves the href against the style sheet. The linked gradient is resolved first so
-        /// chains copy final values. MyLink is cleared afterwards so each gradient resolves at most
-        /// once; this also ends a cycle after one pass.
+        /// chains copy final values. MyLink is cleared before recursing so each gradient resolves at
+        /// most once; this also ends a cycle after one pass.
         /// </summary>
         public void UpdateLink(SVGStyleSheet SS)
         {
             if (!string.IsNullOrEmpty(MyLink))
             {
                 ISVGObject Object = SS.GetObject(MyLink);
+                MyLink = null;
                 if (Object != null && Object.Type == SVGObjectTypes.RadialGradient)
                 {
                     SVGRadialGradient LinearGradient = (SVGRadialGradient)Object;
