@@ -172,11 +172,12 @@ namespace DalraNia.Scripting.Blocks
 			string IndentText = "";
 			for (var loop = 0; loop < Indent; loop++)
 				IndentText += "\t";
-			// Assumes both try and catch bodies exist. A try with only finally throws here because
-			// IfCatch is null.
-			Results = IndentText + "try{\r\n" + IfTry.ToString(Indent) + IndentText + "catch" + CatchBracket + "{\r\n" + IfCatch.ToString(Indent);
+			// The catch section is printed only when present, since a try may have only finally.
+			Results = IndentText + "try{\r\n" + IfTry.ToString(Indent);
+			if (IfCatch != null)
+				Results += IndentText + "}catch" + CatchBracket + "{\r\n" + IfCatch.ToString(Indent);
 			if (IfFinally != null)
-				Results += IndentText + "}catch (Exception err) {  Tools.WriteLine(err); \r\n" + IfFinally.ToString(Indent);
+				Results += IndentText + "}finally{\r\n" + IfFinally.ToString(Indent);
 			Results += IndentText + "}\r\n";
 			return Results;
 		}
