@@ -110,8 +110,8 @@ namespace DalraNia.Scripting.Blocks
             return Result;
         }
         /// <summary>
-        /// Blocks arriving at Position 2 advance to 3 and are then also passed on at 3, so one call
-        /// can enter both branches.
+        /// A block arriving at Position 2 is added and advances to 3; later blocks are passed on at 3,
+        /// so one call enters only one branch.
         /// </summary>
         public override Nest AddBlock(Nest NewBlock)
         {
@@ -120,7 +120,7 @@ namespace DalraNia.Scripting.Blocks
                 CurrentExpression = CurrentExpression.AddBlock(NewBlock);
                 Position++;
             }
-            if(Position == 3)
+            else if(Position == 3)
             {
                 CurrentExpression = CurrentExpression.AddBlock(NewBlock);
             }
