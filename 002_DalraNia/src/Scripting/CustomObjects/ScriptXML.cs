@@ -47,6 +47,7 @@ namespace DalraNia.Scripting.CustomObjects
         public void Open(string NewUrl)
         {
             MyUrl = NewUrl;
+            MyStatus = 200;
             XmlDocument doc = new XmlDocument();
             // No resolver, so external entities and DTDs are not fetched while parsing.
             doc.XmlResolver = null;
