@@ -561,9 +561,11 @@ namespace DalraNia.Scripting
                             // The index goes through GetInt, so a non-numeric index becomes 0.
                             int ArrayIndex = GetInt(Expression((Blocks.Nest)Next, RB));
                             Holding = Holding.GetValue(ArrayIndex);
+                            if (Holding == null)
+                                Holding = engine.global.undefined;
                             Parent = new ElementParent(BaseObject,ArrayIndex);
-                            // GetValue may return null for an index it does not hold. Null is
-                            // passed on without being initialised.
+                            // GetValue may return null for an index it does not hold. Such a
+                            // null is replaced by undefined.
                             if(Holding != null)
                                 Holding.initialise(RB);
                             
@@ -649,7 +651,7 @@ namespace DalraNia.Scripting
                         // becomes an Int32. "2.5" gives 2.5 and "7" gives 7. A value beyond Int32,
                         // such as "3000000000", throws, and the literal becomes NaN.
                         if (SE.Value.IndexOf('.') >= 0)
-                            SO.SetValue(Convert.ToDouble(SE.Value));
+                            SO.SetValue(Convert.ToDouble(SE.Value, System.Globalization.CultureInfo.InvariantCulture));
                         else
                             SO.SetValue(Convert.ToInt32(SE.Value));
                     }
@@ -1276,6 +1278,9 @@ namespace DalraNia.Scripting
                             {
                                 FlowBroken = true;
                             }
+                            break;
+                        case FlowTypes.Return:
+                            FlowBroken = true;
                             break;
                     }
 
