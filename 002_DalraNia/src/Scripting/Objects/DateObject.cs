@@ -97,9 +97,9 @@ namespace DalraNia.Scripting.Objects
 				// script error that names the input text.
 				DateTime Date = DateTime.Parse(Evaluate.GetString(x));
 				DateTime dateUTC = Date.ToUniversalTime();
-				// This epoch has an unspecified kind, so ToUniversalTime treats it as local time.
+				// This epoch is built with the UTC kind, so it is not shifted by the local zone.
 				// The result is a double of milliseconds and keeps fractions.
-				DateTime dateUTC2 = new DateTime(1970,1,1).ToUniversalTime();
+				DateTime dateUTC2 = new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
 				return new NumberObject((double)((TimeSpan)(dateUTC - dateUTC2)).TotalMilliseconds,x.engine);
 			}
 			catch
@@ -141,9 +141,9 @@ namespace DalraNia.Scripting.Objects
 		[Declared]
 		public ScriptObject getTime()
 		{
-			DateTime dateUTC = (DateTime)this.GetValue();
-			DateTime dateUTC2 = new DateTime(1970,1,1).ToUniversalTime();
-			// The stored value is subtracted without UTC conversion, and the result is rounded to
+			DateTime dateUTC = ((DateTime)this.GetValue()).ToUniversalTime();
+			DateTime dateUTC2 = new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
+			// The stored value is converted to UTC before subtracting, and the result is rounded to
 			// whole milliseconds.
 			return new NumberObject(Math.Round((double)((TimeSpan)(dateUTC - dateUTC2)).TotalMilliseconds),this.engine);
 		}
@@ -277,14 +277,20 @@ namespace DalraNia.Scripting.Objects
 			// The value starts at the epoch's tick count, so a non-number argument leaves the date
 			// at the epoch. Convert.ToInt64 rounds fractional milliseconds to the nearest integer,
 			// ties to even.
-			long newVal = new DateTime(1970,1,1).ToUniversalTime().Ticks;
+			long newVal = new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc).Ticks;
 
 			if(time is NumberObject)
 				newVal += Convert.ToInt64(time.GetValue()) * TimeSpan.TicksPerMillisecond;
 
-			this.SetValue(new DateTime(newVal));
+			this.SetValue(new DateTime(newVal,DateTimeKind.Utc).ToLocalTime());
 
 			return this;
+		}
+
+		[Declared]
+		public ScriptObject setMilliseconds(ScriptObject ms)
+		{
+			return setMillieconds(ms);
 		}
 
 		[Declared]
@@ -310,7 +316,7 @@ namespace DalraNia.Scripting.Objects
 		public ScriptObject setUTCMilliseconds(ScriptObject ms)
 		{
 			// Components are read from the UTC view of the value, and the rebuilt DateTime holds
-			// those UTC components with an unspecified kind.
+			// those UTC components as UTC before it is stored as local time.
 			DateTime d = ((DateTime)this.GetValue()).ToUniversalTime();
 
 			int iMill;
@@ -320,7 +326,7 @@ namespace DalraNia.Scripting.Objects
 			else
 				iMill = Evaluate.GetInt(ms);
 
-			this.SetValue(new DateTime(d.Year,d.Month,d.Day,d.Hour,d.Minute,d.Second,iMill));
+			this.SetValue(new DateTime(d.Year,d.Month,d.Day,d.Hour,d.Minute,d.Second,iMill,DateTimeKind.Utc).ToLocalTime());
 
 			return this;
 		}
@@ -368,7 +374,7 @@ namespace DalraNia.Scripting.Objects
 			else
 				iMill = Evaluate.GetInt(ms);
 
-			this.SetValue(new DateTime(d.Year,d.Month,d.Day,d.Hour,d.Minute,iSec,iMill));
+			this.SetValue(new DateTime(d.Year,d.Month,d.Day,d.Hour,d.Minute,iSec,iMill,DateTimeKind.Utc).ToLocalTime());
 
 			return this;
 		}
@@ -426,7 +432,7 @@ namespace DalraNia.Scripting.Objects
 			else
 				iMill = Evaluate.GetInt(ms);
 
-			this.SetValue(new DateTime(d.Year,d.Month,d.Day,d.Hour,iMin,iSec,iMill));
+			this.SetValue(new DateTime(d.Year,d.Month,d.Day,d.Hour,iMin,iSec,iMill,DateTimeKind.Utc).ToLocalTime());
 
 			return this;
 		}
@@ -496,7 +502,7 @@ namespace DalraNia.Scripting.Objects
 			else
 				iMill = Evaluate.GetInt(ms);
 
-			this.SetValue(new DateTime(d.Year,d.Month,d.Day,iHour,iMin,iSec,iMill));
+			this.SetValue(new DateTime(d.Year,d.Month,d.Day,iHour,iMin,iSec,iMill,DateTimeKind.Utc).ToLocalTime());
 
 			return this;
 		}
@@ -564,7 +570,7 @@ namespace DalraNia.Scripting.Objects
 			else
 				iDate = Evaluate.GetInt(date);
 
-			this.SetValue(new DateTime(iYear,iMonth,iDate,d.Hour,d.Minute,d.Second,d.Millisecond));
+			this.SetValue(new DateTime(iYear,iMonth,iDate,d.Hour,d.Minute,d.Second,d.Millisecond,DateTimeKind.Utc).ToLocalTime());
 
 			return this;
 		}
@@ -612,7 +618,7 @@ namespace DalraNia.Scripting.Objects
 			else
 				iDate = Evaluate.GetInt(date);
 
-			this.SetValue(new DateTime(d.Year,iMonth,iDate,d.Hour,d.Minute,d.Second,d.Millisecond));
+			this.SetValue(new DateTime(d.Year,iMonth,iDate,d.Hour,d.Minute,d.Second,d.Millisecond,DateTimeKind.Utc).ToLocalTime());
 
 			return this;
 		}
@@ -648,7 +654,7 @@ namespace DalraNia.Scripting.Objects
 			else
 				iDate = Evaluate.GetInt(date);
 
-			this.SetValue(new DateTime(d.Year,d.Month,iDate,d.Hour,d.Minute,d.Second,d.Millisecond));
+			this.SetValue(new DateTime(d.Year,d.Month,iDate,d.Hour,d.Minute,d.Second,d.Millisecond,DateTimeKind.Utc).ToLocalTime());
 
 			return this;
 		}
