@@ -152,7 +152,13 @@ namespace DalraNia.Scripting.Objects
 		{
 			if(MyValue.GetType().IsArray)
 			{
-				((Array)MyValue).SetValue(NewValue,index);
+				object val = Evaluate.FromScriptObject(NewValue);
+				Type elemT = MyValue.GetType().GetElementType();
+
+				if(val != null && !elemT.IsInstanceOfType(val))
+					val = Convert.ChangeType(val,elemT);
+
+				((Array)MyValue).SetValue(val,index);
 			}
 			else
 				throw new Scripting.Objects.Errors.ErrorException(new Scripting.Objects.Errors.ErrorObject(new ZalneMex.Languages.LangText("~ErrorBadArray"),this.engine));
@@ -407,7 +413,7 @@ namespace DalraNia.Scripting.Objects
 		[Declared]
 		public ScriptObject isPrototypeOf(ScriptObject Val)
 		{
-			return new BooleanObject(Val.className == Val.className,this.engine);
+			return new BooleanObject(Val.className == this.className,this.engine);
 		}
 
 		[Declared]
