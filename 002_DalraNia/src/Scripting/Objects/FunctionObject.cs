@@ -127,8 +127,8 @@ namespace DalraNia.Scripting.Objects
 					PS += ",";
 				}
 			}
-			PS.Replace(" ", "");
-			PS.Replace(",,", ",");
+			PS = PS.Replace(" ", "");
+			PS = PS.Replace(",,", ",");
 			ParamString = PS;
 			// Split always yields at least one entry, so an empty parameter list gives Parameters
 			// = {""} and Length 1.
@@ -543,8 +543,8 @@ namespace DalraNia.Scripting.Objects
 				if (Parameters[Parameters.Length - 1].ParameterType.IsArray)
 				{
 					// The rest count is arguments minus the fixed slots before the array; with
-					// fewer arguments than fixed slots it is negative and the allocation throws.
-					int NewLength = argArray.Length - Args.Length + 1 + ParameterOffset;
+					// fewer arguments than fixed slots it is clamped to an empty array.
+					int NewLength = Math.Max(0, argArray.Length - Args.Length + 1 + ParameterOffset);
 					ScriptObject[] SubArray = new ScriptObject[NewLength];
 					DebugSubArray = "\t Sub: " + SubArray.Length + "\r\n";
 					for (int j = 0; j < SubArray.Length; j++)
