@@ -90,7 +90,7 @@ namespace DalraNia.Scripting.Objects
 			}
     
 			int val = 0;
-			int multiply = 1;
+			long multiply = 1;
 			int digit = 0;
 			// Digits are read right to left with a growing place value, e.g. "1F" radix 16 is 15*1
 			// + 1*16 = 31. Any character that is not a valid digit in the radix throws instead of
@@ -108,7 +108,7 @@ namespace DalraNia.Scripting.Objects
 					try
 					{
 						// On int overflow the result becomes signed Infinity instead of wrapping.
-						val = checked(val + multiply * digit);
+						val = checked((int)(val + multiply * digit));
 					}
 					catch(Exception E)
 					{
@@ -122,13 +122,14 @@ namespace DalraNia.Scripting.Objects
 							return new NumberObject(double.PositiveInfinity, engine);
 						}
 					}
-					multiply *= radix;
+					multiply = Math.Min(multiply * radix, (long)int.MaxValue + 1);
 				}
 				else
 				{
 					throw(new ErrorException(new ErrorObject(new LangText ("~ErrorInvalidInteger," + input), engine)));
 				}
 			}
+			if (input.Length == 0) return engine.global.NaN;
 			if (neg)
 			{
 				return new NumberObject(-val, engine);
@@ -145,7 +146,7 @@ namespace DalraNia.Scripting.Objects
 			}
 			try 
 			{
-				return new NumberObject(Convert.ToDouble(Evaluate.GetString(x)), engine);
+				return new NumberObject(Convert.ToDouble(Evaluate.GetString(x), System.Globalization.CultureInfo.InvariantCulture), engine);
 			}
 			catch (Exception E)
 			{
@@ -166,6 +167,10 @@ namespace DalraNia.Scripting.Objects
 			{
 				return new BooleanObject(Single.IsNaN((Single)Value), engine);
 			}
+			else if (Value is Double)
+			{
+				return new BooleanObject(Double.IsNaN((Double)Value), engine);
+			}
 			else if (Value is Int32)
 			{
 				return new BooleanObject(false, engine);
@@ -184,6 +189,14 @@ namespace DalraNia.Scripting.Objects
 			if (Value is Single)
 			{
 				if (Single.IsInfinity((Single)Value) || Single.IsNaN((Single)Value))
+				{
+					return new BooleanObject(false, engine);
+				}
+				return new BooleanObject(true, engine);
+			}
+			else if (Value is Double)
+			{
+				if (Double.IsInfinity((Double)Value) || Double.IsNaN((Double)Value))
 				{
 					return new BooleanObject(false, engine);
 				}
@@ -233,7 +246,7 @@ namespace DalraNia.Scripting.Objects
 					AsciiOfString <= 122) // a-z
 					Unescaped = false;
             
-				if(Unescaped) NewURI += System.Uri.HexEscape( OldURI[i]);
+				if(Unescaped) NewURI += EscapeChar( OldURI[i]);
 				else NewURI += OldURI[i].ToString();
 			}
 
@@ -301,7 +314,7 @@ namespace DalraNia.Scripting.Objects
 					Unescaped = false;
             
 				if(Unescaped) 
-					NewURIComponent += System.Uri.HexEscape( OldURIComponent[i]);
+					NewURIComponent += EscapeChar( OldURIComponent[i]);
 				else 
 					NewURIComponent += OldURIComponent[i].ToString();
 			}
@@ -391,6 +404,17 @@ namespace DalraNia.Scripting.Objects
 		public ScriptObject unescape(ScriptObject Val)
 		{
 			return decodeURIComponent(Val);
+		}
+
+		private static string EscapeChar(char c)
+		{
+			if (c <= 255) return System.Uri.HexEscape(c);
+			string s = "";
+			foreach (byte b in System.Text.Encoding.UTF8.GetBytes(new char[] { c }))
+			{
+				s += System.Uri.HexEscape((char)b);
+			}
+			return s;
 		}
 
 	}
