@@ -82,7 +82,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Abs((double)x.GetValue()),engine);
+					return new NumberObject(Math.Abs(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -99,7 +99,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Acos((double)x.GetValue()),engine);
+					return new NumberObject(Math.Acos(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -116,7 +116,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Asin((double)x.GetValue()),engine);
+					return new NumberObject(Math.Asin(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -133,7 +133,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Atan((double)x.GetValue()),engine);
+					return new NumberObject(Math.Atan(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -163,7 +163,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Ceiling((double)x.GetValue()),engine);
+					return new NumberObject(Math.Ceiling(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -180,7 +180,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Cos((double)x.GetValue()),engine);
+					return new NumberObject(Math.Cos(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -197,7 +197,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Exp((double)x.GetValue()),engine);
+					return new NumberObject(Math.Exp(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -217,7 +217,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Floor((double)x.GetValue()),engine);
+					return new NumberObject(Math.Floor(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -234,7 +234,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Log((double)x.GetValue()),engine);
+					return new NumberObject(Math.Log(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -251,7 +251,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Tan((double)x.GetValue()),engine);
+					return new NumberObject(Math.Tan(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -268,7 +268,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Sqrt((double)x.GetValue()),engine);
+					return new NumberObject(Math.Sqrt(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -285,7 +285,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Sin((double)x.GetValue()),engine);
+					return new NumberObject(Math.Sin(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
@@ -306,7 +306,7 @@ namespace DalraNia.Scripting.Objects
 				}
 				else
 				{
-					return new NumberObject(Math.Round((double)x.GetValue()),engine);
+					return new NumberObject(Math.Round(Convert.ToDouble(x.GetValue())),engine);
 				}
 			}
 			return engine.global.undefined;
