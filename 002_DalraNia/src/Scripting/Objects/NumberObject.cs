@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ZalneMex.Languages;
 
 namespace DalraNia.Scripting.Objects
@@ -122,9 +123,9 @@ namespace DalraNia.Scripting.Objects
 					ReturnValue = "NaN";
 				else
 				{
-					// N12 gives twelve decimals with group separators. Trailing zeros and then a
+					// F12 gives twelve decimals with an invariant point and no group separators. Trailing zeros and then a
 					// lone point are trimmed, so 2.0 becomes "2.000000000000" and then "2".
-					ReturnValue = String.Format("{0:N12}",Temp);
+					ReturnValue = String.Format(CultureInfo.InvariantCulture,"{0:F12}",Temp);
 					if (ReturnValue.IndexOf('0') > -1)
 					{
 						while (ReturnValue.EndsWith("0"))
@@ -177,7 +178,10 @@ namespace DalraNia.Scripting.Objects
 					case ElementTypes.Times: //Multiplication Operator
 					{
 						if ((GetValue() is int) && (A.GetValue() is int))
-							ReturnValue = new NumberObject(((int)GetValue()) * Convert.ToInt32(A.GetValue()),engine);
+						{
+							long Product = ((long)(int)GetValue()) * Convert.ToInt32(A.GetValue());
+							ReturnValue = ((Product >= int.MinValue) && (Product <= int.MaxValue)) ? new NumberObject((int)Product,engine) : new NumberObject((double)Product,engine);
+						}
 						else
 							ReturnValue = new NumberObject(Convert.ToDouble(GetValue()) * Convert.ToDouble(A.GetValue()),engine);
 						break;
@@ -236,7 +240,8 @@ namespace DalraNia.Scripting.Objects
 					}
 					case ElementTypes.RightShiftUnsigned: //Shifting: >>>
 					{
-						ReturnValue = new NumberObject(Math.Abs(Convert.ToInt32(GetValue()) >> Convert.ToInt32(A.GetValue())),engine);
+						uint Shifted = ((uint)Convert.ToInt32(GetValue())) >> Convert.ToInt32(A.GetValue());
+						ReturnValue = (Shifted <= int.MaxValue) ? new NumberObject((int)Shifted,engine) : new NumberObject((double)Shifted,engine);
 						break;
 					}
 
