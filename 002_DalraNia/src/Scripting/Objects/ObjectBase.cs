@@ -363,7 +363,7 @@ namespace DalraNia.Scripting.Objects
 			{
 			int Length = Evaluate.GetInt(NewPosition);
 			for (int i = 0; i < NewValue.Length; i++)
-				Items.Insert(Length, NewValue[i]);
+				Items.Insert(Length + i, NewValue[i]);
 			return length;
 			}
 		[Declared]
