@@ -66,9 +66,13 @@ namespace DalraNia.Scripting.Objects
 		{
 			try
 			{
-				// A null receiver targets Global.
-				if (thisArg == null) 
-					P.SetValue(typeof(Global),NewValue,null);
+				// A null receiver targets the engine's global object for the declaring type.
+				if (MyForeign)
+					P.SetValue(Owner,NewValue,null);
+				else if (thisArg == null) 
+					P.SetValue(engine.GetGlobalObject(P.DeclaringType),NewValue,null);
+				else if (thisArg is ForeignObject)
+					P.SetValue(thisArg.GetValue(),NewValue,null);
 				else
 					P.SetValue(thisArg,NewValue,null);
 			}
