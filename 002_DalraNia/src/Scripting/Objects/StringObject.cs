@@ -28,10 +28,11 @@ namespace DalraNia.Scripting.Objects
 		[Declared(DeclaredTypes.Constructor)] public static ScriptObject String(RunBlock RB, ScriptObject NewValue)
 		{
 			string V = null;
-			// Only a string argument is kept; any other value, numbers included, gives a string
-			// with a null value.
+			// A string argument is kept as is; any other defined value is converted to its text.
 			if(NewValue is StringObject)
 				V = (string)NewValue.GetValue();
+			else if(NewValue != null && NewValue.defined)
+				V = Evaluate.GetString(NewValue);
 
 			return new StringObject(V, RB.engine);
 		}
@@ -87,9 +88,9 @@ namespace DalraNia.Scripting.Objects
 		
 		[Declared] public ScriptObject indexOf(ScriptObject searchString, ScriptObject position)
 		{
-			// String.IndexOf throws ArgumentOutOfRangeException when position is negative or past
-			// the end.
-			return new NumberObject(((string)GetValue()).IndexOf(Evaluate.GetString(searchString), Evaluate.GetInt(position)), engine);
+			// The position is clamped to the string bounds, as String.IndexOf throws outside them.
+			int Pos = Math.Max(0, Math.Min(Evaluate.GetInt(position), ((string)GetValue()).Length));
+			return new NumberObject(((string)GetValue()).IndexOf(Evaluate.GetString(searchString), Pos), engine);
 		}
 
 		[Declared] public ScriptObject lastIndexOf(ScriptObject searchString, ScriptObject position)
@@ -150,7 +151,7 @@ namespace DalraNia.Scripting.Objects
 		[Declared] public ScriptObject replace(ScriptObject searchValue, ScriptObject ReplaceValue)
 		{
 			// Prepare the regular expression search
-			string MyResult = null;
+			string MyResult = "";
 			string MyString = (string)GetValue();
 
 			if(searchValue.className == "RegExp")
@@ -186,14 +187,16 @@ namespace DalraNia.Scripting.Objects
 							
 						if(ReplaceValue.className == "Function")
 						{
-							// The callback receives every match array, then this match's index,
-							// then the source string, e.g. 2 matches give 4 arguments.
-							ScriptObject[] MyParams = new ScriptObject[2 + Length];
-							for(int j = 0; j < Evaluate.GetInt(MyArrayResult.length); j++)
-								MyParams[j] = MyArrayResult.GetValue(j);
+							// The callback receives this match and its groups, then this match's
+							// index, then the source string, e.g. 1 group gives 4 arguments.
+							ArrayObject MyMatch = (ArrayObject)MyArrayResult.GetValue(i);
+							int MatchLength = Evaluate.GetInt(MyMatch.length);
+							ScriptObject[] MyParams = new ScriptObject[2 + MatchLength];
+							for(int j = 0; j < MatchLength; j++)
+								MyParams[j] = MyMatch.GetValue(j);
 
-							MyParams[Length] = ((ArrayObject)MyArrayResult.GetValue(i)).getSubValue("index", null);
-							MyParams[Length+1] = this;
+							MyParams[MatchLength] = MyMatch.getSubValue("index", null);
+							MyParams[MatchLength+1] = this;
 
 							MyResult += ((FunctionObject)ReplaceValue).apply(null, MyParams).ToString();
 						}
@@ -265,8 +268,15 @@ namespace DalraNia.Scripting.Objects
 						else
 							MyResult += ReplaceValue.ToString();
 						// Skipping the full search text avoids overlapping finds; an empty search
-						// text never advances and loops forever.
-						MyLastFind = MyNewFind + MyFindString.Length;
+						// text steps over one character each time.
+						if(MyFindString.Length == 0)
+						{
+							if(MyNewFind < MyString.Length)
+								MyResult += MyString[MyNewFind];
+							MyLastFind = MyNewFind + 1;
+						}
+						else
+							MyLastFind = MyNewFind + MyFindString.Length;
 					}
 				} while(MyLastFind < MyString.Length);
 				return new StringObject(MyResult, engine);
@@ -425,8 +435,9 @@ namespace DalraNia.Scripting.Objects
 				if(Length == 0)
 				{
 					RE.GlobalValue = OldGlobal;
-					// With no regex match the string itself is returned, not an array holding it.
-					return this;
+					// With no regex match an array holding the whole string is returned.
+					Result.push(new StringObject(MyString, engine));
+					return Result;
 				}
 
 				int LastStart = 0;
@@ -455,12 +466,12 @@ namespace DalraNia.Scripting.Objects
 				string MyFindString = separator.ToString();
 				do
 				{
-					NewSearch = MyString.IndexOf(MyFindString, LastSearch);
+					NewSearch = MyString.IndexOf(MyFindString, MyFindString.Length == 0 ? Math.Min(LastSearch + 1, MyString.Length) : LastSearch);
 					if(NewSearch < 0)
 					{
 						NewSearch = MyString.Length;
 						// Empty pieces are dropped, so "a,,b" split on "," gives "a","b"; an empty
-						// separator never advances and loops forever.
+						// separator splits the string into single characters.
 						if(NewSearch - LastSearch > 0)
 							if(Splits < MyLimit & MyLimit >= 0 || MyLimit == -1)
 							{
@@ -492,10 +503,10 @@ namespace DalraNia.Scripting.Objects
 			int EndRange = Evaluate.GetInt(end, MyLength);
 		
 			if(StartRange < 0)
-				StartRange = MyLength - StartRange;
+				StartRange = MyLength + StartRange;
 
 			if(EndRange < 0)
-				EndRange = MyLength - EndRange;
+				EndRange = MyLength + EndRange;
 
 			if(StartRange < 0) StartRange = 0;
 			if(EndRange < 0) EndRange = 0;
@@ -558,12 +569,11 @@ namespace DalraNia.Scripting.Objects
 					R = new StringObject(this.ToString() + A.ToString(), engine);
 					return R;
 				case ElementTypes.CompareNotEquals :
-					// Casting the other value to string throws InvalidCastException when it holds
-					// a non-string value.
-					R = new BooleanObject((string)GetValue() != (string)A.GetValue(), engine);
+					// A non-string other value counts as unequal.
+					R = new BooleanObject((string)GetValue() != (A.GetValue() as string), engine);
 					break;
 				case ElementTypes.CompareEquals :
-					R = new BooleanObject((string)GetValue() == (string)A.GetValue(), engine);
+					R = new BooleanObject((string)GetValue() == (A.GetValue() as string), engine);
 					break;
 			
 				default :
