@@ -259,10 +259,10 @@ namespace DalraNia.Scripting
                                         Hack.Append('\\');
                                         break;
                                     case 'u':
-                                        if (ExpressionText.Length > Index + 2)
+                                        if (ExpressionText.Length > Index + 4)
                                         {
-                                            Hack.Append(GetUnicode(ExpressionText[Index + 1].ToString() + ExpressionText[Index + 2]));
-                                            Index += 2;
+                                            Hack.Append(GetUnicode(ExpressionText.Substring(Index + 1, 4)));
+                                            Index += 4;
                                         }
                                         break;
                                     default:
@@ -293,10 +293,11 @@ namespace DalraNia.Scripting
                             }
                             break;
                         case InCode.Comment:
-                            // A line comment ends on the line-feed character, but that character
-                            // is consumed here, so no LineFeed element is emitted for that line.
+                            // A line comment ends on the line-feed character, which is handed
+                            // back to None so a LineFeed element is emitted for that line.
                             if (Ch == '\r' || Ch == '\n')
                             {
+                                Index--;
                                 Scanning = InCode.None;
                             }
                             break;
@@ -324,6 +325,11 @@ namespace DalraNia.Scripting
                         Error.Append(new LangText("~ErrorUnexpected," + Hack));
                     }
                 }
+            }
+
+            if (Error.Length == 0 && (Scanning == InCode.Quote || Scanning == InCode.MultiComment))
+            {
+                Error.Append(new LangText("~ErrorUnexpected," + (Scanning == InCode.Quote ? (IsDoubleQuote ? "\"" : "'") : "/*")));
             }
 
             if (Error.Length == 0)
