@@ -172,6 +172,14 @@ namespace DalraNia.Scripting
 						}			
 						break;
 					case HasVariableTypes.Property :
+						if(Variables.ContainsKey(VariableName))
+						{
+							return (ScriptObject)Variables[VariableName];
+						}
+						else if(Parent != null && Parent.HasRunVariableName(VariableName, false) != HasVariableTypes.None)
+						{
+							return Parent[VariableName];
+						}
 						return BlockDef.GetFunction(VariableName);
 					case HasVariableTypes.None :
 						ZalneMex.Tools.WriteLine("Search failed to find variable '" + VariableName + "'.");
