@@ -106,13 +106,14 @@ namespace DalraNia.VectorDrawing
 
             PointF P=new PointF(0,0);
 
-            // Divides by slopes, so vertical or horizontal chords give infinities or NaN. The
-            // distance check above only excludes points that lie on one line.
-            float t1 = x1 / x2;
-            float t2 = y1 / y2;
+            // Circumcentre computed relative to A. The distance check above excludes points that
+            // lie on one line, so the determinant d is not zero.
+            double bx = x2, by = x1, cx = x2 + y2, cy = x1 + y1;
+            double d = 2 * (bx * cy - by * cx);
+            double b2 = bx * bx + by * by, c2 = cx * cx + cy * cy;
 
-            P.X = (t1 * t2 * (A.Y - C.Y) + t2 * (A.X + B.X) - t1 * (B.X + C.X)) / (2 * (t2 - t1));
-            P.Y = -1*(P.X - (A.X + B.X) / 2) / t1 + (A.Y + B.Y) / 2;
+            P.X = (float)(A.X + (cy * b2 - by * c2) / d);
+            P.Y = (float)(A.Y + (bx * c2 - cx * b2) / d);
 
             return P;
         }
