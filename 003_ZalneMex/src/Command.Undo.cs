@@ -21,7 +21,7 @@ namespace ZalneMex
       }
 
     /// <summary>
-    /// Clear disposes the disposable old values of every entry before emptying the list. It then
+    /// Clear disposes the disposable old values that no live list holds before emptying the list. It then
     /// reports that neither undo nor redo is possible.
     /// </summary>
     public void Clear()
@@ -33,7 +33,7 @@ namespace ZalneMex
         TempUI = MyItems[I];
         for (int C = 0; C < TempUI.OldValue.Length; ++C)
           {
-          if (TempUI.OldValue[C] is IDisposable) ((IDisposable)TempUI.OldValue[C]).Dispose();
+          if (TempUI.OldValue[C] is IDisposable && TempUI.Type != UndoType.AddItem && TempUI.Type != UndoType.MoveItem && TempUI.Type != UndoType.MoveFolderItem) ((IDisposable)TempUI.OldValue[C]).Dispose();
           }
         }
       MyItems.Clear();
@@ -53,15 +53,15 @@ namespace ZalneMex
       {
       UndoItem TempUI = null;
       // Recording a new change discards every entry after the current position, which removes the
-      // redo tail. Disposable old values in those entries are disposed, because nothing can reach
-      // them any more.
+      // redo tail. Disposable old values in those entries that no live list holds are disposed,
+      // because nothing can reach them any more.
       while (MyItems.Count > CurrentPosition + 1)
         {
         TempUI = MyItems[CurrentPosition + 1];
         Tools.WriteLine("Remove " + TempUI);
         for (int C = 0; C < TempUI.OldValue.Length; ++C)
           {
-          if (TempUI.OldValue[C] is IDisposable) 
+          if (TempUI.OldValue[C] is IDisposable && TempUI.Type != UndoType.AddItem && TempUI.Type != UndoType.MoveItem && TempUI.Type != UndoType.MoveFolderItem) 
             {
             ((IDisposable)TempUI.OldValue[C]).Dispose();
             Tools.WriteLine("Dispose " + TempUI.OldValue[C]);
@@ -143,7 +143,7 @@ namespace ZalneMex
 
     public void ChangeProperty(Object NewOwner, String NewProperty)
       {
-      if (CurrentPosition > -1)
+      if (CurrentPosition > -1 && CurrentPosition == MyItems.Count - 1)
         {
         UndoItem TempUI = MyItems[CurrentPosition];
         // Consecutive changes to the same owners and property merge into the newest entry, which
@@ -162,7 +162,7 @@ namespace ZalneMex
 
     public void ChangeIndexProperty(Object NewOwner, int Index, String NewProperty)
       {
-      if (CurrentPosition > -1)
+      if (CurrentPosition > -1 && CurrentPosition == MyItems.Count - 1)
         {
         UndoItem TempUI = MyItems[CurrentPosition];
         // Indexed changes merge the same way, but only when the index matches too. The index is
@@ -191,7 +191,7 @@ namespace ZalneMex
 
     public void ChangeProperty(Object[] NewOwner, String NewProperty)
       {
-      if (CurrentPosition > -1)
+      if (CurrentPosition > -1 && CurrentPosition == MyItems.Count - 1)
         {
         UndoItem TempUI = MyItems[CurrentPosition];
         if (MatchObjects(TempUI.Owner, NewOwner) && TempUI.Property == NewProperty) return;
@@ -206,7 +206,7 @@ namespace ZalneMex
 
     public void ChangeTwoProperties(Object NewOwner, String NewProperty, String NewProperty2)
       {
-      if (CurrentPosition > -1)
+      if (CurrentPosition > -1 && CurrentPosition == MyItems.Count - 1)
         {
         UndoItem TempUI = MyItems[CurrentPosition];
         if (MatchObjects(TempUI.Owner, new Object[] { NewOwner }) && TempUI.Property == NewProperty && TempUI.Property2 == NewProperty2) return;
@@ -223,7 +223,7 @@ namespace ZalneMex
 
     public void ChangeTwoProperties(Object[] NewOwner, String NewProperty, String NewProperty2)
       {
-      if (CurrentPosition > -1)
+      if (CurrentPosition > -1 && CurrentPosition == MyItems.Count - 1)
         {
         UndoItem TempUI = MyItems[CurrentPosition];
         if (MatchObjects(TempUI.Owner, NewOwner) && TempUI.Property == NewProperty && TempUI.Property2 == NewProperty2) return;
@@ -240,7 +240,7 @@ namespace ZalneMex
 
     public void ChangeTwoProperties(Object[] NewOwner, String NewProperty, Object[] NewOldValue, String NewProperty2, Object[] NewOldValue2)
       {
-      if (CurrentPosition > -1)
+      if (CurrentPosition > -1 && CurrentPosition == MyItems.Count - 1)
         {
         UndoItem TempUI = MyItems[CurrentPosition];
         // The caller supplies the old values here, so they are not read from the owners. The merge
@@ -313,7 +313,7 @@ namespace ZalneMex
       for (int C = 0; C < Owners.Length; ++C)
         {
         // The property is looked up on each owner's own type, and null owners are skipped.
-        if (Owners[C] != null) Owners[C].GetType().GetProperty(Property).SetValue(Owners[C], Values[C], null);
+        if (Owners[C] != null && Owners[C].GetType().GetProperty(Property) != null) Owners[C].GetType().GetProperty(Property).SetValue(Owners[C], Values[C], null);
         }
       }
 
