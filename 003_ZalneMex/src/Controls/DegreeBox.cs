@@ -125,9 +125,9 @@ namespace ZalneMex.Controls
         {
             if (Pressed)
             {
-                // The centre of the wheel is taken from the whole control, so on a wide control it
-                // lies to the right of the drawn circle.
-                int AX = (Width - 1) / 2, AY = (Height - 1) / 2;
+                // The centre of the wheel is taken from the drawn square, whose side is the height
+                // less one, as in OnRender.
+                int AX = (Height - 2) / 2, AY = (Height - 2) / 2;
                 double dist = Math.Sqrt((AX - e.X) * (AX - e.X) + (AY - e.Y) * (AY - e.Y));
                 // Points within 30% of the radius from the centre are ignored, where a one-pixel
                 // move would swing the angle wildly.
