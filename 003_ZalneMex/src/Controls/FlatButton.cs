@@ -238,11 +238,12 @@ namespace ZalneMex.Controls
             {
                 renderFormHostControl.Rendering = false;
             }
+            var wasPressed = this.Pressed;
             this.Pressed = false;
             base.Invalidate();
-            // Click fires even after a drag or when the pointer is released outside the button;
-            // nothing here checks the position.
-            if (this.cl != null)
+            // Click does not fire after a drag, but does when the pointer is released outside the
+            // button; nothing here checks the position.
+            if (wasPressed && this.cl != null)
             {
                 this.cl(this);
             }
