@@ -19,6 +19,7 @@ namespace ZalneMex.Controls
         IScrollControl
     {
         List<NestItem> MyItems = new List<NestItem>();
+        private bool ToggleClosed = false;
         public event VNestItem OnShow;
         public event VNestItem OnFocusItem;
         public event VNestItem OnClickItem;
@@ -42,6 +43,7 @@ namespace ZalneMex.Controls
         public void ToggleChosen(string Start, string End, bool Choose)
         {
             bool MakeDecision = false;
+            ToggleClosed = false;
             for (int i = 0; i < MyItems.Count; i++)
             {
                 if ((string)MyItems[i].Text == Start || (string)MyItems[i].Text == End)
@@ -54,7 +56,11 @@ namespace ZalneMex.Controls
                         return;
                 }
                 if (MyItems[i].Count > 0)
+                {
                     ToggleChosenFolder(MyItems[i], Start, End, Choose, ref MakeDecision);
+                    if (ToggleClosed)
+                        return;
+                }
                 else
                 {
                     if (MakeDecision)
@@ -65,7 +71,7 @@ namespace ZalneMex.Controls
 
         /// <summary>
         /// Recursive part of ToggleChosen. When it returns early because the range closed, the
-        /// caller keeps looping with Inside false, so later leaves are left alone.
+        /// callers stop walking as well.
         /// </summary>
         private void ToggleChosenFolder(NestItem I, string Start, string End, bool Choose, ref bool Inside)
         {
@@ -75,10 +81,17 @@ namespace ZalneMex.Controls
                 {
                     Inside = !Inside;
                     if (Inside == false)
+                    {
+                        ToggleClosed = true;
                         return;
+                    }
                 }
                 if (I[i].Count > 0)
+                {
                     ToggleChosenFolder(I[i], Start, End, Choose, ref Inside);
+                    if (ToggleClosed)
+                        return;
+                }
                 else
                 {
                     if (Inside)
