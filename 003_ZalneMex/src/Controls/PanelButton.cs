@@ -54,6 +54,7 @@ namespace ZalneMex.Controls {
     }
     public override void Dispose() {
       DalreTo.OnLanguageChanged-=OnLanguageChanged;
+      StopTimer();
       base.Dispose();
     }
     void OnLanguageChanged() {
