@@ -142,6 +142,8 @@ namespace ZalneMex.Controls {
 
     public override void Dispose() {
       if (MyTimer != null) { MyTimer.Dispose(); MyTimer = null; }
+      DalreTo.OnLanguageChanged -= new VEmpty(this.DalreTo_OnLanguageChanged);
+      Art.OnInterfaceSizeChanged -= new VEmpty(this.Art_OnInterfaceSizeChanged);
       base.Dispose();
     }
 
@@ -149,11 +151,11 @@ namespace ZalneMex.Controls {
 
     private void MyTextBox_LostFocus(object sender) {
       MyMore.ForceFocus = false;
-      if (Value != MyValue) {
+      if (MyValue != Value) {
         MyValue = Value;
-        // OnChanged is raised only while focused and within Min..Max, so out-of-range text never
-        // raises it.
-        if (MyChanged != null) if (MyTextBox.Focused && MyValue >= Min && MyValue <= Max) MyChanged(this);
+        // OnChanged is raised only within Min..Max; the unfocused read of Value has already
+        // clamped the text.
+        if (MyChanged != null) if (MyValue >= Min && MyValue <= Max) MyChanged(this);
       }
     }
 
