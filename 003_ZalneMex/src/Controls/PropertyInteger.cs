@@ -129,15 +129,17 @@ namespace ZalneMex.Controls {
                 MyTimer.Dispose();
                 MyTimer = null;
             }
+            DalreTo.OnLanguageChanged -= DalreTo_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
             base.Dispose();
         }
         private void MyTextBox_LostFocus(object sender) {
             MyMore.ForceFocus = false;
-            if (Value != MyValue) {
+            if (MyValue != Value) {
                 MyValue = Value;
-                // Fires only while the box still has focus and the value is in range, so leaving
-                // the box with text out of range raises no event.
-                if (OnChanged != null && MyTextBox.Focused && MyValue >= Min && MyValue <= Max) {
+                // Fires only while the value is in range; the unfocused read of Value has already
+                // clamped the text.
+                if (OnChanged != null && MyValue >= Min && MyValue <= Max) {
                     OnChanged(this);
                 }
             }
