@@ -18,6 +18,7 @@ namespace ZalneMex.Controls {
     TextBoxPlus MyTextX = new TextBoxPlus();
     TextBoxPlus MyTextY = new TextBoxPlus();
     private PixelSize MyValue;
+    private bool MySettingText;
     private VObject OnChangedEvent;
     public event VObject OnChanged {
       add {
@@ -98,6 +99,11 @@ namespace ZalneMex.Controls {
       MyName.Refresh();
       Invalidate();
     }
+    public override void Dispose() {
+      DalreTo.OnLanguageChanged -= OnLanguageChanged;
+      Art.OnInterfaceSizeChanged -= OnArtInterfaceSizeChanged;
+      base.Dispose();
+    }
     public LangText Name {
       get { return MyName.Text; }
       set { MyName.Text = value; }
@@ -116,6 +122,9 @@ namespace ZalneMex.Controls {
      }
 
     void OnTextChanged(object sender) {
+      if (MySettingText) {
+        return;
+      }
       if (Value != MyValue) {
         MyValue = Value;
         if (OnChangedEvent != null && MyValue.X >= Min && MyValue.X <= Max && MyValue.Y >= Min && MyValue.Y <= Max) {
@@ -162,8 +171,13 @@ namespace ZalneMex.Controls {
       set {
         if (MyValue != value) {
           MyValue = value;
-          MyTextX.Text = ToMoney(value.X);
-          MyTextY.Text = ToMoney(value.Y);
+          MySettingText = true;
+          try {
+            MyTextX.Text = ToMoney(value.X);
+            MyTextY.Text = ToMoney(value.Y);
+          } finally {
+            MySettingText = false;
+          }
           Invalidate();
         }
       }
