@@ -147,7 +147,7 @@ namespace ZalneMex.Controls
             {
                 // In hold mode Return flips the held value on release, not on press.
                 if(Hold)
-                    this.MyHoldValue = !HoldValue;
+                    this.HoldValue = !HoldValue;
                 else
                     this.Pressed = false;
 
