@@ -63,7 +63,7 @@ namespace ZalneMex.Controls
                 //Cursor is low, go down
                 this.vScrollBar1.Value = Bounds.Bottom - this.Box.Height;
             }
-            else if (Bounds.Bottom - this.vScrollBar1.Value < 0)
+            else if (Bounds.Top - this.vScrollBar1.Value < 0)
             {
                 //Cursor is high, go up
                 this.vScrollBar1.Value = Bounds.Top;
