@@ -101,6 +101,7 @@ namespace ZalneMex.Controls
 				if (MyMaximum != value)
 				{
 					MyMaximum = value;
+					if (MyValue > MyMaximum) Value = MyMaximum;
 					Invalidate();
 				}
 			}
