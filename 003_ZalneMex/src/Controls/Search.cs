@@ -127,7 +127,7 @@ namespace ZalneMex.Controls {
             // match and skips the query; this shortcut exists only when the previous and next
             // buttons were created.
             if ((MyNext != null) && (MyLastSearchText == MyText.Text)) {
-                MyNext_Click(MyNext);
+                if (MyTotal > 0) MyNext_Click(MyNext);
                 return;
             }
 
