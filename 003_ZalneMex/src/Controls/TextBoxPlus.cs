@@ -842,7 +842,7 @@ namespace ZalneMex.Controls
         else if (AllowClear && !ReadOnly && Enabled && (Focused || MyOver) && Text.Length > 0)
         {
           // This hit rectangle must match the button drawn in OnRender.
-          int ClearSize = (int)(Art.PropertySmallHeight * 0.5F);
+          int ClearSize = (int)(Art.PropertyMediumHeight * 0.5F);
           Rectangle ClearRect = new Rectangle(Width - ClearSize - ClearSize / 2, ClearSize / 2, ClearSize, ClearSize);
           if (Height < Art.PropertyMediumHeight)
             ClearRect = new Rectangle(Width - ClearSize - ClearSize / 2, (Height - ClearSize) / 2, ClearSize, ClearSize);
@@ -877,11 +877,11 @@ namespace ZalneMex.Controls
         MyPressedClear = false;
         if (MyOverClear)
         {
-          Text = "";
+          SetText("", true);
           MyOverClear = false;
           Cursor = RenderCursor.IBeam;
           // AddedText is set so that AddHistory records the emptied text as an undoable step after
-          // the Text setter has reset the history.
+          // the earlier text.
           AddedText = true;
           AddHistory();
           if (TextChanged != null) TextChanged(this);
@@ -988,7 +988,7 @@ namespace ZalneMex.Controls
       if (Line < 0) Line = 0;
       int LeftPos = -StartLeft + X;
 
-      string Text = MyLines[Line];
+      string Text = Password ? new string(PasswordChar, MyLines[Line].Length) : MyLines[Line];
       bool Found = false;
       for (int I = 0; I < Text.Length; I++)
       {
