@@ -2,6 +2,7 @@ namespace ZalneMex.CustomValues
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Text;
 
     /// <summary>
@@ -114,8 +115,8 @@ namespace ZalneMex.CustomValues
             char C;
             StringBuilder P = new StringBuilder();
             StringBuilder V = new StringBuilder();
-            // The loop is character-based; whitespace outside quotes goes into the current name or
-            // value, and numbers and literals are collected unquoted.
+            // The loop is character-based; whitespace outside quotes is skipped, and numbers and
+            // literals are collected unquoted.
             for (; Status.Pos < Source.Length; Status.Pos++)
             {
                 C = Source[Status.Pos];
@@ -187,7 +188,7 @@ namespace ZalneMex.CustomValues
                             {
                                 Status.Pos++;
                                 Status.Level++;
-                                JElement E = new JElement(Source, Status, false);
+                                JElement E = new JElement(Source, Status, C == '[');
                                 MySubElements.Add(E);
                                 Status.Pos--;
                             }
@@ -223,9 +224,25 @@ namespace ZalneMex.CustomValues
                         if (Status.InQuote)
                         {
                             Status.Pos++;
-                            // An escape copies the next character literally, so \n yields 'n'. A
-                            // backslash at the very end throws IndexOutOfRange.
+                            // An escape is decoded from the next character; unknown escapes copy
+                            // it literally. A backslash at the very end throws IndexOutOfRange.
                             C = Source[Status.Pos];
+                            switch (C)
+                            {
+                                case 'n': C = '\n'; break;
+                                case 't': C = '\t'; break;
+                                case 'r': C = '\r'; break;
+                                case 'b': C = '\b'; break;
+                                case 'f': C = '\f'; break;
+                                case 'u':
+                                    int U;
+                                    if (Status.Pos + 4 < Source.Length && int.TryParse(Source.Substring(Status.Pos + 1, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out U))
+                                    {
+                                        C = (char)U;
+                                        Status.Pos += 4;
+                                    }
+                                    break;
+                            }
                             if (Status.InName)
                             {
                                 P.Append(C);
@@ -254,6 +271,10 @@ namespace ZalneMex.CustomValues
                         }
                         break;
                     default:
+                        if (Status.InQuote == false && char.IsWhiteSpace(C))
+                        {
+                            break;
+                        }
                         if (Status.InName)
                         {
                             P.Append(C);
