@@ -363,6 +363,7 @@ namespace ZalneMex.Forms
 		protected override void Dispose(bool disposing)
 		{
 			DalreTo.OnLanguageChanged -= new VEmpty(DalreTo_OnLanguageChanged);
+			Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
 			base.Dispose(disposing);
 		}
 
