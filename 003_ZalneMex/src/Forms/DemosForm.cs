@@ -66,9 +66,10 @@ namespace ZalneMex.Forms
             LoadMax(true);
 
             Tools.Track(Tools.PlatformCode + "Demos");
-            // Static subscription that is never removed. Any image that finishes loading repaints
-            // this form.
+            // Static subscription that is removed when the form is disposed. Any image that finishes
+            // loading repaints this form.
             ImageCache.OnImageLoaded += new VString(DemoButton_OnImageLoaded);
+            this.Disposed += delegate { ImageCache.OnImageLoaded -= new VString(DemoButton_OnImageLoaded); };
             // Downloading happens off the UI thread so the dialog opens straight away.
             SafeThread.Start(new VEmpty(LoadDemos));
         }
