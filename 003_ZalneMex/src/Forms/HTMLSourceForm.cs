@@ -110,8 +110,7 @@ namespace ZalneMex.Forms
             MyValue.AllowTab = SoftwareSettings.GetBoolean("AllowTab", true);
             // Tab is either typed into the editor or used to move focus, never both.
             AllowTabbing = !MyValue.AllowTab;
-            // Static event subscription that is never removed, so the handler keeps this form
-            // reachable after it closes.
+            // Static event subscription, removed again when this form is disposed.
             GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
 
             MyValue.Focus();
@@ -128,6 +127,13 @@ namespace ZalneMex.Forms
 
             Tools.Track(Tools.PlatformCode + "HTMLSource");
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
+            this.Disposed += new System.EventHandler(HTMLSourceForm_Disposed);
+        }
+
+        private void HTMLSourceForm_Disposed(object sender, System.EventArgs e)
+        {
+            GlobalChange.OnValueChanged -= new VObjectString(GlobalChange_OnValueChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
         }
 
         private void GlobalChange_OnValueChanged(object Value1, string Value2)
