@@ -139,11 +139,11 @@ private void P_OnClickPage(object Value) {
    MyScrollDocument.HorizontalValue = 0;
    MyScrollDocument.VerticalValue = 0;
    MyDocumentViewer.Page = Result.Page;
-   MyPanelDocumentViewer.Text = Result.Page.Text;
    if (Result.Page == null) {
       MyScrollDocument.VerticalValue = 0;
    }
    else {
+      MyPanelDocumentViewer.Text = Result.Page.Text;
       // Scrolls to the matched item by adding up the heights of the items above it; an Index of 3
       // scrolls by the heights of items 0, 1 and 2.
       int Y = 0;
@@ -161,6 +161,10 @@ private void P_OnClickPage(object Value) {
 /// </summary>
 protected override void Dispose(bool disposing) {
    HelpImageManager.Clear();
+   DalreTo.OnLanguageChanged -= new VEmpty(DalreTo_OnLanguageChanged);
+   if (MyHelp == this) {
+      MyHelp = null;
+   }
    base.Dispose(disposing);
 }
 
