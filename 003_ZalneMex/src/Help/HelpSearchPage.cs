@@ -37,6 +37,13 @@ namespace ZalneMex.Help
                 {
                     HasVideo = true;
 
+                    // A single video hit is gathered as it is; a video list adds its matching videos.
+                    if (SearchResults[I].Page[SearchResults[I].Index] is HelpVideoData)
+                    {
+                        VideoList.Add((HelpVideoData)SearchResults[I].Page[SearchResults[I].Index]);
+                        continue;
+                    }
+
                     HelpVideoListData SourceVideos = (HelpVideoListData)SearchResults[I].Page[SearchResults[I].Index];
 
                     for (int J = 0; J < SourceVideos.Count; J++)
