@@ -81,8 +81,11 @@ namespace ZalneMex.Languages
             if (CurrentWords == null)
                 return;
 
-            MyLanguages.Remove(CurrentWords.Name);
-            Load(MyFolder, new LanguageNames[] { CurrentWords.Name });
+            LanguageWords Old = CurrentWords;
+            bool Removed = MyLanguages.Remove(Old.Name);
+            Load(MyFolder, new LanguageNames[] { Old.Name });
+            if (Removed && !MyLanguages.ContainsKey(Old.Name))
+                MyLanguages.Add(Old.Name, Old);
             MyCurrentWords = MyLanguages[MyCurrentWords.Name];
         }
 
