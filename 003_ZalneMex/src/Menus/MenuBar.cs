@@ -75,9 +75,9 @@ namespace ZalneMex.Menus
                 }
                 b.Menu.AddItem(Item);
             }
-            // Only the non-Mac shortcut decides whether any shortcut is registered, so a Mac-only
-            // shortcut is ignored here, unlike in AddCheck.
-            if (!NewShortcut.IsEmpty)
+            // The shortcut for the current platform decides whether any shortcut is registered,
+            // as in AddCheck.
+            if (Tools.IsRunningOnMac ? !NewMacShortcut.IsEmpty : !NewShortcut.IsEmpty)
             {
                 Item.ShowShortcut = true;
                 if (Tools.IsRunningOnMac)
