@@ -34,6 +34,9 @@ namespace ZalneMex.Menus {
 
         public void Clear() {
             MyItems.Clear();
+            MyCurrentSelected = -1;
+            MyOver = -1;
+            MyPress = -1;
         }
 
         #region IPopupControlList Members
@@ -69,7 +72,7 @@ namespace ZalneMex.Menus {
         /// </summary>
         private bool SelectHome() {
             int I = 0;
-            while (I != MyCurrentSelected) {
+            for (int N = 0; I != MyCurrentSelected && N < MyItems.Count; N++) {
                 if (MyItems[I].Visible && MyItems[I].Enabled) {
                     MyCurrentSelected = I;
                     return true;
@@ -92,7 +95,7 @@ namespace ZalneMex.Menus {
             if (I == MyItems.Count) {
                 I = 0;
             }
-            while (I != MyCurrentSelected) {
+            for (int N = 0; I != MyCurrentSelected && N < MyItems.Count; N++) {
                 if (MyItems[I].Visible && MyItems[I].Enabled) {
                     MyCurrentSelected = I;
                     return true;
@@ -114,7 +117,7 @@ namespace ZalneMex.Menus {
             if (I < 0) {
                 I = MyItems.Count - 1;
             }
-            while (I != MyCurrentSelected) {
+            for (int N = 0; I != MyCurrentSelected && N < MyItems.Count; N++) {
                 if (MyItems[I].Visible && MyItems[I].Enabled) {
                     MyCurrentSelected = I;
                     return true;
@@ -133,7 +136,7 @@ namespace ZalneMex.Menus {
         /// </summary>
         private bool SelectEnd() {
             int I = MyItems.Count - 1;
-            while (I != MyCurrentSelected) {
+            for (int N = 0; I != MyCurrentSelected && N < MyItems.Count; N++) {
                 if (MyItems[I].Visible && MyItems[I].Enabled) {
                     MyCurrentSelected = I;
                     return true;
