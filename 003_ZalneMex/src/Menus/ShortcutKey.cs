@@ -119,7 +119,7 @@ namespace ZalneMex.Menus
                             MyKeys[i] = Keys.Control;
                             break;
                         case "shift":
-                            MyKeys[i] = Keys.Shift;
+                            MyKeys[i] = Keys.ShiftKey;
                             break;
                         case "alt":
                             MyKeys[i] = Keys.Alt;
@@ -167,8 +167,8 @@ namespace ZalneMex.Menus
                             break;
                     }
                 }
-                // Shift is not turned into ShiftKey on this path. Text containing "shift" holds
-                // Keys.Shift, so the Is-Shift* checks do not match it.
+                // Text "shift" is read directly as ShiftKey, matching the Keys constructor, so
+                // the Is-Shift* checks and equality with parsed key presses match it.
                 if (Tools.IsRunningOnMac && MyKeys != null)
                 {
                     for (int i = 0; i < MyKeys.Length; i++)
