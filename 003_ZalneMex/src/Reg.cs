@@ -25,13 +25,16 @@ namespace ZalneMex
          string lpSubKey,
          uint ulOptions,
           int samDesired,
-         out int phkResult);
+         out IntPtr phkResult);
 
         [DllImport("Advapi32.dll")]
-        private static extern uint RegCloseKey(int hKey);
+        private static extern uint RegCloseKey(IntPtr hKey);
 
         [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
         public static extern int RegQueryValueEx(int hKey, string lpValueName, int lpReserved, ref uint lpType, StringBuilder lpData, ref uint lpcbData);
+
+        [DllImport("advapi32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+        private static extern int RegQueryValueEx(IntPtr hKey, string lpValueName, int lpReserved, ref uint lpType, StringBuilder lpData, ref uint lpcbData);
 
         /// <summary>
         /// Returns the physical addresses joined by commas, with pairs separated by hyphens. For
@@ -132,7 +135,7 @@ namespace ZalneMex
         public static string ReadM64(string RegPath)
         {
             UIntPtr HKEY_LOCAL_MACHINE = (UIntPtr)0x80000002;
-            int hKey = 0;
+            IntPtr hKey = IntPtr.Zero;
             string subKey = RegPath;
             int pos = subKey.LastIndexOf("\\");
             string keyname = subKey.Substring(pos + 1);
@@ -157,7 +160,7 @@ namespace ZalneMex
             }
             finally
             {
-                if (hKey != 0)
+                if (hKey != IntPtr.Zero)
                 {
                     RegCloseKey(hKey);
                 }
