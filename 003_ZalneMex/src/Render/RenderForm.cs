@@ -898,6 +898,8 @@ namespace ZalneMex.Render
                 MyControls = null;
             }
             Utilities.ArtColors.OnInterfaceChanged -= new VEmpty(ArtColors_OnInterfaceChanged);
+            DalreTo.OnStartRender -= new VEmpty(OnStartRender);
+            DalreTo.OnEndRender -= new VEmpty(OnEndRender);
             base.Dispose(disposing);
         }
         ~RenderForm()
