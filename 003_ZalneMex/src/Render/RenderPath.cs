@@ -10,16 +10,19 @@ namespace ZalneMex.Render
     {
         /// <summary>My Path</summary>
         GraphicsPath MyPath;
+        /// <summary>Number of parts in the cached path</summary>
+        int MyPathPartCount;
         /// <summary>Get path</summary>
         /// <returns>MyPath</returns>
         public GraphicsPath GetPath()
         {
             //Cache the rendered path
-            if (MyPath == null)
+            if (MyPath == null || MyPathPartCount != MyParts.Count)
             {
-                // The path is built once from the parts and then reused, so parts added after the
-                // first call never reach it; the cached path is never cleared here.
+                // The path is built from the parts and reused until more parts are added, which
+                // causes it to be rebuilt.
                 MyPath = new GraphicsPath();
+                MyPathPartCount = MyParts.Count;
                 // Parts are replayed in the order they were added, because figure starts and
                 // closes only mean something relative to the lines and arcs around them.
                 for (int Count = 0; Count < MyParts.Count; Count++)
@@ -34,8 +37,7 @@ namespace ZalneMex.Render
         /// <returns>A new rectangle</returns>
         public RectangleF GetBounds()
         {
-            // Bounds come from the cached path, so calling this also builds the path and freezes
-            // the part list for later drawing.
+            // Bounds come from the cached path, so calling this also builds the path.
             return this.GetPath().GetBounds();
         }
 
@@ -122,9 +124,15 @@ namespace ZalneMex.Render
         /// <summary>Close all figures</summary>
         public void CloseAllFigures()
         {
-            // This records the same close part as CloseFigure, so only the current figure is
-            // closed when the path is built, not every open figure.
-            MyParts.Add(new RenderPathClose());
+            // This records a part that closes every open figure when the path is built.
+            MyParts.Add(new RenderPathCloseAll());
+        }
+
+        /// <summary>Closes all open figures at build time</summary>
+        private struct RenderPathCloseAll : IRenderPathPart
+        {
+            public RenderPathPartTypes Type { get { return RenderPathPartTypes.Close; } }
+            public void AddToPath(GraphicsPath Path) { Path.CloseAllFigures(); }
         }
 
         /// <summary>Close current figure</summary>
