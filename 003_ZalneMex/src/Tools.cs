@@ -190,7 +190,7 @@ namespace ZalneMex
 			do
 			{
 				Sorting = false;
-				for (int i = 1; i < Values.Length - 1; i++)
+				for (int i = 0; i < Values.Length - 1; i++)
 				{
 					if (string.Compare(Values[i], Values[i + 1], true) > 0) // ignoring case
 					{
@@ -720,7 +720,7 @@ namespace ZalneMex
 				}
 
 				URL1 += "&Software=" + SoftwareSettings.SoftwareName + " " + Tools.Version.Major + "." + Tools.Version.Minor + "." + Tools.Version.Build;
-				Tools.DownloadText(URL1,"POST",NewDetails);
+				Tools.DownloadText(URL1,"POST",NewDetails ?? "");
 				Tools.Track("FeedbackSent");
 				RetVar = true;
 			}
@@ -910,7 +910,7 @@ namespace ZalneMex
 				return (string.Format("{0:00}", DT.Hours) + ":"
 				+ string.Format("{0:00}", DT.Minutes) + ":"
 				+ string.Format("{0:00}", DT.Seconds) + "."
-				+ string.Format("{0:0}", DT.Milliseconds).Substring(0, 1));
+				+ string.Format("{0:000}", DT.Milliseconds));
 			}
 			else
 			{
@@ -1797,13 +1797,15 @@ namespace ZalneMex
 				int Manni = 0;
 
 				Encoding Coder = Encoding.UTF8;
+				Decoder Dec = Coder.GetDecoder();
+				char[] Chars = new char[Coder.GetMaxCharCount(128)];
 
 				StringBuilder Builder = new StringBuilder();
 
 				do
 				{
 					Manni = ResponseStream.Read(Bytes, 0, 128);
-					Builder.Append(Coder.GetString(Bytes, 0, Manni));
+					Builder.Append(Chars, 0, Dec.GetChars(Bytes, 0, Manni, Chars, 0, Manni == 0));
 				}
 				while (Manni > 0);
 
@@ -1862,13 +1864,15 @@ namespace ZalneMex
 				int Manni = 0;
 
 				Encoding Coder = Encoding.UTF8;
+				Decoder Dec = Coder.GetDecoder();
+				char[] Chars = new char[Coder.GetMaxCharCount(128)];
 
 				StringBuilder Builder = new StringBuilder();
 
 				do
 				{
 					Manni = ResponseStream.Read(Bytes, 0, 128);
-					Builder.Append(Coder.GetString(Bytes, 0, Manni));
+					Builder.Append(Chars, 0, Dec.GetChars(Bytes, 0, Manni, Chars, 0, Manni == 0));
 				}
 				while (Manni > 0);
 
@@ -1880,7 +1884,12 @@ namespace ZalneMex
 			}
 			catch (Exception Exc)
 			{
-				if (Response != null)
+				WebException WebExc = Exc as WebException;
+				if (Response == null && WebExc != null)
+				{
+					Response = WebExc.Response;
+				}
+				if (Response is HttpWebResponse)
 				{
 					Status = (int)((HttpWebResponse)Response).StatusCode;
 				}
