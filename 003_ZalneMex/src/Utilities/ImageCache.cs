@@ -36,19 +36,22 @@ namespace ZalneMex.Utilities
         /// <returns></returns>
         public static RenderImage GetImage(string Url, CacheTypes NewType)
         {
-            // The dictionary is read and written both here and on download threads with no lock.
-            if (MyImages.ContainsKey(Url))
+            // The dictionary is read and written both here and on download threads under a lock.
+            lock (MyImages)
             {
-                return MyImages[Url].Image;
-            }
-            else
-            {
-                // A placeholder is added before the download starts, so repeated calls for the
-                // same URL return null until it finishes instead of starting another download; if
-                // the download fails, the placeholder stays and the URL never downloads again.
-                MyImages.Add(Url, new ImageCacheItem(null, NewType));
-                SafeThread.Start(new VObject(DownloadImage), Url);
-                return null;
+                if (MyImages.ContainsKey(Url))
+                {
+                    return MyImages[Url].Image;
+                }
+                else
+                {
+                    // A placeholder is added before the download starts, so repeated calls for the
+                    // same URL return null until it finishes instead of starting another download; if
+                    // the download fails, the placeholder stays and the URL never downloads again.
+                    MyImages.Add(Url, new ImageCacheItem(null, NewType));
+                    SafeThread.Start(new VObject(DownloadImage), Url);
+                    return null;
+                }
             }
         }
 
@@ -75,7 +78,10 @@ namespace ZalneMex.Utilities
 
                 // Raised on the download thread, not the UI thread, so handlers must marshal
                 // before touching controls.
-                MyImages[Url].Image = NewTS;
+                lock (MyImages)
+                {
+                    MyImages[Url].Image = NewTS;
+                }
 
                 if (OnImageLoaded != null)
                 {
@@ -105,6 +111,8 @@ namespace ZalneMex.Utilities
         /// </summary>
         public static void ClearTemp()
         {
+            lock (MyImages)
+            {
             Dictionary<string, ImageCacheItem>.Enumerator Enumerator = MyImages.GetEnumerator();
 
             // Keys are gathered first because removing entries while enumerating the dictionary
@@ -128,6 +136,7 @@ namespace ZalneMex.Utilities
             for (int i = 0; i < ToRemove.Count; i++)
             { 
                MyImages.Remove(ToRemove[i]);
+            }
             }
         }
     }
