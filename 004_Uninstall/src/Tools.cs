@@ -114,12 +114,15 @@ namespace Uninstall
 
 
             System.Text.StringBuilder SB = new StringBuilder();
-            // Each 128-byte block is decoded on its own; a multi-byte UTF-8 character split across
-            // blocks decodes as replacement characters.
+            System.Text.Decoder Dec = Enc.GetDecoder();
+            char[] Chars = new char[Enc.GetMaxCharCount(128)];
+            // Each 128-byte block goes through one decoder, which keeps the bytes of a multi-byte
+            // UTF-8 character split across blocks until the block that completes it.
             do
             {
                 Bytes = S.Read(Buffer, 0, 128);
-                SB.Append(Enc.GetString(Buffer, 0, Bytes));
+                int CharCount = Dec.GetChars(Buffer, 0, Bytes, Chars, 0, Bytes == 0);
+                SB.Append(Chars, 0, CharCount);
             } while (Bytes > 0);
             Result = SB.ToString();
             S.Close();
