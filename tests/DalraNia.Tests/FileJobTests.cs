@@ -293,6 +293,26 @@ namespace DalraNia.Tests
         }
 
         [Fact]
+        public void AMovieWhoseXmlFailsPartWayLeavesTheEditorUsable()
+        {
+            string Staging = Path.Combine(Folder, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Staging);
+            System.IO.File.WriteAllText(Path.Combine(Staging, "Animation.xml"), "<Movie loop=\"yes\"></Movie>");
+            string Broken = Path.Combine(Folder, "Broken.hani");
+            new FastZip().CreateZip(Broken, Staging, true, null);
+            List<string> Shown = Run(() =>
+            {
+                AnimatorForm Form = Start();
+                Call(Form, "LoadMovie", Broken);
+                Call(Form, "OnToolBarSelect", null, "AddText");
+                Place(Form, "Text1", 0);
+                Assert.Equal("Text1", MovieOf(Form).CurrentScene[0][0].ItemName);
+                Form.Dispose();
+            });
+            Assert.StartsWith(Lang.Get("ErrorLoadMovie", "Broken.hani"), Shown[0]);
+        }
+
+        [Fact]
         public void ImportLibraryAddsTheOtherMoviesItemsKeepsTheScenesAndMarksTheMovieChanged()
         {
             Run(() =>
