@@ -360,6 +360,24 @@ namespace DalraNia.Tests
         }
 
         [Fact]
+        public void ClosingWhenTheSaveFailsKeepsTheWindow()
+        {
+            List<string> Shown = Run(() =>
+            {
+                AnimatorForm Form = Start();
+                Call(Form, "OnToolBarSelect", null, "AddCircle");
+                MovieOf(Form).Filename = Path.Combine(Folder, "Gone", "Movie.hani");
+                CancelEventArgs Closing = new CancelEventArgs();
+                Call(Form, "OnClosing", Closing);
+                Assert.True(Closing.Cancel);
+                Assert.False(LocalChange.Saved);
+                Form.Dispose();
+            }, "AutoYes");
+            Assert.Equal(2, Shown.Count);
+            Assert.StartsWith(Lang.Get("ErrorSave"), Shown[1]);
+        }
+
+        [Fact]
         public void AutosaveWritesANamedMovieAndBackupsKeepTheEarlierFileBesideIt()
         {
             string File = null;
