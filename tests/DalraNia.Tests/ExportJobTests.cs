@@ -254,6 +254,8 @@ namespace DalraNia.Tests
             Assert.Equal(400, BitConverter.ToInt32(Avi, Header + 32));
             Assert.Equal(300, BitConverter.ToInt32(Avi, Header + 36));
             Assert.Equal(24, BitConverter.ToInt32(Avi, Stream + 24));
+            // The RIFF size counts every byte after itself.
+            Assert.Equal(Avi.Length - 8, BitConverter.ToInt32(Avi, 4));
             // The first frame, stored bottom-up in BGR, shows the box around (60, 100) on white.
             int Pixels = Text.IndexOf("00db") + 8;
             Assert.Equal(400 * 300 * 3, BitConverter.ToInt32(Avi, Pixels - 4));
