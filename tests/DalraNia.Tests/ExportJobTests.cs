@@ -140,9 +140,13 @@ namespace DalraNia.Tests
         public void HtmlExportWritesThePlayerPageItsTestPageAndTheMedia()
         {
             string Out = NewOut();
-            Export(MakeMovie(), 0, Out);
+            Movie Quoted = MakeMovie();
+            Quoted[1].Name = "Say \"hi\"";
+            Export(Quoted, 0, Out);
             string Page = File.ReadAllText(Path.Combine(Out, "Clip.html"));
             Assert.Contains("var MF=\"Clip_Media/\";", Page);
+            // A scene name is a string within the page's script string: its quotes are escaped for both.
+            Assert.Contains("\\\"Say \\\\\\\"hi\\\\\\\"\\\"", Page);
             Assert.Contains("document.body.style.background='#00FF00';", Page);
             Assert.Contains("<iframe src=\"Clip.html\"", File.ReadAllText(Path.Combine(Out, "Test Page.html")));
             foreach (string Media in new string[] { "Image1.png", "Box_Box1.png", "Button_Button1.png", "ButtonPress_Button1.png" })
