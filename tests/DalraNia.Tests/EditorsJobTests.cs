@@ -231,6 +231,10 @@ namespace DalraNia.Tests
                     V.OpenData(FromSvg);
                     File.WriteAllText(Path.Combine(Dir, "Damaged.svg"), "<svg><path d=\"M 0 0 L 10");
                     Assert.ThrowsAny<Exception>(() => new DrawingData(Path.Combine(Dir, "Damaged.svg"), 100));
+                    // After z the pen is back at the start of the subpath, so the relative m that
+                    // follows puts the second square 20 to the right of the first.
+                    File.WriteAllText(Path.Combine(Dir, "Two.svg"), "<svg><path d=\"M 0 0 h 10 v 10 z m 20 0 h 10 v 10 z\"/></svg>");
+                    Assert.Equal(new Size(30, 10), new DrawingData(Path.Combine(Dir, "Two.svg"), 100).GetBounds().Size);
                     Step<ResizeDrawingForm>(R =>
                     {
                         ((ZalneMex.Controls.PropertyInteger)Field(R, "MyWidth")).Value = new Percent(200);
