@@ -235,6 +235,11 @@ namespace DalraNia.Tests
                     // follows puts the second square 20 to the right of the first.
                     File.WriteAllText(Path.Combine(Dir, "Two.svg"), "<svg><path d=\"M 0 0 h 10 v 10 z m 20 0 h 10 v 10 z\"/></svg>");
                     Assert.Equal(new Size(30, 10), new DrawingData(Path.Combine(Dir, "Two.svg"), 100).GetBounds().Size);
+                    // A gradient that takes its stops from another keeps its own direction: top to
+                    // bottom is 90 degrees.
+                    File.WriteAllText(Path.Combine(Dir, "Gradient.svg"), "<svg xmlns:xlink=\"http://www.w3.org/1999/xlink\"><defs><linearGradient id=\"a\"><stop offset=\"0\" stop-color=\"#ff0000\"/><stop offset=\"1\" stop-color=\"#0000ff\"/></linearGradient>" +
+                        "<linearGradient id=\"b\" xlink:href=\"#a\" x1=\"0\" y1=\"0\" x2=\"0\" y2=\"1\"/></defs><path d=\"M 0 0 h 10 v 10 h -10 z\" fill=\"url(#b)\"/></svg>");
+                    Assert.Equal(90, new DrawingData(Path.Combine(Dir, "Gradient.svg"), 100)[0].GradientAngle.Value, 6);
                     Step<ResizeDrawingForm>(R =>
                     {
                         ((ZalneMex.Controls.PropertyInteger)Field(R, "MyWidth")).Value = new Percent(200);
