@@ -109,5 +109,11 @@ namespace DalraNia.Tests
             Assert.Equal("3", Run("alert('abc'.indexOf('b') + \"xy\".length);"));
             Assert.Equal("a%20b,true,true", Run("var re = new RegExp('b+');\nalert(encodeURIComponent('a b') + ',' + isNaN(0/0) + ',' + re.test('abbc'));"));
         }
+
+        [Fact]
+        public void AFractionalNumberPrintsWithoutGroupSeparators()
+        {
+            Assert.Equal("1500.5", Run("alert(3001 / 2);"));
+        }
     }
 }
