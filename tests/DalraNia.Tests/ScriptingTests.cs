@@ -115,5 +115,12 @@ namespace DalraNia.Tests
         {
             Assert.Equal("1500.5", Run("alert(3001 / 2);"));
         }
+
+        [Fact]
+        public void AFractionalNumberIsNeitherNaNNorInfinite()
+        {
+            Assert.Equal("false", Run("alert(isNaN(7 / 2));"));
+            Assert.Equal("true", Run("alert(isFinite(7 / 2));"));
+        }
     }
 }
