@@ -1,3 +1,4 @@
+using System.Threading;
 using DalraNia.Scripting;
 using DalraNia.Scripting.Objects.Errors;
 using Xunit;
@@ -121,6 +122,24 @@ namespace DalraNia.Tests
         {
             Assert.Equal("false", Run("alert(isNaN(7 / 2));"));
             Assert.Equal("true", Run("alert(isFinite(7 / 2));"));
+        }
+
+        [Fact]
+        public void SplitOnAnEmptySeparatorGivesTheCharactersAndEnds()
+        {
+            Engine E = new Engine(null);
+            E.Initialise();
+            string Result = null;
+            E.ScriptAlert += delegate(string Message) { Result = Message; };
+            E.AddScript("alert('abc'.split('').join('|'));", "Test");
+            // In the background, so a split that never ends is stopped instead of holding the run.
+            E.Run(true);
+            for (int I = 0; I < 50 && Result == null; I++)
+            {
+                Thread.Sleep(100);
+            }
+            E.Stop();
+            Assert.Equal("a|b|c", Result);
         }
     }
 }
