@@ -302,6 +302,23 @@ namespace DalraNia.Tests
         }
 
         [Fact]
+        public void ANewChangeAfterAnUndoLeavesNothingToRedo()
+        {
+            Run((F, M) =>
+            {
+                Frame B = DropBox(F, M);
+                double X = B.X;
+                F.RunShortcut("MoveRight");
+                F.RunShortcut("IncreaseWidth");
+                Menu(F, "Undo");
+                F.RunShortcut("MoveRight");
+                Menu(F, "Redo");
+                Assert.Equal(X + 2, B.X, 6);
+                Assert.Equal(1, B.ZoomX, 6);
+            });
+        }
+
+        [Fact]
         public void LayersAreAddedOrderedLockedAndDeletedFromTheirMenu()
         {
             Run((F, M) =>
