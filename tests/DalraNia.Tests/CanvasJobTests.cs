@@ -684,6 +684,30 @@ namespace DalraNia.Tests
             });
         }
 
+        /// <summary>
+        /// A click on the middle of the clear button drawn in a row's text box empties it, and
+        /// Undo brings the text back.
+        /// </summary>
+        [Fact]
+        public void ClearButtonOfARowsTextBoxEmptiesItAndUndoBringsTheTextBack()
+        {
+            Run((F, M) =>
+            {
+                DropBox(F, M);
+                ZalneMex.Controls.PropertyEditor Properties = (ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties");
+                ZalneMex.Controls.TextBoxPlus Box = (ZalneMex.Controls.TextBoxPlus)Field(((Dictionary<string, RenderControl>)Field(Properties, "MyHInputs"))["Label"], "MyTextBox");
+                Box.Text = "Intro";
+                RenderMouseEvent Middle = new RenderMouseEvent(Box.Width - (int)(Art.PropertyMediumHeight * 0.5F), Box.Height / 2, MouseButtons.Left, 0);
+                Box.OnMouseEnter();
+                Box.OnMouseMove(Middle);
+                Box.OnMouseDown(Middle);
+                Box.OnMouseUp(Middle);
+                Assert.Equal("", Box.Text);
+                Assert.True(Box.Undo());
+                Assert.Equal("Intro", Box.Text);
+            });
+        }
+
         [Fact]
         public void ArrowKeyMovesTheSpriteSelectedOnTheCanvas()
         {
