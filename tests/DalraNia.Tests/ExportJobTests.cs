@@ -173,6 +173,11 @@ namespace DalraNia.Tests
             string Cache = File.ReadAllText(Path.Combine(Out, "Clip_Cache.appcache"));
             Assert.StartsWith("CACHE MANIFEST", Cache);
             Assert.Contains("Clip_Media/Icon16.ico", Cache);
+            // The favicon is a whole icon file, its mask rows included, so it opens as an icon.
+            using (Icon Favicon = new Icon(Path.Combine(Out, "Clip_Media", "Icon16.ico")))
+            {
+                Assert.Equal(16, Favicon.Width);
+            }
             Assert.DoesNotContain("Image1", Cache);
             Assert.False(File.Exists(Path.Combine(Out, "Clip_Media", "Image1.png")));
         }
