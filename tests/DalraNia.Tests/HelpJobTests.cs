@@ -317,6 +317,29 @@ namespace DalraNia.Tests
         }
 
         /// <summary>
+        /// Downloaded text is read 128 bytes at a time; a two-byte character cut by a read comes
+        /// back whole.
+        /// </summary>
+        [Fact]
+        public void DownloadedTextKeepsItsCharacters()
+        {
+            string Files = Path.Combine(Path.GetTempPath(), "HelpJobTests" + Guid.NewGuid().ToString("N"));
+            string Text = "a" + new string('\u00e9', 100);
+            Directory.CreateDirectory(Files);
+            File.WriteAllText(Path.Combine(Files, "Words.txt"), Text);
+            try
+            {
+                UseProxy(StartServer(Files));
+                Run(F => Assert.Equal(Text, Tools.DownloadText("http://www.studio.example/Words.txt")));
+            }
+            finally
+            {
+                Stop();
+                Directory.Delete(Files, true);
+            }
+        }
+
+        /// <summary>
         /// The about box shows the version page, and its licence page the trial state: no key is
         /// active, so one can be entered and there is nothing to deactivate.
         /// </summary>
