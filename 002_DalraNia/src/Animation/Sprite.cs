@@ -589,7 +589,7 @@ namespace DalraNia.Animation
         {
             int Div = RotateDivision;
             if (Div == 360) return 0;
-            if (Div == 90) return 90 * (int)((Angle - 45d) / 90d);
+            if (Div == 90) return 90 * (int)Math.Floor((Angle + 45d) / 90d);
             return Angle;
         }
 
