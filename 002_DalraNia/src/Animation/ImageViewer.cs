@@ -142,12 +142,19 @@ namespace DalraNia.Animation
         }
 
         /// <summary>
-        /// Clears the template list that new instances copy. Lists already copied into existing
-        /// instance states are left as they are.
+        /// Clears the added URLs from the template list that new instances copy and from the lists
+        /// already copied into existing instance states.
         /// </summary>
         public void ClearUrls()
         {
             MyImageList.ClearUrls();
+            lock (this)
+            {
+                foreach (ImageViewerState S in MyDetails.Values)
+                {
+                    S.List.ClearUrls();
+                }
+            }
         }
 
         public void Next(String ScriptId)
@@ -613,8 +620,11 @@ namespace DalraNia.Animation
                 RenderBrush MyBrush = null;
                 if (this.FillType == BasicFillTypes.Solid) { MyBrush = new RenderBrush(this.Color); }
 
-                Canvas.FillRectangle(MyBrush, BoxBox);
-                MyBrush.Dispose();
+                if (MyBrush != null)
+                {
+                    Canvas.FillRectangle(MyBrush, BoxBox);
+                    MyBrush.Dispose();
+                }
             }
             // The first image is looked up by name in the library passed as State. If State is
             // anything else, or the name does not resolve to an image item, no picture is drawn.
