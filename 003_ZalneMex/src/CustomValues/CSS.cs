@@ -25,11 +25,11 @@ namespace ZalneMex.CustomValues
         }
 
         /// <summary>
-        /// A default instance holds null, so this throws.
+        /// A default instance holds null, which hashes to zero.
         /// </summary>
         public override int GetHashCode()
         {
-            return this.MyValue.GetHashCode();
+            return this.MyValue == null ? 0 : this.MyValue.GetHashCode();
         }
 
         public override bool Equals(object obj)

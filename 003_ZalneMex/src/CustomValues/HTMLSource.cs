@@ -27,7 +27,7 @@ namespace ZalneMex.CustomValues
 
         public override int GetHashCode()
         {
-            return this.MyValue.GetHashCode();
+            return this.MyValue == null ? 0 : this.MyValue.GetHashCode();
         }
 
         public override bool Equals(object obj)

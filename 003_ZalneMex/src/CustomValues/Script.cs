@@ -20,11 +20,11 @@ namespace ZalneMex.CustomValues
             }
         }
         /// <summary>
-        /// Throws when the wrapped string is null, as in a default Script.
+        /// A default Script holds null, which hashes to zero.
         /// </summary>
         public override int GetHashCode()
         {
-            return MyValue.GetHashCode();
+            return MyValue == null ? 0 : MyValue.GetHashCode();
         }
         /// <summary>
         /// Uses ordinal string equality, so a default (null) Script equals only another null Script

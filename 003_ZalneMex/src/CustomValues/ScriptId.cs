@@ -53,12 +53,12 @@ namespace ZalneMex.CustomValues
         }
 
         /// <summary>
-        /// A ScriptId created through Parse always has a non-null value, but default(ScriptId)
-        /// throws here.
+        /// A ScriptId created through Parse always has a non-null value; default(ScriptId) holds
+        /// null, which hashes to zero.
         /// </summary>
         public override int GetHashCode()
         {
-            return this.MyValue.GetHashCode();
+            return this.MyValue == null ? 0 : this.MyValue.GetHashCode();
         }
 
         public override bool Equals(object obj)
