@@ -64,6 +64,7 @@ namespace DalraNia.Forms
             LoadMax(true);
 
             ImageCache.OnImageLoaded += new VString(ClipArtButton_OnImageLoaded);
+            this.Disposed += delegate { ImageCache.OnImageLoaded -= new VString(ClipArtButton_OnImageLoaded); };
             SafeThread.Start(new VEmpty(LoadClipArt));
         }
 

@@ -56,6 +56,12 @@ namespace ZalneMex.Forms
             CenterParent();
             LoadMax(true);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
+            this.Disposed += new EventHandler(FontForm_Disposed);
+        }
+
+        private void FontForm_Disposed(object sender, EventArgs e)
+        {
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
         }
 
         /// <summary>

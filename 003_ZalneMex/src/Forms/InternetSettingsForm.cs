@@ -113,9 +113,16 @@ namespace ZalneMex.Forms
 
             LoadMax(true);
 
-            // Static subscriptions that are never removed.
+            // Static subscriptions, removed when the form is disposed.
             DalreTo.OnLanguageChanged += new VEmpty(DalreTo_OnLanguageChanged);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
+            this.Disposed += new System.EventHandler(InternetSettingsForm_Disposed);
+        }
+
+        private void InternetSettingsForm_Disposed(object sender, System.EventArgs e)
+        {
+            DalreTo.OnLanguageChanged -= new VEmpty(DalreTo_OnLanguageChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
         }
 
         private void MyAuthPassword_OnChanged(object Value)

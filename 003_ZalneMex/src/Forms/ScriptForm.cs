@@ -105,7 +105,7 @@ namespace ZalneMex.Forms
             MyValue.AllowTab = SoftwareSettings.GetBoolean("AllowTab", true);
             // Tab is either typed into the editor or used to move focus, never both.
             AllowTabbing = !MyValue.AllowTab;
-            // Static subscription that is never removed.
+            // Static subscription, removed when the form is disposed.
             GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
 
             MyValue.Focus();
@@ -122,6 +122,13 @@ namespace ZalneMex.Forms
 
             Tools.Track(Tools.PlatformCode + "Script");
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
+            this.Disposed += new System.EventHandler(ScriptForm_Disposed);
+        }
+
+        private void ScriptForm_Disposed(object sender, System.EventArgs e)
+        {
+            GlobalChange.OnValueChanged -= new VObjectString(GlobalChange_OnValueChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
         }
 
         private void GlobalChange_OnValueChanged(object Value1, string Value2)

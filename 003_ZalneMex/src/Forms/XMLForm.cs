@@ -106,7 +106,7 @@ namespace ZalneMex.Forms
             MyValue.AllowTab = SoftwareSettings.GetBoolean("AllowTab", true);
             // Tab is either typed into the editor or used to move focus, never both.
             AllowTabbing = !MyValue.AllowTab;
-            // Static subscription that is never removed.
+            // Static subscription, removed when the form is disposed.
             GlobalChange.OnValueChanged += new VObjectString(GlobalChange_OnValueChanged);
 
             MyValue.Focus();
@@ -123,6 +123,13 @@ namespace ZalneMex.Forms
 
             Tools.Track(Tools.PlatformCode + "XML");
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
+            this.Disposed += new System.EventHandler(XMLForm_Disposed);
+        }
+
+        private void XMLForm_Disposed(object sender, System.EventArgs e)
+        {
+            GlobalChange.OnValueChanged -= new VObjectString(GlobalChange_OnValueChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
         }
 
         private void GlobalChange_OnValueChanged(object Value1, string Value2)
