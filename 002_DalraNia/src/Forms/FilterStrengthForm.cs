@@ -81,6 +81,7 @@ namespace DalraNia.Forms
             DalreTo.OnLanguageChanged += new VEmpty(DalreTo_OnLanguageChanged);
 
             ZalneMex.Utilities.Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
+            this.Disposed += delegate { ZalneMex.Utilities.Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged); };
         }
         #region Vars
         private PropertyPercent MyWidth = new PropertyPercent();

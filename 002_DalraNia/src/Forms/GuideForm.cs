@@ -103,6 +103,7 @@ namespace DalraNia.Forms
       SetInnerSize(new System.Drawing.Size(300, LM.GetFormHeight(300)));
       LoadMax(true);
       ZalneMex.Utilities.Art.OnInterfaceSizeChanged += new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged);
+      this.Disposed += delegate { ZalneMex.Utilities.Art.OnInterfaceSizeChanged -= new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged); };
     }
 
     private void Art_OnInterfaceSizeChanged()

@@ -65,6 +65,7 @@ namespace DalraNia.Forms
       this.LoadMax(true);
 
       ZalneMex.Utilities.Art.OnInterfaceSizeChanged += new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged);
+      this.Disposed += delegate { ZalneMex.Utilities.Art.OnInterfaceSizeChanged -= new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged); };
     }
 
     private void Art_OnInterfaceSizeChanged()

@@ -73,6 +73,7 @@ namespace DalraNia.Forms {
    CenterParent();
    LoadMax(true);
    Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
+   this.Disposed += delegate { Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged; };
   }
 
   void Art_OnInterfaceSizeChanged() {

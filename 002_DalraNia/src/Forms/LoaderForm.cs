@@ -84,6 +84,7 @@ namespace DalraNia.Forms
       MinimumSize = new System.Drawing.Size(400, 300);
       LoadMax(true);
       ZalneMex.Utilities.Art.OnInterfaceSizeChanged += new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged);
+      this.Disposed += delegate { ZalneMex.Utilities.Art.OnInterfaceSizeChanged -= new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged); };
     }
 
     RenderBrush MyMovieBackBrush = RenderBrush.White;

@@ -62,6 +62,7 @@ namespace DalraNia.Forms
 			LoadMax(true);
 
 			Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
+			this.Disposed += delegate { Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged); };
 		}
 
 		protected override void OnResize(System.EventArgs e)

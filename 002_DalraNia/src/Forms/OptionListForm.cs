@@ -104,6 +104,7 @@ namespace DalraNia.Forms
 
             // Static event, so this subscription outlives the form unless removed elsewhere.
             ZalneMex.Utilities.Art.OnInterfaceSizeChanged += new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged);
+            this.Disposed += delegate { ZalneMex.Utilities.Art.OnInterfaceSizeChanged -= new ZalneMex.VEmpty(Art_OnInterfaceSizeChanged); };
 
         }
         #region Vars

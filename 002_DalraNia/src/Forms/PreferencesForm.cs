@@ -356,6 +356,7 @@ namespace DalraNia.Forms
             LoadMax(true);
             ZalneMex.DalreTo.OnLanguageChanged += new VEmpty(DalreTo_OnLanguageChanged);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
+            this.Disposed += delegate { Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged); };
         }
 
         void MyAuthPassword_OnChanged(object Value)

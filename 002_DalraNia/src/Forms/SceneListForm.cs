@@ -62,6 +62,7 @@ namespace DalraNia.Forms {
    SetInnerSize(new Size(300, 300));
    LoadMax(true);
    Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
+   this.Disposed += delegate { Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged; };
   }
 
   void MyChooser_OnShow(NestItem Item) {

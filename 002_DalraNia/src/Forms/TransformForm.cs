@@ -140,6 +140,7 @@ namespace DalraNia.Forms
             LoadMax(true);
 
             Art.OnInterfaceSizeChanged +=new VEmpty(Art_OnInterfaceSizeChanged);
+            this.Disposed += delegate { Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged); };
         }
 
         void Art_OnInterfaceSizeChanged()
