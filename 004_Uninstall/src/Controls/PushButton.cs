@@ -124,7 +124,7 @@ namespace Uninstall.Controls
 				if (Hold == false)
 					Pressed = false;
 				else
-					MyHoldValue = !HoldValue;
+					HoldValue = !HoldValue;
 
 				if (Click != null)
 					Click(this);
