@@ -153,7 +153,7 @@ namespace DalraNia.Controls {
       Rectangle r = Value.Bounds;
       if (r.Top - MyVScroll.Value > (MyScrollLabels.Height - r.Height)) {
         MyVScroll.Value = r.Bottom - MyScrollLabels.Height;
-      } else if (r.Bottom - MyVScroll.Value < 0) {
+      } else if (r.Top - MyVScroll.Value < 0) {
         MyVScroll.Value = r.Top;
       }
     }
