@@ -26,6 +26,12 @@ namespace ZalneMex.Controls
             DalreTo.OnLanguageChanged += new VEmpty(DalreTo_OnLanguageChanged);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
         }
+        public override void Dispose()
+        {
+            DalreTo.OnLanguageChanged -= new VEmpty(DalreTo_OnLanguageChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+            base.Dispose();
+        }
         private void Art_OnInterfaceSizeChanged()
         {
             Height = Art.PropertySmallHeight;

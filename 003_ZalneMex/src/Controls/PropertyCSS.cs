@@ -36,6 +36,13 @@ namespace ZalneMex.Controls
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
         }
 
+        public override void Dispose()
+        {
+            DalreTo.OnLanguageChanged -= new ZalneMex.VEmpty(DalreTo_OnLanguageChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+            base.Dispose();
+        }
+
         void Art_OnInterfaceSizeChanged()
         {
             OnResize();

@@ -34,6 +34,13 @@ namespace ZalneMex.Controls
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
         }
 
+        public override void Dispose()
+        {
+            DalreTo.OnLanguageChanged -= new VEmpty(DalreTo_OnLanguageChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+            base.Dispose();
+        }
+
         void Art_OnInterfaceSizeChanged()
         {
             Height = Art.PropertySmallHeight;

@@ -67,6 +67,11 @@ namespace ZalneMex.Controls {
       DalreTo.OnLanguageChanged +=OnLanguageChanged;
       Art.OnInterfaceSizeChanged += OnArtInterfaceSizeChanged;
     }
+    public override void Dispose() {
+      DalreTo.OnLanguageChanged -= OnLanguageChanged;
+      Art.OnInterfaceSizeChanged -= OnArtInterfaceSizeChanged;
+      base.Dispose();
+    }
     /// <summary>
     /// Resets to the small height, while the constructor starts at the medium height.
     /// </summary>

@@ -54,6 +54,12 @@ namespace ZalneMex.Controls {
       Art.OnInterfaceSizeChanged += OnArtInterfaceSizeChanged;
     }
 
+    public override void Dispose() {
+      DalreTo.OnLanguageChanged -= OnLanguageChanged;
+      Art.OnInterfaceSizeChanged -= OnArtInterfaceSizeChanged;
+      base.Dispose();
+    }
+
     void OnArtInterfaceSizeChanged() {
       OnResize();
     }

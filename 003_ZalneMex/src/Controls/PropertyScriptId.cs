@@ -63,6 +63,8 @@ namespace ZalneMex.Controls
                 MyTimer = null;
             }
 
+            DalreTo.OnLanguageChanged -= new VEmpty(DalreTo_OnLanguageChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
             base.Dispose();
         }
 

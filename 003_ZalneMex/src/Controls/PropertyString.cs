@@ -46,6 +46,12 @@ namespace ZalneMex.Controls {
       Art.OnInterfaceSizeChanged += new VEmpty(this.Art_OnInterfaceSizeChanged);
     }
 
+    public override void Dispose() {
+      DalreTo.OnLanguageChanged -= new VEmpty(this.DalreTo_OnLanguageChanged);
+      Art.OnInterfaceSizeChanged -= new VEmpty(this.Art_OnInterfaceSizeChanged);
+      base.Dispose();
+    }
+
     //##########################################################################################
 
     public string OwnerName { get { return MyOwnerName; } set { MyOwnerName = value; } }

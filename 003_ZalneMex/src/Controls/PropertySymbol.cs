@@ -30,6 +30,13 @@ namespace ZalneMex.Controls
             Art.OnInterfaceSizeChanged += Art_OnInterfaceSizeChanged;
         }
 
+        public override void Dispose()
+        {
+            DalreTo.OnLanguageChanged -= DalreTo_OnLanguageChanged;
+            Art.OnInterfaceSizeChanged -= Art_OnInterfaceSizeChanged;
+            base.Dispose();
+        }
+
         void Art_OnInterfaceSizeChanged()
         {
             Height = Art.PropertyMediumHeight;

@@ -44,6 +44,12 @@ namespace ZalneMex.Controls
             DalreTo.OnLanguageChanged += new VEmpty(DalreTo_OnLanguageChanged);
             Art.OnInterfaceSizeChanged += new VEmpty(Art_OnInterfaceSizeChanged);
         }
+        public override void Dispose()
+        {
+            DalreTo.OnLanguageChanged -= new VEmpty(DalreTo_OnLanguageChanged);
+            Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
+            base.Dispose();
+        }
         void Art_OnInterfaceSizeChanged()
         {
             this.Height = Art.PropertyMediumHeight;

@@ -42,6 +42,12 @@ namespace ZalneMex.Controls
             DalreTo.OnLanguageChanged += new VEmpty(this.DalreTo_OnLanguageChanged);
         }
 
+        public override void Dispose()
+        {
+            DalreTo.OnLanguageChanged -= new VEmpty(this.DalreTo_OnLanguageChanged);
+            base.Dispose();
+        }
+
         public RenderImage Icon
         {
             get { return this.MyIcon; }

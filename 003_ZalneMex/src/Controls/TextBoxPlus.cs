@@ -362,6 +362,7 @@ namespace ZalneMex.Controls
       if (CFocusBackBrush != null) CFocusBackBrush.Dispose();
       if (CFocusFontBrush != null) CFocusFontBrush.Dispose();
       if (CFocusBorderPen != null) CFocusBorderPen.Dispose();
+      Art.OnInterfaceSizeChanged -= new VEmpty(Art_OnInterfaceSizeChanged);
       base.Dispose();
     }
 
