@@ -112,14 +112,9 @@ namespace DalraNia.Tests
         }
 
         [Fact]
-        public void AFractionalNumberPrintsWithoutGroupSeparators()
+        public void AFractionalNumberPrintsWithoutGroupSeparatorsAndIsNeitherNaNNorInfinite()
         {
             Assert.Equal("1500.5", Run("alert(3001 / 2);"));
-        }
-
-        [Fact]
-        public void AFractionalNumberIsNeitherNaNNorInfinite()
-        {
             Assert.Equal("false", Run("alert(isNaN(7 / 2));"));
             Assert.Equal("true", Run("alert(isFinite(7 / 2));"));
         }
