@@ -166,7 +166,7 @@ namespace DalraNia.Controls {
 				float Ratio = Zoom / 100.0F;
 				// Screen box to image pixels. At zoom 50 (ratio 0.5), a 40x20 box at (10, 10)
 				// becomes 80x40 at (20, 20).
-				Rectangle Damn = new Rectangle((int)Tools.RoundDouble(Box.X / Ratio), (int)Tools.RoundDouble(Box.Y / Ratio), (int)Tools.RoundDouble(Box.Width / Ratio), (int)Tools.RoundDouble(Box.Height / Ratio));
+				Rectangle CropRect = new Rectangle(Tools.RoundDouble(Box.X / Ratio), Tools.RoundDouble(Box.Y / Ratio), Tools.RoundDouble(Box.Width / Ratio), Tools.RoundDouble(Box.Height / Ratio));
 				if ((MyToolProperties.Shape == ImageCuts.Draw)
 					|| (MyToolProperties.Shape == ImageCuts.DrawLine)) {
 					if (MyDrawPoints.Count >= 0) {
@@ -180,16 +180,16 @@ namespace DalraNia.Controls {
 
 						Path.CloseAllFigures();
 						RectangleF RF = Path.GetBounds();
-						Damn = new Rectangle((int)(RF.Left / Ratio), (int)(RF.Top / Ratio), (int)(RF.Width / Ratio), (int)(RF.Height / Ratio));
+						CropRect = new Rectangle((int)(RF.Left / Ratio), (int)(RF.Top / Ratio), (int)(RF.Width / Ratio), (int)(RF.Height / Ratio));
 					}
 				}
 				// Rounding can shrink a tiny selection to zero pixels once it is divided by the
 				// ratio.
-				if ((Damn.Width == 0) || (Damn.Height == 0)) {
+				if ((CropRect.Width == 0) || (CropRect.Height == 0)) {
 					Controls.HostControl.Rendering = true;
 					return;
 				}
-				RenderImage NewImage = new RenderImage(Damn.Width, Damn.Height);
+				RenderImage NewImage = new RenderImage(CropRect.Width, CropRect.Height);
 				RenderGraphics Canvas = RenderGraphics.FromImage(NewImage);
 				// A box crop needs no clip. Circle and drawn shapes get a path in the new image's
 				// own coordinates, offset by the crop origin.
@@ -197,16 +197,16 @@ namespace DalraNia.Controls {
 					RenderPath NewPath = new RenderPath();
 					switch (MyToolProperties.Shape) {
 						case ImageCuts.DrawCircle: {
-								NewPath.AddEllipse(new Rectangle(0, 0, Damn.Width, Damn.Height));
+								NewPath.AddEllipse(new Rectangle(0, 0, CropRect.Width, CropRect.Height));
 							}
 							break;
 						case ImageCuts.Draw:
 						case ImageCuts.DrawLine: {
 								Point P0 = MyDrawPoints[0];
 								for (int i = 1; i < MyDrawPoints.Count; i++) {
-									// Points are shifted by Damn.Left and Damn.Top because the new
+									// Points are shifted by CropRect.Left and CropRect.Top because the new
 									// canvas starts at the crop corner.
-									NewPath.AddLine(P0.X / Ratio - Damn.Left, P0.Y / Ratio - Damn.Top, MyDrawPoints[i].X / Ratio - Damn.Left, MyDrawPoints[i].Y / Ratio - Damn.Top);
+									NewPath.AddLine(P0.X / Ratio - CropRect.Left, P0.Y / Ratio - CropRect.Top, MyDrawPoints[i].X / Ratio - CropRect.Left, MyDrawPoints[i].Y / Ratio - CropRect.Top);
 									P0 = MyDrawPoints[i];
 								}
 								NewPath.CloseAllFigures();
@@ -215,8 +215,8 @@ namespace DalraNia.Controls {
 					}
 					Canvas.ClipPath(NewPath, GraphicsClipTypes.Intersect);
 				}
-				// Copies only the Damn region of the source into the new image, pixel for pixel.
-				Canvas.DrawImage(MyImage, new Rectangle(0, 0, Damn.Width, Damn.Height), Damn, GraphicsUnit.Pixel);
+				// Copies only the CropRect region of the source into the new image, pixel for pixel.
+				Canvas.DrawImage(MyImage, new Rectangle(0, 0, CropRect.Width, CropRect.Height), CropRect, GraphicsUnit.Pixel);
 				Canvas.Dispose();
 				AddHistory(NewImage, MyImage, "Crop");
 				MyImage = NewImage;
@@ -236,8 +236,8 @@ namespace DalraNia.Controls {
 			}
 			try {
 				float Ratio = Zoom / 100.0F;
-				Rectangle Damn = new Rectangle((int)Tools.RoundDouble(Box.X / Ratio), (int)Tools.RoundDouble(Box.Y / Ratio), (int)Tools.RoundDouble(Box.Width / Ratio), (int)Tools.RoundDouble(Box.Height / Ratio));
-				if ((Damn.Width == 0) || (Damn.Height == 0)) {
+				Rectangle CutRect = new Rectangle(Tools.RoundDouble(Box.X / Ratio), Tools.RoundDouble(Box.Y / Ratio), Tools.RoundDouble(Box.Width / Ratio), Tools.RoundDouble(Box.Height / Ratio));
+				if ((CutRect.Width == 0) || (CutRect.Height == 0)) {
 					return;
 				}
 				// The blank canvas is the same size as the source, so image coordinates need no
@@ -247,11 +247,11 @@ namespace DalraNia.Controls {
 				RenderPath NewPath = new RenderPath();
 				switch (MyToolProperties.Shape) {
 					case ImageCuts.DrawBox: {
-							NewPath.AddRectangle(Damn);
+							NewPath.AddRectangle(CutRect);
 						}
 						break;
 					case ImageCuts.DrawCircle: {
-							NewPath.AddEllipse(Damn);
+							NewPath.AddEllipse(CutRect);
 						}
 						break;
 					case ImageCuts.Draw:
@@ -702,8 +702,8 @@ namespace DalraNia.Controls {
 			}
 			// A new step after one or more undos discards the redo branch.
 			while (MyHistoryImages.Count - 1 > MyHistoryPos) {
-				RenderImage Bitty = MyHistoryImages[MyHistoryImages.Count - 1];
-				Bitty.Dispose();
+				RenderImage Im = MyHistoryImages[MyHistoryImages.Count - 1];
+				Im.Dispose();
 				MyHistoryImages.RemoveAt(MyHistoryImages.Count - 1);
 				MyHistoryTypes.RemoveAt(MyHistoryTypes.Count - 1);
 			}
@@ -719,9 +719,9 @@ namespace DalraNia.Controls {
 		/// </summary>
 		public void ClearHistory() {
 			for (int i = 0; i < MyHistoryImages.Count; i++) {
-				RenderImage Bitty = MyHistoryImages[i];
-				if (Bitty != MyImage) {
-					Bitty.Dispose();
+				RenderImage OldImage = MyHistoryImages[i];
+				if (OldImage != MyImage) {
+					OldImage.Dispose();
 				}
 			}
 			MyHistoryImages.Clear();
