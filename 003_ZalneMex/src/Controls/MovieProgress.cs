@@ -186,9 +186,9 @@ namespace ZalneMex.Controls {
           if (ShowSeconds) {
             Art.DrawTextInCenter(e.Graphics, ((int)Value).ToString(), Art.TextHeight, RenderBrush.White, new Rectangle(0, 0, Start, Height));
           } else if (ShowTime) {
-            // Despite its name, Sec holds whole minutes. For example, 125 gives "2:05".
-            int Sec = (int)Math.Floor((Value / 60));
-            string TimeText = Sec + ":" + string.Format("{0:00}", (int)Math.Floor(Value - Sec * 60));
+            // For example, 125 gives "2:05".
+            int Minutes = (int)Math.Floor((Value / 60));
+            string TimeText = Minutes + ":" + string.Format("{0:00}", (int)Math.Floor(Value - Minutes * 60));
             Art.DrawTextInCenter(e.Graphics, TimeText, Art.TextHeight, RenderBrush.White, new Rectangle(0, 0, Start, Height));
           } else {
             // Above 10 the label shows whole numbers, as "37/120"; otherwise it uses up to one
