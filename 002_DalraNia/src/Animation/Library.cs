@@ -2070,7 +2070,7 @@ namespace DalraNia.Animation
             String SortType = SoftwareSettings.GetString("LibarySort", "SortNone");
 
             bool Changed = false;
-            bool Sordid = false;
+            bool Moved = false;
 
             if (SortType != "SortNone")
             {
@@ -2100,7 +2100,7 @@ namespace DalraNia.Animation
                                 MyItemNames[I] = S2;
                                 MyItemNames[I + 1] = S1;
                                 Changed = true;
-                                Sordid = true;
+                                Moved = true;
                             }
                         }
                         else if (SType == 0)
@@ -2118,7 +2118,7 @@ namespace DalraNia.Animation
                                 MyItemNames[I] = S2;
                                 MyItemNames[I + 1] = S1;
                                 Changed = true;
-                                Sordid = true;
+                                Moved = true;
                             }
                         }
                     }
@@ -2143,7 +2143,7 @@ namespace DalraNia.Animation
                                 MyFolders[I + 1] = LF1;
 
                                 Changed = true;
-                                Sordid = true;
+                                Moved = true;
                             }
                         }
                     } while (Changed);
@@ -2151,7 +2151,7 @@ namespace DalraNia.Animation
 
             }
 
-            return Sordid;
+            return Moved;
         }
 
         /// <summary>
