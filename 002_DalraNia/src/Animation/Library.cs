@@ -1991,41 +1991,41 @@ namespace DalraNia.Animation
 
                     case LibraryItemTypes.Image:
 
-                        RenderImage BI = (RenderImage)(I.Value);
+                        RenderImage Picture = (RenderImage)(I.Value);
                         if (StaysInFolder(Folder, Folder + KVP.Key + ".png"))
-                            BI.Save(Folder + KVP.Key + ".png");
+                            Picture.Save(Folder + KVP.Key + ".png");
 
                         break;
 
                     case LibraryItemTypes.Sound:
 
-                        SoundItem BII = (SoundItem)I;
+                        SoundItem Sound = (SoundItem)I;
                         if (StaysInFolder(Folder, Folder + KVP.Key + ".mp3"))
-                            Tools.SaveBytes(Folder + KVP.Key + ".mp3", (byte[])BII.Value);
+                            Tools.SaveBytes(Folder + KVP.Key + ".mp3", (byte[])Sound.Value);
 
                         break;
 
                     case LibraryItemTypes.CSSFile:
 
-                        CSSFile BIII = (CSSFile)I;
+                        CSSFile StyleSheet = (CSSFile)I;
                         if (StaysInFolder(Folder, Folder + KVP.Key + ".css"))
-                            Tools.Save(Folder + KVP.Key + ".css", (string)(CustomValues.CSS)BIII.Value);
+                            Tools.Save(Folder + KVP.Key + ".css", (string)(CustomValues.CSS)StyleSheet.Value);
 
                         break;
 
                     case LibraryItemTypes.XMLFile:
 
-                        XMLFile BIIII = (XMLFile)I;
+                        XMLFile XmlData = (XMLFile)I;
                         if (StaysInFolder(Folder, Folder + KVP.Key + ".xml"))
-                            Tools.Save(Folder + KVP.Key + ".xml", (string)(CustomValues.XMLSource)BIIII.Value);
+                            Tools.Save(Folder + KVP.Key + ".xml", (string)(CustomValues.XMLSource)XmlData.Value);
 
                         break;
 
                     case LibraryItemTypes.ScriptFile:
 
-                        ScriptFile BIIIII = (ScriptFile)I;
+                        ScriptFile ScriptCode = (ScriptFile)I;
                         if (StaysInFolder(Folder, Folder + KVP.Key + ".js"))
-                            Tools.Save(Folder + KVP.Key + ".js", (string)(CustomValues.Script)BIIIII.Value);
+                            Tools.Save(Folder + KVP.Key + ".js", (string)(CustomValues.Script)ScriptCode.Value);
 
                         break;
 
