@@ -658,14 +658,14 @@ namespace DalraNia.Controls
             {
                 // The volume area takes 22% of the width, but never less than two buttons. The
                 // speaker fills the first square and the slider fills the rest.
-                int wth = (int)(Width * 0.22);
-                if (wth < (size + size))
+                int volumeWidth = (int)(Width * 0.22);
+                if (volumeWidth < (size + size))
                 {
-                    wth = size + size;
+                    volumeWidth = size + size;
                 }
-                MyAudio.Bounds = new Rectangle(Size.Width - w - wth, spacing, size, size);
-                MyAudioProgress.Bounds = new Rectangle(Size.Width - w - wth + size, spacing, wth - size, size);
-                w += wth;
+                MyAudio.Bounds = new Rectangle(Size.Width - w - volumeWidth, spacing, size, size);
+                MyAudioProgress.Bounds = new Rectangle(Size.Width - w - volumeWidth + size, spacing, volumeWidth - size, size);
+                w += volumeWidth;
             }
 
             // The progress bar is inset by an extra spacing at top and bottom, so it is thinner
@@ -698,14 +698,14 @@ namespace DalraNia.Controls
         /// </summary>
         string ToTime(int Frame)
         {
-            int awholesec = (int)(Frame / 12.0);
+            int seconds = (int)(Frame / 12.0);
             int min = 0;
-            if (awholesec > 59)
+            if (seconds > 59)
             {
-                min = awholesec / 60;
-                awholesec -= min * 60;
+                min = seconds / 60;
+                seconds -= min * 60;
             }
-            return min + ":" + string.Format("{0:00}", awholesec);
+            return min + ":" + string.Format("{0:00}", seconds);
         }
     }
 }
