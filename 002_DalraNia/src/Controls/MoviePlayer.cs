@@ -195,9 +195,9 @@ namespace DalraNia.Controls
 				MyEngine.AddObject(MyNavigator, "navigator");
 				// Each named item state becomes a script-visible object under its script id. These
 				// were registered by AddControlItems, which therefore must run first.
-				foreach(KeyValuePair<string, ItemState> Kyp in MyMovieScript.GetStates())
+				foreach(KeyValuePair<string, ItemState> Pair in MyMovieScript.GetStates())
 				{
-					MyEngine.AddObject(Kyp.Value, Kyp.Key);
+					MyEngine.AddObject(Pair.Value, Pair.Key);
 				}
 				MyEngine.ScriptAlert += new ScriptAlertEventHandler(MyEngine_ScriptAlert);
 				MyEngine.ScriptConfirm += new ScriptConfirmEventHandler(MyEngine_ScriptConfirm);
@@ -1078,42 +1078,42 @@ namespace DalraNia.Controls
 			Controls.Clear();
             MyFunctions.Clear();
             MyFrameFunctions.Clear();
-			foreach(KeyValuePair<Sprite, IControl> Kyp in MyControlItems)
+			foreach(KeyValuePair<Sprite, IControl> Pair in MyControlItems)
 			{
-				if(Kyp.Value is InputTextViewer)
+				if(Pair.Value is InputTextViewer)
 				{
-					InputTextViewer IT = (InputTextViewer)Kyp.Value;
+					InputTextViewer IT = (InputTextViewer)Pair.Value;
 					IT.OnFocus -= new VObject(ITViewer_OnFocus);
 					IT.OnBlur -= new VObject(ITViewer_OnBlur);
 					IT.OnKeyPressed -= new VObjectInt(ITViewer_OnKeyPressed);
 				}
-				else if(Kyp.Value is InputSelectViewer)
+				else if(Pair.Value is InputSelectViewer)
 				{
-					InputSelectViewer IS = (InputSelectViewer)Kyp.Value;
+					InputSelectViewer IS = (InputSelectViewer)Pair.Value;
 					IS.OnFocus -= new VObject(ISViewer_OnFocus);
 					IS.OnBlur -= new VObject(ISViewer_OnBlur);
 					IS.OnKeyPressed -= new VObjectInt(ISViewer_OnKeyPressed);
 				}
-				else if(Kyp.Value is VideoViewer)
+				else if(Pair.Value is VideoViewer)
 				{
-					VideoViewer VPlayer = (VideoViewer)Kyp.Value;
+					VideoViewer VPlayer = (VideoViewer)Pair.Value;
 					VPlayer.OnError -= new VObjectString(VPlayer_OnError);
 					VPlayer.OnEnding -= new VObject(VPlayer_OnEnding);
 				}
-				else if(Kyp.Value is InputCheckboxViewer)
+				else if(Pair.Value is InputCheckboxViewer)
 				{
-					InputCheckboxViewer IC = (InputCheckboxViewer)Kyp.Value;
+					InputCheckboxViewer IC = (InputCheckboxViewer)Pair.Value;
 					IC.OnFocus -= new VObject(ICViewer_OnFocus);
 					IC.OnBlur -= new VObject(ICViewer_OnBlur);
 					IC.OnChange -= new VObject(ICViewer_OnChange);
 					IC.OnKeyPressed -= new VObjectInt(ICViewer_OnKeyPressed);
 				}
-				else if(Kyp.Value is ImageViewer)
+				else if(Pair.Value is ImageViewer)
 				{
-					ImageViewer IV = (ImageViewer)Kyp.Value;
+					ImageViewer IV = (ImageViewer)Pair.Value;
 					IV.OnIndexChanged -= new VObjectString(IV_OnIndexChanged);
 				}
-				Kyp.Value.Dispose();
+				Pair.Value.Dispose();
 			}
 			MyControlItems.Clear();
 			if(MyMovieScript != null)
@@ -1313,9 +1313,9 @@ namespace DalraNia.Controls
 
 		public void HideControls()
 		{
-			foreach(KeyValuePair<Sprite, IControl> Kyp in MyControlItems)
+			foreach(KeyValuePair<Sprite, IControl> Pair in MyControlItems)
 			{
-				Kyp.Value.Visible = false;
+				Pair.Value.Visible = false;
 			}
 		}
 
