@@ -200,7 +200,7 @@ namespace DalraNia.Animation
                 // = 50. Exactly two items are guaranteed by the guard, so the divisor is never
                 // zero. If the items overlap more than the span allows, the gap goes negative and
                 // they are packed closer.
-                double VarIncre = ((MaxX - MinX) - All) / (MyFrames.Length - 1);
+                double Gap = ((MaxX - MinX) - All) / (MyFrames.Length - 1);
                 ITimelineFrame Swap = null;
 
                 // Bubble sort by the current centre X, so items keep their left-to-right order
@@ -228,7 +228,7 @@ namespace DalraNia.Animation
                 for (int I = 0; I < MyList.Count; I++)
                 {
                     MyList[I].X = MinX + Math.Abs(MyList[I].ZoomX * 50);
-                    MinX += VarIncre + Math.Abs(MyList[I].ZoomX * 100);
+                    MinX += Gap + Math.Abs(MyList[I].ZoomX * 100);
                 }
             }
         }
@@ -265,7 +265,7 @@ namespace DalraNia.Animation
                 }
                 // Same as the horizontal case but on Y and ZoomY: the spare height is split into
                 // Length - 1 equal gaps.
-                double VarIncre = ((MaxY - MinY) - All) / (MyFrames.Length - 1);
+                double Gap = ((MaxY - MinY) - All) / (MyFrames.Length - 1);
                 ITimelineFrame Swap = null;
 
                 bool Done;
@@ -287,7 +287,7 @@ namespace DalraNia.Animation
                 for (int I = 0; I < MyList.Count; I++)
                 {
                     MyList[I].Y = MinY + Math.Abs(MyList[I].ZoomY * 50);
-                    MinY += VarIncre + Math.Abs(MyList[I].ZoomY * 100);
+                    MinY += Gap + Math.Abs(MyList[I].ZoomY * 100);
                 }
             }
         }
