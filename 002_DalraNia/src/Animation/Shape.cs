@@ -435,7 +435,7 @@ namespace DalraNia.Animation
                         RectangleF Rect = new RectangleF(Box.Left + (float)(Sa.Left / 100 * Box.Width), Box.Top + (float)(Sa.Top / 100 * Box.Height), (float)(Sa.Width / 100 * Box.Width), (float)(Sa.Height / 100 * Box.Height));
                         double D1 = Sa.StartAngle * Art.FactorDegree2Radian;
                         double D2 = Sa.SweepAngle * Art.FactorDegree2Radian;
-                        double Xsee, Ysee, Xnow, Ynow;
+                        double PrevX, PrevY, CurX, CurY;
                         // Arcs are drawn as straight segments, each 0.1 radian apart. A 90 degree
                         // sweep (about 1.571 rad) gives about 15 segments. The loop stops before
                         // D1 + D2, so the last segment ends up to one step short of the exact end
@@ -443,28 +443,28 @@ namespace DalraNia.Animation
                         float Division = .1f;
                         // This is the point at the start angle on the ellipse inscribed in Rect.
                         // Each segment runs from the previous point to the next one.
-                        Xnow = Rect.Left + Rect.Width * .5 + Rect.Width * .5 * Math.Cos(D1);
-                        Ynow = Rect.Top + Rect.Height * .5 + Rect.Height * .5 * Math.Sin(D1);
+                        CurX = Rect.Left + Rect.Width * .5 + Rect.Width * .5 * Math.Cos(D1);
+                        CurY = Rect.Top + Rect.Height * .5 + Rect.Height * .5 * Math.Sin(D1);
 
                         // A negative sweep walks the angle downward, so the direction of the arc
                         // is kept.
                         if (D2 >= 0)
                             for (float Cursor = (float)D1 + Division; Cursor < D1 + D2; Cursor += Division)
                             {
-                                Xsee = Xnow;
-                                Ysee = Ynow;
-                                Xnow = Rect.Left + Rect.Width * .5 + Rect.Width * .5 * Math.Cos(Cursor);
-                                Ynow = Rect.Top + Rect.Height * .5 + Rect.Height * .5 * Math.Sin(Cursor);
-                                P.AddLine((float)Xsee, (float)Ysee, (float)Xnow, (float)Ynow);
+                                PrevX = CurX;
+                                PrevY = CurY;
+                                CurX = Rect.Left + Rect.Width * .5 + Rect.Width * .5 * Math.Cos(Cursor);
+                                CurY = Rect.Top + Rect.Height * .5 + Rect.Height * .5 * Math.Sin(Cursor);
+                                P.AddLine((float)PrevX, (float)PrevY, (float)CurX, (float)CurY);
                             }
                         else
                             for (float Cursor = (float)D1 - Division; Cursor > D1 + D2; Cursor -= Division)
                             {
-                                Xsee = Xnow;
-                                Ysee = Ynow;
-                                Xnow = Rect.Left + Rect.Width * .5 + Rect.Width * .5 * Math.Cos(Cursor);
-                                Ynow = Rect.Top + Rect.Height * .5 + Rect.Height * .5 * Math.Sin(Cursor);
-                                P.AddLine((float)Xsee, (float)Ysee, (float)Xnow, (float)Ynow);
+                                PrevX = CurX;
+                                PrevY = CurY;
+                                CurX = Rect.Left + Rect.Width * .5 + Rect.Width * .5 * Math.Cos(Cursor);
+                                CurY = Rect.Top + Rect.Height * .5 + Rect.Height * .5 * Math.Sin(Cursor);
+                                P.AddLine((float)PrevX, (float)PrevY, (float)CurX, (float)CurY);
                             }
                         break;
                     case ShapeElementTypes.Close:
