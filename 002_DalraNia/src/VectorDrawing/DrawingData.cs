@@ -281,19 +281,19 @@ namespace DalraNia.VectorDrawing
 
 			// The size is never smaller than the widest visible border. For example, a single
 			// point with border 4 gives a 4x4 size.
-			int larg = 0;
-			int largL = 0;
+			int MaxBorder = 0;
+			int LayerBorder = 0;
 			for (int i = 0; i < Count; i++)
 			{
 				if (MyLayers[i].Count > 0 && MyLayers[i].BorderType != BorderTypes.Invisible)
 				{
-					largL = MyLayers[i].BorderWidth;
-					if (largL > larg) larg = largL;
+					LayerBorder = MyLayers[i].BorderWidth;
+					if (LayerBorder > MaxBorder) MaxBorder = LayerBorder;
 				}
 			}
 
-			if (R.Width < larg) R.Width = larg;
-			if (R.Height < larg) R.Height = larg;
+			if (R.Width < MaxBorder) R.Width = MaxBorder;
+			if (R.Height < MaxBorder) R.Height = MaxBorder;
 
 			// A zero size becomes 1 so that callers never get an empty rectangle.
 			if (R.Width == 0) R.Width = 1;
