@@ -52,7 +52,7 @@ namespace DalraNia.Animation
 			for (int I = 0; I < MyPoints; I++)
 			{
 				// Starting at 3π/2 puts the first vertex at the top of the box, at y = 0.
-				Alpha = I * B + 3 * 3.1415926535897931 / 2;
+				Alpha = I * B + 3 * Math.PI / 2;
                 X1 = 50 + Tools.RoundDouble(50 * Math.Cos(Alpha));
                 Y1 = 50 + Tools.RoundDouble(50 * Math.Sin(Alpha));
                 X2 = 50 + Tools.RoundDouble(50 * Math.Cos(Alpha + B));
@@ -62,7 +62,7 @@ namespace DalraNia.Animation
             Out.Add(new ShapeClose());
 			for (int I = 0; I < MyPoints; I++)
 			{
-				Alpha = I * B + 3 * 3.1415926535897931 / 2;
+				Alpha = I * B + 3 * Math.PI / 2;
                 X1 = 50 + Tools.RoundDouble(z * Math.Cos(Alpha));
                 Y1 = 50 + Tools.RoundDouble(z * Math.Sin(Alpha));
                 X2 = 50 + Tools.RoundDouble(z * Math.Cos(Alpha + B));
