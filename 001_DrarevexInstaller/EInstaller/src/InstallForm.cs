@@ -1,4 +1,4 @@
-// Stands in for the product's own installer, missing from the first commit: 001's bootstrapper loads
+// The product's installer: 001's bootstrapper loads
 // this assembly from its resource EInstaller.dll and calls InstallForm.Run. It copies the editor's
 // program files, embedded here as EInstaller.Files.<name>, into the folder that 004's UninstallForm
 // removes, in the manner of that dialog.

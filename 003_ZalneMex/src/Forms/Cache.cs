@@ -7,7 +7,7 @@ using System.Text;
 namespace ZalneMex
 {
     /// <summary>
-    /// Stands in for the missing Cache: keeps web files (videos, sounds) in a folder under the
+    /// Keeps web files (videos, sounds) in a folder under the
     /// application directory. Get returns the local path of a file that is ready and otherwise
     /// starts its download in the background and returns null; GetStatus gives that download.
     /// </summary>

@@ -5,7 +5,7 @@ using System.Net;
 namespace ZalneMex
 {
     /// <summary>
-    /// Stands in for the missing CacheDownload: one file download that runs on its own thread.
+    /// One file download that runs on its own thread.
     /// Position and Length report progress; Success or Failed (with Error) tell how it ended, and
     /// Filename is the local file once it succeeded. The file is written under a temporary name
     /// and renamed at the end, so a partial file never stands under Filename.

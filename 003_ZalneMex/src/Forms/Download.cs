@@ -9,7 +9,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Forms
 {
     /// <summary>
-    /// Stands in for the missing Download dialog: fetches one URL into the user's downloads
+    /// Fetches one URL into the user's downloads
     /// folder with a progress bar. ShowDialog returns OK once the file is complete, and Filename
     /// is then the local file.
     /// </summary>

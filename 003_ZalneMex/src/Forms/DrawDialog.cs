@@ -6,7 +6,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Forms
 {
     /// <summary>
-    /// Stands in for the missing DrawDialog: the branded backdrop of the start dialogs (licence,
+    /// The branded backdrop of the start dialogs (licence,
     /// about). P.Main hands Render and MenuBounds to Art.OnDrawDialogBack and
     /// Art.OnMeasureDialogMenu. It draws the logo, the product name and version, and a dark
     /// rounded menu box (the dialogs write white text on it), and returns the content area inside

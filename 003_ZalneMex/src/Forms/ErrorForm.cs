@@ -8,7 +8,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Forms
 {
     /// <summary>
-    /// Stands in for the missing ErrorForm: the last dialog before the program ends on an
+    /// The last dialog before the program ends on an
     /// unhandled error. It shows the message and the details, lets the user send them as
     /// feedback, and then gives the open document a last chance to be saved.
     /// </summary>

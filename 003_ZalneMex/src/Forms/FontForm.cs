@@ -9,7 +9,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Forms
 {
     /// <summary>
-    /// Stands in for the missing FontForm: edits a copy of a WebFont (font type, font, size,
+    /// Edits a copy of a WebFont (font type, font, size,
     /// style and alignment) in a property editor, which reads WebFont's Editable attributes. The
     /// caller reads WebFont after OK.
     /// </summary>

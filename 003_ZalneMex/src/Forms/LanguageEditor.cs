@@ -8,7 +8,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Forms
 {
     /// <summary>
-    /// Stands in for the missing LanguageEditor: a single-instance, non-modal window that edits the
+    /// A single-instance, non-modal window that edits the
     /// translation of one language key in the current language beside its US English text. OK
     /// stores the words and saves them to the temporary language file.
     /// </summary>

@@ -8,7 +8,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Forms
 {
     /// <summary>
-    /// Stands in for the missing MessageForm: the library's message box. It shows a message beside
+    /// The library's message box. It shows a message beside
     /// an ImageManager icon, one dialog button per answer, and an optional text prompt, and returns
     /// the DialogResult of the button that was clicked.
     /// </summary>

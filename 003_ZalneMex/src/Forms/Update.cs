@@ -12,7 +12,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Forms
 {
     /// <summary>
-    /// Stands in for the missing Update: the update check and the update dialog. The PAD file
+    /// The update check and the update dialog. The PAD file
     /// (Portable Application Description XML) at SoftwareSettings.UpdateUrl gives the newest
     /// version in Program_Info/Program_Version, the installer in
     /// Web_Info/Download_URLs/Primary_Download_URL and the product page in

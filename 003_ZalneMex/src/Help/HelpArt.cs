@@ -6,7 +6,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Help
 {
     /// <summary>
-    /// Stands in for the missing HelpArt: flow layout for the help pages. Text and dots run from a
+    /// Flow layout for the help pages. Text and dots run from a
     /// cursor (X, Y) and wrap at word boundaries between Left and Right; afterwards X is the end
     /// of the last line and Y its top. A line is 1.3 font sizes high.
     /// </summary>

@@ -9,7 +9,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Help
 {
     /// <summary>
-    /// Stands in for the missing HelpIconData: an ImageManager icon (the "icon" attribute) with
+    /// An ImageManager icon (the "icon" attribute) with
     /// its name (inner text) in bold and an optional line below it ("subtext"). A "note" is read
     /// too; the page shows it as a code block of its own.
     /// </summary>

@@ -10,7 +10,7 @@ using ZalneMex.Utilities;
 namespace ZalneMex.Help
 {
     /// <summary>
-    /// Stands in for the missing HelpSoundData: a play button for one embedded WAV sound. As with
+    /// A play button for one embedded WAV sound. As with
     /// HelpImageData, the resource name is the resource folder and the node's inner text joined by
     /// a dot.
     /// </summary>

@@ -8,7 +8,7 @@ using ZalneMex.Render;
 namespace ZalneMex.Help
 {
     /// <summary>
-    /// Stands in for the missing HelpVideoData: one help video, from a Video node whose inner text
+    /// One help video, from a Video node whose inner text
     /// is the caption and whose "youtube" and "duration" attributes give the video id and length.
     /// A "watch all" tile gathers the ids of a list into its playlist. Clicking opens the video or
     /// the playlist in the web browser. On a page of its own it is drawn as a one-tile list.

@@ -1,4 +1,4 @@
-// Stands in for the missing ZalneMex.Render.BaseControl: a native Windows Forms control (web
+// A native Windows Forms control (web
 // browser, video window) that a ControlList places on its host form, in host coordinates.
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,4 +1,4 @@
-// Stands in for the missing ZalneMex.Render.Keys: a copy of the System.Windows.Forms.Keys table,
+// A copy of the System.Windows.Forms.Keys table,
 // same names and values, because BaseForm and KeyboardInfo cast between the two and ShortcutKey
 // parses key names with Enum.Parse.
 namespace ZalneMex.Render

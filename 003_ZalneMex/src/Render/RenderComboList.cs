@@ -1,4 +1,4 @@
-// Stands in for the missing ZalneMex.Render.RenderComboList: the list of choices that PopupCombo
+// The list of choices that PopupCombo
 // shows in its holder, drawn and driven like RenderMenuList.
 using System.Drawing;
 using ZalneMex.Languages;

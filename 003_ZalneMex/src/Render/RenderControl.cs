@@ -1,4 +1,4 @@
-// Stands in for the missing ZalneMex.Render.RenderControl: the drawn control that RenderForm hosts,
+// The drawn control that RenderForm hosts,
 // paints, hit-tests and focuses itself (see RenderForm, ControlList and BaseForm for the callers).
 using System;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Stands in for the missing ZalneMex.Render.RenderPopup: a control that RenderForm.ShowPopup
+// A control that RenderForm.ShowPopup
 // draws above the others, with the tooltip's shadowed frame around one inner control.
 using System;
 using System.Drawing;

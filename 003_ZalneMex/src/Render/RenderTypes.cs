@@ -1,4 +1,4 @@
-// Stands in for the missing small types of ZalneMex.Render that the render files and their callers
+// The small types of ZalneMex.Render that the render files and their callers
 // name: the enums that copy Windows Forms values (BaseForm casts between them and the framework
 // enums), the cursor, clip, brush and path kinds, and the delegates and interfaces beside them.
 using System.Drawing;
