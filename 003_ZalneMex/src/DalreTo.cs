@@ -1,5 +1,5 @@
-// Joined from 004_Uninstall/src/DalreTo.cs (the settings shared by all Drarevex programs and their
-// language), with the folder built for any platform and StartRender/EndRender added for ZalneMex.
+// The settings shared by all Drarevex programs and their language, as in 004_Uninstall/src/DalreTo.cs,
+// with the folder built for any platform and with StartRender/EndRender.
 using System;
 using System.IO;
 using System.Collections.Generic;

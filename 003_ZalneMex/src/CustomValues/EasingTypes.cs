@@ -1,4 +1,3 @@
-// Written for the first commit's missing ZalneMex.CustomValues.EasingTypes enum, from its callers.
 namespace ZalneMex.CustomValues
 {
     /// <summary>

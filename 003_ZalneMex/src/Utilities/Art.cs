@@ -1,5 +1,5 @@
-// Written for the first commit's missing ZalneMex.Utilities.Art, from its callers; the text, round
-// rectangle, cutout, image and button helpers follow 004_Uninstall's Art, drawing on RenderGraphics.
+// The text, round rectangle, cutout, image and button helpers follow 004_Uninstall's Art, drawing on
+// RenderGraphics.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

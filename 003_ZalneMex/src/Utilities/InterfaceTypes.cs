@@ -1,5 +1,3 @@
-// Written for the first commit's missing ZalneMex.Utilities enums Interfaces and CacheTypes, from
-// their callers.
 namespace ZalneMex.Utilities
 {
     /// <summary>

@@ -1,4 +1,3 @@
-// Written for the first commit's missing ZalneMex.Utilities.Symbols enum, from its callers.
 namespace ZalneMex.Utilities
 {
     /// <summary>

@@ -1,5 +1,3 @@
-// Written for the extension-method calls of the first commit (x.AttEncode(), x.ToColor(...)), which
-// Tools only offers as plain static methods.
 using System.Drawing;
 
 namespace ZalneMex

@@ -1,4 +1,3 @@
-// Written for the first commit's missing ZalneMex.Render.JPEG.JPEGCompress, from RenderImage, its caller.
 using System;
 using System.Drawing.Imaging;
 using System.IO;

@@ -1,4 +1,3 @@
-// Written for the first commit's missing ZalneMex.Render.PNG.PngEncoder, from PNGCompress, its caller.
 using System;
 using System.Drawing;
 using System.IO;
