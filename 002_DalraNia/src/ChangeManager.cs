@@ -228,9 +228,9 @@ namespace DalraNia
                 }
             }
 
-            ITimelineFrame Hack;
-            Sprite Hack1;
-            Sprite Hack2;
+            ITimelineFrame Swap;
+            Sprite SpriteA;
+            Sprite SpriteB;
 
             bool RunAgain = false;
             // A bubble sort by scene order. Sprites missing from the scene keep their place.
@@ -239,15 +239,15 @@ namespace DalraNia
                 RunAgain = false;
                 for (int Count = 0; Count < Sprites.Count - 1; Count++)
                 {
-                    Hack1 = (Sprite)Sprites[Count].Parent;
-                    Hack2 = (Sprite)Sprites[Count + 1].Parent;
+                    SpriteA = (Sprite)Sprites[Count].Parent;
+                    SpriteB = (Sprite)Sprites[Count + 1].Parent;
 
-                    if (SpriteOrder.ContainsKey(Hack1) && SpriteOrder.ContainsKey(Hack2) && SpriteOrder[Hack1] > SpriteOrder[Hack2])
+                    if (SpriteOrder.ContainsKey(SpriteA) && SpriteOrder.ContainsKey(SpriteB) && SpriteOrder[SpriteA] > SpriteOrder[SpriteB])
                     {
                         RunAgain = true;
-                        Hack = Sprites[Count];
+                        Swap = Sprites[Count];
                         Sprites[Count] = Sprites[Count + 1];
-                        Sprites[Count + 1] = Hack;
+                        Sprites[Count + 1] = Swap;
                     }
                 }
             } while (RunAgain);

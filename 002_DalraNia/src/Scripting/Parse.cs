@@ -46,7 +46,7 @@ namespace DalraNia.Scripting
             }
 
             InCode Scanning = InCode.None;
-            StringBuilder Hack = new StringBuilder(); // for building up a word or number string
+            StringBuilder Token = new StringBuilder(); // for building up a word or number string
             Nest CurrentNest = Root;
             StringBuilder Error = new StringBuilder();
             char Ch = ' ';
@@ -65,12 +65,12 @@ namespace DalraNia.Scripting
                             // A dot only continues a word when something is already buffered, so
                             // "a.b" stays one word token while a leading dot starts a number such
                             // as ".5".
-                            if (Char.IsLetter(Ch) || Ch == '_' || (Ch == '.' && Hack.Length > 0))
+                            if (Char.IsLetter(Ch) || Ch == '_' || (Ch == '.' && Token.Length > 0))
                             {
-                                Hack.Append(Ch);
+                                Token.Append(Ch);
                                 Scanning = InCode.Word;
                             }
-                            else if (Char.IsNumber(Ch) || (Ch == '.' && Hack.Length == 0))
+                            else if (Char.IsNumber(Ch) || (Ch == '.' && Token.Length == 0))
                             {
                                 // A digit or dot straight after ")" or "]" is taken as member
                                 // access: a Dot element is emitted instead, and the character
@@ -82,19 +82,19 @@ namespace DalraNia.Scripting
                                     {
                                         AddElement(ref CurrentNest, GetElement("."), Error);
 
-                                        Hack.Length = 0;
+                                        Token.Length = 0;
                                         Scanning = InCode.None;
                                         continue;
                                     }
                                     // After a string literal the dot starts a member path such as ".length".
                                     if ((PrevCh == '\'' || PrevCh == '"') && Ch == '.')
                                     {
-                                        Hack.Append(Ch);
+                                        Token.Append(Ch);
                                         Scanning = InCode.Word;
                                         continue;
                                     }
                                 }
-                                Hack.Append(Ch);
+                                Token.Append(Ch);
                                 Scanning = InCode.Number;
                             }
                             else if (Ch == '/')
@@ -114,7 +114,7 @@ namespace DalraNia.Scripting
                                     }
                                     else if (ExpressionText[Index + 1] == '=')
                                     {
-                                        Hack.Append(Ch);
+                                        Token.Append(Ch);
                                         Scanning = InCode.Unknown;
                                     }
                                     else
@@ -147,21 +147,21 @@ namespace DalraNia.Scripting
                             }
                             else
                             {
-                                Hack.Append(Ch);
+                                Token.Append(Ch);
                                 Scanning = InCode.Unknown;
                             }
                             break;
                         case InCode.Word:
                             if (Char.IsLetterOrDigit(Ch) || Ch == '_' || Ch == '.')
                             {
-                                Hack.Append(Ch);
+                                Token.Append(Ch);
                             }
                             else
                             {
-                                // GetElement(StringBuilder) also clears Hack, so no separate reset
+                                // GetElement(StringBuilder) also clears Token, so no separate reset
                                 // is needed here. Index-- lets None handle the terminating
                                 // character.
-                                AddElement(ref CurrentNest, GetElement(Hack), Error);
+                                AddElement(ref CurrentNest, GetElement(Token), Error);
 
                                 Index--;
                                 Scanning = InCode.None;
@@ -172,13 +172,13 @@ namespace DalraNia.Scripting
                             // one Number token and is passed on unvalidated.
                             if (Char.IsDigit(Ch) || Ch == '.')
                             {
-                                Hack.Append(Ch);
+                                Token.Append(Ch);
                             }
                             else
                             {
-                                AddElement(ref CurrentNest, new ScriptElement(ElementTypes.Number, Hack.ToString()), Error);
+                                AddElement(ref CurrentNest, new ScriptElement(ElementTypes.Number, Token.ToString()), Error);
 
-                                Hack.Length = 0;
+                                Token.Length = 0;
                                 Index--;
                                 Scanning = InCode.None;
                             }
@@ -188,7 +188,7 @@ namespace DalraNia.Scripting
                             {
                                 // "=!" is split so that "x=!y" reads as assignment followed by
                                 // logical not, not as an unknown operator.
-                                if (Hack.Length == 2 && Hack.ToString() == "=!")
+                                if (Token.Length == 2 && Token.ToString() == "=!")
                                 {
                                     AddElement(ref CurrentNest, GetElement("="), Error);
                                     AddElement(ref CurrentNest, GetElement("!"), Error);
@@ -198,32 +198,32 @@ namespace DalraNia.Scripting
                                     // A trailing "-" is split off so "x=-1" yields "=" then "-",
                                     // which lets an operator be followed by a unary minus. For
                                     // example, "==-" becomes "==" and "-".
-                                    if (Hack.Length > 1 && Hack[Hack.Length - 1] == '-')
+                                    if (Token.Length > 1 && Token[Token.Length - 1] == '-')
                                     {
-                                        Hack.Length -= 1;
-                                        AddElement(ref CurrentNest, GetElement(Hack), Error);
-                                        Hack.Length = 0;
-                                        Hack.Append('-');
+                                        Token.Length -= 1;
+                                        AddElement(ref CurrentNest, GetElement(Token), Error);
+                                        Token.Length = 0;
+                                        Token.Append('-');
                                     }
 
-                                    AddElement(ref CurrentNest, GetElement(Hack), Error);
+                                    AddElement(ref CurrentNest, GetElement(Token), Error);
                                 }
-                                Hack.Length = 0;
+                                Token.Length = 0;
                                 Index--;
                                 Scanning = InCode.None;
                             }
                             else if (Keywords.ContainsKey(Ch.ToString()) && ((ScriptElement)Keywords[Ch.ToString()]).Single)
                             {
-                                AddElement(ref CurrentNest, GetElement(Hack), Error);
+                                AddElement(ref CurrentNest, GetElement(Token), Error);
 
-                                Hack.Length = 0;
+                                Token.Length = 0;
                                 AddElement(ref CurrentNest, (ScriptElement)Keywords[Ch.ToString()], Error);
 
                                 Scanning = InCode.None;
                             }
                             else
                             {
-                                Hack.Append(Ch);
+                                Token.Append(Ch);
                             }
                             break;
                         case InCode.Quote:
@@ -232,41 +232,41 @@ namespace DalraNia.Scripting
                                 switch (Ch)
                                 {
                                     case'b':
-                                        Hack.Append('\b');
+                                        Token.Append('\b');
                                         break;
                                     case 't':
-                                        Hack.Append('\t');
+                                        Token.Append('\t');
                                         break;
                                     case 'n':
-                                        Hack.Append('\n');
+                                        Token.Append('\n');
                                         break;
                                     case 'v':
-                                        Hack.Append('\v');
+                                        Token.Append('\v');
                                         break;
                                     case 'f':
-                                        Hack.Append('\f');
+                                        Token.Append('\f');
                                         break;
                                     case 'r':
-                                        Hack.Append('\r');
+                                        Token.Append('\r');
                                         break;
                                     case '"':
-                                        Hack.Append('"');
+                                        Token.Append('"');
                                         break;
                                     case '\'':
-                                        Hack.Append('\'');
+                                        Token.Append('\'');
                                         break;
                                     case '\\':
-                                        Hack.Append('\\');
+                                        Token.Append('\\');
                                         break;
                                     case 'u':
                                         if (ExpressionText.Length > Index + 4)
                                         {
-                                            Hack.Append(GetUnicode(ExpressionText.Substring(Index + 1, 4)));
+                                            Token.Append(GetUnicode(ExpressionText.Substring(Index + 1, 4)));
                                             Index += 4;
                                         }
                                         break;
                                     default:
-                                        Hack.Append(Ch);
+                                        Token.Append(Ch);
                                         break;
                                 }
                                 NextIsEscaped = false;
@@ -277,9 +277,9 @@ namespace DalraNia.Scripting
                                 // needs no escaping.
                                 if (IsDoubleQuote && Ch == '"' || !IsDoubleQuote && Ch == '\'')
                                 {
-                                    AddElement(ref CurrentNest, new ScriptElement(ElementTypes.String, Hack.ToString()), Error);
+                                    AddElement(ref CurrentNest, new ScriptElement(ElementTypes.String, Token.ToString()), Error);
 
-                                    Hack.Length = 0;
+                                    Token.Length = 0;
                                     Scanning = InCode.None;
                                 }
                                 else if (Ch == '\\')
@@ -288,7 +288,7 @@ namespace DalraNia.Scripting
                                 }
                                 else
                                 {
-                                    Hack.Append(Ch);
+                                    Token.Append(Ch);
                                 }
                             }
                             break;
@@ -315,14 +315,14 @@ namespace DalraNia.Scripting
             {
                 if (Error.Length == 0)
                 {
-                    string Val = Hack.ToString();
+                    string Val = Token.ToString();
                     if (Val.Length == 0)
                     {
                         Error.Append(new LangText("~ErrorUnexpected," + Ch));
                     }
                     else
                     {
-                        Error.Append(new LangText("~ErrorUnexpected," + Hack));
+                        Error.Append(new LangText("~ErrorUnexpected," + Token));
                     }
                 }
             }
