@@ -68,7 +68,7 @@ namespace DalraNia.Scripting
 
             object CurrentElement;
             RunBlock newBlock;
-            ScriptObject SOA;
+            ScriptObject BlockResult;
 
 
             for (int j = Start; j <= Finish; j++)
@@ -141,7 +141,7 @@ namespace DalraNia.Scripting
                     // are set on the child and not on RB.
                     case Block: //To solve Nest { block }
                         newBlock = new RunBlock((Blocks.Block)CurrentElement, RB);
-                        SOA = RunNewBlock((Blocks.Nest)CurrentElement, newBlock);
+                        BlockResult = RunNewBlock((Blocks.Nest)CurrentElement, newBlock);
 
                         // Only Return is copied back to the parent scope. A Break or Continue left
                         // on the child is dropped when the child is disposed.
@@ -149,7 +149,7 @@ namespace DalraNia.Scripting
                         {
                             RB.Flow = newBlock.Flow;
                             newBlock.Dispose();
-                            return SOA;
+                            return BlockResult;
                         }
 
                         newBlock.Dispose();
@@ -158,9 +158,9 @@ namespace DalraNia.Scripting
                     // A bare BlockBase runs in the same scope as its parent. Its flow is already
                     // on RB, so only the early return of the value is needed here.
                     case BlockBase: //As is new Nest( blah, blah);
-                        SOA = RunNewBlock((Blocks.Nest)CurrentElement, RB);
+                        BlockResult = RunNewBlock((Blocks.Nest)CurrentElement, RB);
                         if (RB.Flow.FlowType == FlowTypes.Return)
-                            return SOA;
+                            return BlockResult;
 
                         break;
 
@@ -233,14 +233,14 @@ namespace DalraNia.Scripting
             if (E is NewDeclaration)
                 return NewObject((NewDeclaration)(object)E, RB);
 
-            // SOT accumulates the result from left to right with no precedence. Each operator
+            // Total accumulates the result from left to right with no precedence. Each operator
             // applies to the running total and the next operand, so 1 + 2 * 3 gives 9, not 7.
-            ScriptObject SOT = engine.global.undefined; //The Evaluated output we call .operate to build this up.
-            ScriptObject SOO = SOT;//The object we create as we go along.
+            ScriptObject Total = engine.global.undefined; //The Evaluated output we call .operate to build this up.
+            ScriptObject Operand = Total;//The object we create as we go along.
             ElementTypes Operator = ElementTypes.Empty;
             ElementTypes PreOperator = ElementTypes.Empty; 
             ScriptElement SE = new ScriptElement(ElementTypes.Empty);
-            // Defined marks that this pass produced an operand in SOO. Operator tokens only record
+            // Defined marks that this pass produced an Operand. Operator tokens only record
             // state and are applied on a later pass.
             bool Defined = false;
 
@@ -250,12 +250,12 @@ namespace DalraNia.Scripting
 
                 if (Element(E, j) is Nest) //Is a sub nest ie ( ) or [ ] or ?: or new
                 {
-                    SOO = Expression((Blocks.Nest)Element(E, j), RB);
+                    Operand = Expression((Blocks.Nest)Element(E, j), RB);
                     Defined = true;
                     // j moves onto the element after the operand. FollowChain steps it back by one
                     // when no chain follows, so the loop's own j++ does not skip anything.
                     j++;
-                    SOO = FollowChain(SOO, E, ref j,ref Parent, RB);
+                    Operand = FollowChain(Operand, E, ref j,ref Parent, RB);
                 }
                 else
                 {
@@ -264,9 +264,9 @@ namespace DalraNia.Scripting
                         SE.ElementType == ElementTypes.Number ||
                         SE.ElementType == ElementTypes.Boolean)
                     {
-                        SOO = ElementToObject(SE, RB, engine);
+                        Operand = ElementToObject(SE, RB, engine);
                         j++;
-                        SOO = FollowChain(SOO, E, ref j,ref Parent, RB);
+                        Operand = FollowChain(Operand, E, ref j,ref Parent, RB);
                         Defined = true;
                     }
                     else
@@ -276,7 +276,7 @@ namespace DalraNia.Scripting
                             case ElementTypes.Unknown:
                                 // A name token starts a lookup chain from the scope with no base
                                 // object. FollowChain leaves j on the last element it consumed.
-                                SOO = FollowChain(null, E, ref j,ref Parent, RB);
+                                Operand = FollowChain(null, E, ref j,ref Parent, RB);
                                 Defined = true;
                                 break;
                             case ElementTypes.Minus:
@@ -290,9 +290,9 @@ namespace DalraNia.Scripting
                             case ElementTypes.Increment:
                                 // ++ after an operand with no pending binary operator acts as a
                                 // postfix increment. It writes value+1 back through Parent but
-                                // leaves SOT unchanged, so the expression sees the old value.
-                                if(SOT.defined && Operator == ElementTypes.Empty)
-                                    Parent.Set ( SOT.Operate(ElementTypes.Plus,new NumberObject(1,engine)), RB);
+                                // leaves Total unchanged, so the expression sees the old value.
+                                if(Total.defined && Operator == ElementTypes.Empty)
+                                    Parent.Set ( Total.Operate(ElementTypes.Plus,new NumberObject(1,engine)), RB);
                                 else if (PreOperator == ElementTypes.Empty)
                                     PreOperator = ElementTypes.PreIncrement;
                                 else
@@ -301,8 +301,8 @@ namespace DalraNia.Scripting
                             case ElementTypes.Decrement:
                                 // Postfix decrement is done as adding -1 to the current value and
                                 // writing it back through Parent.
-                                if(SOT.defined && Operator == ElementTypes.Empty)
-                                    Parent.Set( SOT.Operate(ElementTypes.Plus,new NumberObject(-1,engine)), RB);
+                                if(Total.defined && Operator == ElementTypes.Empty)
+                                    Parent.Set( Total.Operate(ElementTypes.Plus,new NumberObject(-1,engine)), RB);
                                 else if (PreOperator == ElementTypes.Empty)
                                     PreOperator = ElementTypes.PreDecrement;
                                 else
@@ -323,14 +323,14 @@ namespace DalraNia.Scripting
                         // delete does not use the operand's value. It removes the slot that Parent
                         // recorded during the last chain lookup and yields whether that worked.
                         if (PreOperator == ElementTypes.Delete)
-                            SOO = new BooleanObject(Parent.Remove(RB), engine);
+                            Operand = new BooleanObject(Parent.Remove(RB), engine);
                         else
-                            SOO = SOO.Operate(PreOperator); 
+                            Operand = Operand.Operate(PreOperator); 
 
                         // A prefix ++ or -- stores the changed value back into the slot Parent
                         // points at, and the new value is also used as the operand.
                         if(PreOperator == ElementTypes.PreIncrement || PreOperator == ElementTypes.PreDecrement)
-                            Parent.Set(SOO,RB);
+                            Parent.Set(Operand,RB);
 
                         PreOperator = ElementTypes.Empty;
                     }
@@ -339,18 +339,18 @@ namespace DalraNia.Scripting
                     {
                         // Two operands with no operator between them are joined with Plus. The
                         // first operand simply becomes the total.
-                        if (SOT.defined)
+                        if (Total.defined)
                         {
-                            SOT = SOT.Operate(ElementTypes.Plus, SOO);
+                            Total = Total.Operate(ElementTypes.Plus, Operand);
                         }
                         else
                         {
-                            SOT = SOO;
+                            Total = Operand;
                         }
                     }
                     else
                     {
-                        SOT = SOT.Operate(Operator, SOO);
+                        Total = Total.Operate(Operator, Operand);
                         Operator = ElementTypes.Empty;
                         // After a binary operator Parent is cleared, because the result no longer
                         // comes from one assignable slot. A following ++, -- or delete has no
@@ -359,11 +359,11 @@ namespace DalraNia.Scripting
                     }
                     // Every intermediate result is bound to the current RunBlock before the next
                     // step uses it.
-                    SOT.initialise(RB);
+                    Total.initialise(RB);
                 }
             }
 
-            return SOT;
+            return Total;
         }
 
         /// <summary>
@@ -840,15 +840,15 @@ namespace DalraNia.Scripting
                 throw new ErrorException(new ErrorObject(new LangText("~ErrorBracketNotFound"), B.engine));
             }
 
-            ScriptObject SOT;
+            ScriptObject Condition;
 
             bool Processed = false;
             for (int i = 0; i < B.IfBracket.Count && i < B.IfTrue.Count; i++)
             {
-                SOT = Expression((Nest)B.IfBracket[i], RB);
+                Condition = Expression((Nest)B.IfBracket[i], RB);
                 // The first true condition wins and the later ones are not evaluated. The else
                 // body runs only when none matched.
-                if (GetBoolean(SOT))
+                if (GetBoolean(Condition))
                 {
                     RunBlock newBlock = new RunBlock((Blocks.Block)(B.IfTrue[i]), RB);
                     RunNewBlock(B.IfTrue[i], newBlock);
@@ -1562,39 +1562,39 @@ namespace DalraNia.Scripting
 
 
         /// <summary>
-        /// Checks the element to see if it is a vaild variable name.
+        /// Checks the element to see if it is a valid variable name.
         /// </summary>
         /// <param name="SE">Script Element to test</param>
-        /// <returns>true if the name is vaild.</returns>
+        /// <returns>true if the name is valid.</returns>
         public static bool TestName(object SE)
         {
-            bool NameIsVaild = true;
+            bool NameIsValid = true;
 
             // A valid name must be a name token whose text passes the string check.
             if (!(SE is ScriptElement))
             {
-                NameIsVaild = false;
+                NameIsValid = false;
             }
             else if (((ScriptElement)SE).ElementType != ElementTypes.Unknown)
             {
-                NameIsVaild = false;
+                NameIsValid = false;
             }
             else if (!TestName(((ScriptElement)SE).Value))
             {
-                NameIsVaild = false;
+                NameIsValid = false;
             }
 
-            return NameIsVaild;
+            return NameIsValid;
         }
 
         /// <summary>
-        /// Test a string to see if it is a vaild variable name.
+        /// Test a string to see if it is a valid variable name.
         /// </summary>
         /// <param name="Name">String to test</param>
-        /// <returns>true if the name is vaild.</returns>
+        /// <returns>true if the name is valid.</returns>
         public static bool TestName(String Name)
         {
-            bool NameIsVaild = true;
+            bool NameIsValid = true;
             int newChar;
 
             // An empty string has no characters to reject, so it passes.
@@ -1607,7 +1607,7 @@ namespace DalraNia.Scripting
                 {
                     if (newChar >= 48 && newChar <= 57)
                     {
-                        NameIsVaild = false;
+                        NameIsValid = false;
                         c = Name.Length;
                     }
                 }
@@ -1619,12 +1619,12 @@ namespace DalraNia.Scripting
                     // the first bad character.
                     if (newChar < 48 || (newChar > 57 && newChar < 65) || (newChar > 90 && newChar < 97) || newChar > 122) //If it isn't the characters before or ar the cahracters after
                     {
-                        NameIsVaild = false;
+                        NameIsValid = false;
                         c = Name.Length;
                     }
                 }
             }
-            return NameIsVaild;
+            return NameIsValid;
         }
 
 
