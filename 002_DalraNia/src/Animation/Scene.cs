@@ -516,7 +516,7 @@ namespace DalraNia.Animation
         {
             Canvas.Rough();
 
-            double TFok = 0;
+            double PreviewTime = 0;
             if (Parent != null)
             {
                 int Width = Parent.Width;
@@ -697,7 +697,7 @@ namespace DalraNia.Animation
                     bool FilterUsed = false;
                     for (int i = LayerCount - 1; i >= 0; i--)
                     {
-                        MyLayers[i].Render(Canvas, Bounds, TFok, Parent.Library, X, Y, LocalScaleX, LocalScaleY, ref FilterUsed, false, null);
+                        MyLayers[i].Render(Canvas, Bounds, PreviewTime, Parent.Library, X, Y, LocalScaleX, LocalScaleY, ref FilterUsed, false, null);
                     }
                     Canvas.RestoreState();
                     Canvas.Smooth();

@@ -336,7 +336,7 @@ namespace DalraNia.Controls
 		/// Time of the last selecting click. OnMouseMove ignores moves during the first 0.2 s after
 		/// it.
 		/// </summary>
-		private DateTime InitalSelect = DateTime.Now;
+		private DateTime InitialSelect = DateTime.Now;
 
 		public void UpdateRulers()
 		{
@@ -1075,8 +1075,8 @@ namespace DalraNia.Controls
 		{
 			// Ignores moves in the first 0.2 s after a selecting click, so the small jitter of a
 			// click does not move the frame.
-			System.TimeSpan Samount = DateTime.Now - InitalSelect;
-			if (Samount.TotalSeconds < 0.2) {
+			System.TimeSpan SinceSelect = DateTime.Now - InitialSelect;
+			if (SinceSelect.TotalSeconds < 0.2) {
 				return;
 			}
 
@@ -1616,7 +1616,7 @@ namespace DalraNia.Controls
 			else if (CurrentOver != null && CurrentOver.Sprite != null && CurrentOver.Sprite.CurrentFrame == LocalChange.Get(Movie).SelectedFrame)
 			{
 				Controls.HostControl.Rendering = false;
-				InitalSelect = DateTime.Now;
+				InitialSelect = DateTime.Now;
 				int MX = e.X;
 				int MY = e.Y;
 
@@ -1642,7 +1642,7 @@ namespace DalraNia.Controls
 			}
 			else {
 				Controls.HostControl.Rendering = false;
-				InitalSelect = DateTime.Now;
+				InitialSelect = DateTime.Now;
 				if (CurrentOver != null && CurrentOver.Sprite != null && CurrentOver.Type != GrabType.None) {
 					if (LocalChange.Get(Movie).SelectedFrame != CurrentOver.Sprite.CurrentFrame) {
 						// The add modifier, or clicking a frame that is already in the selection,

@@ -319,8 +319,8 @@ namespace DalraNia.Scripting.Objects
 						// full name from its assembly. A FromObjectConverter fills itself from the
 						// value. Otherwise Convert.ChangeType converts it, so 2.5 becomes 2 in an
 						// int property, rounding to even.
-						Assembly Obc = Assembly.GetAssembly(PropT);
-						object Val2 = Obc.CreateInstance(PropT.FullName);
+						Assembly TypeAssembly = Assembly.GetAssembly(PropT);
+						object Val2 = TypeAssembly.CreateInstance(PropT.FullName);
 
 						if(Val2 is FromObjectConverter)
 						{
@@ -349,8 +349,8 @@ namespace DalraNia.Scripting.Objects
 
 				if(val != null && val.GetType() != fieldT)
 				{
-					Assembly Obc = Assembly.GetAssembly(fieldT);
-					object Val2 = Obc.CreateInstance(fieldT.FullName);
+					Assembly TypeAssembly = Assembly.GetAssembly(fieldT);
+					object Val2 = TypeAssembly.CreateInstance(fieldT.FullName);
 
 					if(Val2 is FromObjectConverter)
 					{
