@@ -277,12 +277,11 @@ namespace ZalneMex.Controls
             }
             else
                 Art.DrawCircleButton(e.Graphics, rect, PushButtonState.Disabled);
-            // Despite the name this is a quarter of pi, so the loop draws 8 ticks every 45
-            // degrees.
-            const double TwoPI = (Math.PI * 0.25);
+            // A quarter of pi, so the loop draws 8 ticks every 45 degrees.
+            const double QuarterPI = (Math.PI * 0.25);
             for (int x = 0; x < 8; x++)
             {
-                double ang = (float)x* TwoPI;
+                double ang = x * QuarterPI;
                 float X1 = (float)(AX + Len * 0.95 * Math.Cos(ang));
                 float Y1 = (float)(AY + Len * 0.95 * Math.Sin(ang));
                 float X2 = (float)(AX + Len * 0.75 * Math.Cos(ang));
