@@ -1895,7 +1895,7 @@ namespace ZalneMex
 				}
 				else
 				{
-					Status = (int)404;
+					Status = 404;
 				}
 
 				DownloadBusy = false;
@@ -2049,7 +2049,7 @@ namespace ZalneMex
 		/// <param name="Angle">Angle</param>
 		public static void RotatePoint(ref double X, ref double Y, double Angle)
 		{
-			double NewAngle = Angle * 0.017453292519943295;// Math.PI * 2 / 360
+			double NewAngle = Angle * Art.FactorDegree2Radian;
 
 			double CosA = Math.Cos(NewAngle);
 			double SinA = Math.Sin(NewAngle);

@@ -1263,7 +1263,7 @@ namespace DalraNia.Exporters
 												// 90 added so that angle 0 runs from top to bottom.
 												// At 0 degrees, From is (50%, 0%) and To is (50%,
 												// 100%), once the x value is scaled by ZoomXY.
-												double Math2 = 0.017453292519943295 * (OS.GradientAngle + 90);
+												double Math2 = ZalneMex.Utilities.Art.FactorDegree2Radian * (OS.GradientAngle + 90);
 												int ToX = (int)(ZoomXY * (50 + (int)(50d * Math.Cos(Math2))));
 												int ToY = 50 + (int)(50d * Math.Sin(Math2));
 												int FromX = (int)(ZoomXY * (50 + (int)(50d * Math.Cos(Math2 + Math.PI))));
@@ -1462,7 +1462,7 @@ namespace DalraNia.Exporters
 												{
 													if (MultiShape.IsClosed(MCount) && MultiShape.FillType(MCount) == FillTypes.Gradient)
 													{
-														double Math2 = 0.017453292519943295 * (MultiShape.GradientAngle(MCount) + 90);
+														double Math2 = ZalneMex.Utilities.Art.FactorDegree2Radian * (MultiShape.GradientAngle(MCount) + 90);
 														// Unlike a single shape, the x values here are not
 														// scaled by ZoomXY.
 														int ToX = 50 + (int)(50d * Math.Cos(Math2));

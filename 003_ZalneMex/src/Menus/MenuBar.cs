@@ -99,7 +99,7 @@ namespace ZalneMex.Menus
         {
             // The width is about 0.6 text heights per character plus 10, capped at 140; with a
             // text height of 20, a 5-letter label is 70 wide and 32 tall.
-            NewButton.Size = new Size((int) Math.Min((double) 140.0, (double) (10.0 + (NewButton.Text.Text.Length * (Art.TextHeight * 0.6)))), (int) (Art.TextHeight * 1.6));
+            NewButton.Size = new Size((int) Math.Min(140.0, 10.0 + (NewButton.Text.Text.Length * (Art.TextHeight * 0.6))), (int) (Art.TextHeight * 1.6));
             this.MyButtons.Add(NewButton);
             this.MyHButtons.Add(NewButton.Id, NewButton);
             base.Controls.Add(NewButton);
@@ -203,7 +203,7 @@ namespace ZalneMex.Menus
                 {
                     LangText NewText = ((PushMenuButton) this.MyButtons[i]).Text;
                     NewText.Refresh();
-                    this.MyButtons[i].Size = new Size((int) Math.Min((double) 140.0, (double) (10.0 + (NewText.Text.Length * (Art.TextHeight * 0.6)))), (int) (Art.TextHeight * 1.6));
+                    this.MyButtons[i].Size = new Size((int) Math.Min(140.0, 10.0 + (NewText.Text.Length * (Art.TextHeight * 0.6))), (int) (Art.TextHeight * 1.6));
                 }
             }
             // The width depends on the translated text, so a language change resizes the buttons
@@ -218,7 +218,7 @@ namespace ZalneMex.Menus
                 if (this.MyButtons[i] is PushMenuButton)
                 {
                     LangText NewText = ((PushMenuButton) this.MyButtons[i]).Text;
-                    this.MyButtons[i].Size = new Size((int) Math.Min((double) 140.0, (double) (10.0 + (NewText.Text.Length * (Art.TextHeight * 0.6)))), (int) (Art.TextHeight * 1.6));
+                    this.MyButtons[i].Size = new Size((int) Math.Min(140.0, 10.0 + (NewText.Text.Length * (Art.TextHeight * 0.6))), (int) (Art.TextHeight * 1.6));
                 }
             }
             this.OnResize();
