@@ -1794,7 +1794,7 @@ namespace ZalneMex
 				Response = Request.GetResponse();
 				Stream ResponseStream = Response.GetResponseStream();
 				byte[] Bytes = new byte[128];
-				int Manni = 0;
+				int BytesRead = 0;
 
 				Encoding Coder = Encoding.UTF8;
 				Decoder Dec = Coder.GetDecoder();
@@ -1804,10 +1804,10 @@ namespace ZalneMex
 
 				do
 				{
-					Manni = ResponseStream.Read(Bytes, 0, 128);
-					Builder.Append(Chars, 0, Dec.GetChars(Bytes, 0, Manni, Chars, 0, Manni == 0));
+					BytesRead = ResponseStream.Read(Bytes, 0, 128);
+					Builder.Append(Chars, 0, Dec.GetChars(Bytes, 0, BytesRead, Chars, 0, BytesRead == 0));
 				}
-				while (Manni > 0);
+				while (BytesRead > 0);
 
 				Value = Builder.ToString();
 				ResponseStream.Close();
@@ -1861,7 +1861,7 @@ namespace ZalneMex
 				Response = Request.GetResponse();
 				Stream ResponseStream = Response.GetResponseStream();
 				byte[] Bytes = new byte[128];
-				int Manni = 0;
+				int BytesRead = 0;
 
 				Encoding Coder = Encoding.UTF8;
 				Decoder Dec = Coder.GetDecoder();
@@ -1871,10 +1871,10 @@ namespace ZalneMex
 
 				do
 				{
-					Manni = ResponseStream.Read(Bytes, 0, 128);
-					Builder.Append(Chars, 0, Dec.GetChars(Bytes, 0, Manni, Chars, 0, Manni == 0));
+					BytesRead = ResponseStream.Read(Bytes, 0, 128);
+					Builder.Append(Chars, 0, Dec.GetChars(Bytes, 0, BytesRead, Chars, 0, BytesRead == 0));
 				}
-				while (Manni > 0);
+				while (BytesRead > 0);
 
 				Value = Builder.ToString();
 				ResponseStream.Close();
