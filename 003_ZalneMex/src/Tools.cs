@@ -1225,14 +1225,12 @@ namespace ZalneMex
 		#region TO MONEY
 		public static string ToMoney(float Value)
 		{
-			string RetVar = String.Format("{0:F2}", Value);
-			return RetVar;
+			return String.Format("{0:F2}", Value);
 		}
 
 		public static string ToMoney(double Value)
 		{
-			string RetVar = String.Format("{0:F2}", Value);
-			return RetVar;
+			return String.Format("{0:F2}", Value);
 		}
 		#endregion
 

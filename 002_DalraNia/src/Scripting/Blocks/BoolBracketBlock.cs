@@ -23,8 +23,7 @@ namespace DalraNia.Scripting.Blocks
 				case ElementTypes.CompareBitwiseOr:
 					return (Parent.AddElement(NewSE, ErrorText));
 				default:
-					Nest n = base.AddElement(NewSE, ErrorText);
-					return n;
+					return base.AddElement(NewSE, ErrorText);
 					
 			}
 		}

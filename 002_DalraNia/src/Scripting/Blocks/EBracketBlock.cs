@@ -32,8 +32,7 @@ namespace DalraNia.Scripting.Blocks
 					return Parent.AddElement(NewSE, ErrorText);
 
 				default:
-					var Move = base.AddElement(NewSE, ErrorText);
-					return Move;
+					return base.AddElement(NewSE, ErrorText);
 			}
 		}
 
