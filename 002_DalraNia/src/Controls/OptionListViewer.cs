@@ -160,6 +160,8 @@ namespace DalraNia.Controls {
             set {
                 if (MyLibrary != value) {
                     MyLibrary = value;
+                    Reload();
+                    Refresh();
                 }
             }
         }
