@@ -33,11 +33,19 @@ namespace ZalneMex
         TempUI = MyItems[I];
         for (int C = 0; C < TempUI.OldValue.Length; ++C)
           {
-          if (TempUI.OldValue[C] is IDisposable && TempUI.Type != UndoType.AddItem && TempUI.Type != UndoType.MoveItem && TempUI.Type != UndoType.MoveFolderItem) ((IDisposable)TempUI.OldValue[C]).Dispose();
+          if (TempUI.OldValue[C] is IDisposable && OwnsOldValues(TempUI)) ((IDisposable)TempUI.OldValue[C]).Dispose();
           }
         }
       MyItems.Clear();
       Update();
+      }
+
+    /// <summary>
+    /// Added and moved items stay in a live list, so only other entries own their old values.
+    /// </summary>
+    static bool OwnsOldValues(UndoItem Item)
+      {
+      return Item.Type != UndoType.AddItem && Item.Type != UndoType.MoveItem && Item.Type != UndoType.MoveFolderItem;
       }
 
     /// <summary>
@@ -61,7 +69,7 @@ namespace ZalneMex
         Tools.WriteLine("Remove " + TempUI);
         for (int C = 0; C < TempUI.OldValue.Length; ++C)
           {
-          if (TempUI.OldValue[C] is IDisposable && TempUI.Type != UndoType.AddItem && TempUI.Type != UndoType.MoveItem && TempUI.Type != UndoType.MoveFolderItem) 
+          if (TempUI.OldValue[C] is IDisposable && OwnsOldValues(TempUI)) 
             {
             ((IDisposable)TempUI.OldValue[C]).Dispose();
             Tools.WriteLine("Dispose " + TempUI.OldValue[C]);
@@ -313,7 +321,11 @@ namespace ZalneMex
       for (int C = 0; C < Owners.Length; ++C)
         {
         // The property is looked up on each owner's own type, and null owners are skipped.
-        if (Owners[C] != null && Owners[C].GetType().GetProperty(Property) != null) Owners[C].GetType().GetProperty(Property).SetValue(Owners[C], Values[C], null);
+        if (Owners[C] != null)
+          {
+          PropertyInfo TempPI = Owners[C].GetType().GetProperty(Property);
+          if (TempPI != null) TempPI.SetValue(Owners[C], Values[C], null);
+          }
         }
       }
 
