@@ -143,16 +143,7 @@ namespace DalraNia.Controls {
                     int ImageSpacing = (int)Math.Round(MyImageGrid.ImageSpacing * ZoomY);
 
                     // Leave space for the scroll bar as DrawGridImage does.
-                    int LayoutWidth = TextArea.Width;
-                    int LayoutHeight = TextArea.Height;
-                    if (MyImageGrid.ArrangeType == GridArrangeTypes.VerticalScroll)
-                        LayoutWidth -= Tools.VScrollWidth;
-                    else if (MyImageGrid.ArrangeType == GridArrangeTypes.HorizontalScroll)
-                        LayoutHeight -= Tools.HScrollHeight;
-                    if (LayoutWidth < 0)
-                        LayoutWidth = 0;
-                    if (LayoutHeight < 0)
-                        LayoutHeight = 0;
+                    Rectangle LayoutArea = WithoutScrollBar(TextArea);
 
                     for (int i = 0; i < MyImages.Count; i++) {
                         CurrentRect = new Rectangle(CurrentX, CurrentY, ImageWidth, ImageHeight);
@@ -167,13 +158,13 @@ namespace DalraNia.Controls {
                             // Wrap to a new row once the next image would not fit fully in the
                             // width. In the column layout, the same check on height starts a new
                             // column.
-                            if (CurrentX > LayoutWidth - ImageWidth) {
+                            if (CurrentX > LayoutArea.Width - ImageWidth) {
                                 CurrentX = 0;
                                 CurrentY += ImageHeight + ImageSpacing;
                             }
                         } else {
                             CurrentY += ImageHeight + ImageSpacing;
-                            if (CurrentY > LayoutHeight - ImageHeight) {
+                            if (CurrentY > LayoutArea.Height - ImageHeight) {
                                 CurrentY = 0;
                                 CurrentX += ImageWidth + ImageSpacing;
                             }
@@ -286,16 +277,9 @@ namespace DalraNia.Controls {
             base.OnRender(e);
         }
 
-        private void DrawGridImage(RenderGraphics Canvas, Rectangle Box) {
-            int Indent = (int)Math.Round(MyImageGrid.Padding * ZoomY);
-
-            Rectangle FullBox = Box;
-            // The same padding and 1 px inset as in OnResize, so the layout matches the computed
-            // scroll range.
-            Box = new Rectangle(Box.Left + 1 + Indent, Box.Top + 1 + Indent, Box.Width - 1 - Indent - Indent, Box.Height - 1 - Indent - Indent);
-
-            // Space is left for the scroll bar on the side it sits on. Clamping at zero keeps tiny
-            // controls from producing negative sizes.
+        // Space is left for the scroll bar on the side it sits on. Clamping at zero keeps tiny
+        // controls from producing negative sizes.
+        private Rectangle WithoutScrollBar(Rectangle Box) {
             if (MyImageGrid.ArrangeType == GridArrangeTypes.VerticalScroll) {
                 int ScrollWidth = Tools.VScrollWidth;
                 Box = new Rectangle(Box.Left, Box.Top, Box.Width - ScrollWidth, Box.Height);
@@ -308,6 +292,18 @@ namespace DalraNia.Controls {
                 Box.Width = 0;
             if (Box.Height < 0)
                 Box.Height = 0;
+            return Box;
+        }
+
+        private void DrawGridImage(RenderGraphics Canvas, Rectangle Box) {
+            int Indent = (int)Math.Round(MyImageGrid.Padding * ZoomY);
+
+            Rectangle FullBox = Box;
+            // The same padding and 1 px inset as in OnResize, so the layout matches the computed
+            // scroll range.
+            Box = new Rectangle(Box.Left + 1 + Indent, Box.Top + 1 + Indent, Box.Width - 1 - Indent - Indent, Box.Height - 1 - Indent - Indent);
+
+            Box = WithoutScrollBar(Box);
 
             ImageList MyImages = MyImageGrid.ImageList;
 
