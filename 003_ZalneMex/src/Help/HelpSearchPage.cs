@@ -38,9 +38,10 @@ namespace ZalneMex.Help
                     HasVideo = true;
 
                     // A single video hit is gathered as it is; a video list adds its matching videos.
-                    if (SearchResults[I].Page[SearchResults[I].Index] is HelpVideoData)
+                    HelpVideoData SingleVideo = SearchResults[I].Page[SearchResults[I].Index] as HelpVideoData;
+                    if (SingleVideo != null)
                     {
-                        VideoList.Add((HelpVideoData)SearchResults[I].Page[SearchResults[I].Index]);
+                        VideoList.Add(SingleVideo);
                         continue;
                     }
 

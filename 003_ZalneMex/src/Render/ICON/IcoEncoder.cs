@@ -40,7 +40,8 @@ namespace ZalneMex.Render.ICON
             w.Write((UInt16)32);
             // Image size is the 40-byte bitmap header plus 4 bytes per pixel plus the mask rows,
             // each padded to 4 bytes; 16×16 gives 40 + 1024 + 64 = 1128.
-            w.Write((uint)(40 + (Img.Width * Img.Height * 32 / 8) + (((Img.Width + 31) / 32) * 4 * Img.Height)));
+            int MaskSize = ((Img.Width + 31) / 32) * 4 * Img.Height;
+            w.Write((uint)(40 + (Img.Width * Img.Height * 32 / 8) + MaskSize));
             // Image data starts after the 6-byte directory and the 16-byte entry.
             w.Write((uint)22);
             w.Write((uint)40);
@@ -84,7 +85,7 @@ namespace ZalneMex.Render.ICON
                 }
             }
 
-            w.Write(new byte[((Img.Width + 31) / 32) * 4 * Img.Height]);
+            w.Write(new byte[MaskSize]);
 
             w.Close();
             fs.Close();
