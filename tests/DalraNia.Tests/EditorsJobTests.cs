@@ -170,8 +170,13 @@ namespace DalraNia.Tests
                     Assert.Same(V.Data, ((DrawingLayers)Field(D, "MyLayers")).Data);
                     Menu(D, "Undo");
                     Assert.Equal(1, V.Data.CountLines);
+                    // The new drawing takes the movie's grid colour; a drawing made later without
+                    // one keeps the usual default.
+                    Assert.Equal(Color.Red, V.Data.GridColor);
+                    Assert.Equal(ZalneMex.Utilities.IconColors.LightBlue, new DrawingData().GridColor);
                     Menu(D, "Quit");
                 });
+                ((MovieEditor)Field(F, "MyMovie")).Movie.GridColor = Color.Red;
                 Menu(F, "Drawing");
                 Drawing Item = LibraryDrawing(F);
                 Assert.NotNull(Item);

@@ -32,10 +32,7 @@ namespace DalraNia.VectorDrawing
 			if (NewMovie != null)
 			{
 				MyGridSize = NewMovie.GridSize;
-				// This changes the shared default for all drawings, not just this one. MyGridColor
-				// was already set from the old default by the field initializer, which runs before
-				// this body.
-				MyDefaultGridColor = NewMovie.GridColor;
+				MyGridColor = NewMovie.GridColor;
 			}
 		}
 
