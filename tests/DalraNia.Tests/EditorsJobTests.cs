@@ -248,10 +248,14 @@ namespace DalraNia.Tests
                     Step<ResizeDrawingForm>(R =>
                     {
                         ((ZalneMex.Controls.PropertyInteger)Field(R, "MyWidth")).Value = new Percent(200);
+                        ((ZalneMex.Controls.PropertyInteger)Field(R, "MyHeight")).Value = new Percent(200);
                         Click(R, "Ok");
                     });
+                    // The border grows as the drawing does.
+                    V.Data[0].BorderWidth = 3;
                     Menu(D, "Resize");
                     Assert.Equal(200, V.Data.GetBounds().Width);
+                    Assert.Equal(6, V.Data[0].BorderWidth);
                     Menu(D, "Undo");
                     Assert.Equal(100, V.Data.GetBounds().Width);
                     Menu(D, "Quit");

@@ -200,11 +200,10 @@ namespace DalraNia.VectorDrawing
 		/// <param name="ScaleY">Vertical scale factor.</param>
 		public void Scale(double ScaleX, double ScaleY)
 		{
-			// The border width scales by the length of the (ScaleX, ScaleY) vector, then rounds.
-			// For example, ScaleX = ScaleY = 2 gives a factor of about 2.83, so width 3 becomes
-			// round(8.49) = 8. Even ScaleX = ScaleY = 1 gives a factor of about 1.41, so width 3
-			// becomes 4.
-			MyBorderWidth = (int)Math.Round((double)MyBorderWidth * Math.Sqrt(ScaleX * ScaleX + ScaleY * ScaleY));
+			// The border width scales by the length of the (ScaleX, ScaleY) vector over sqrt(2),
+			// then rounds. For example, ScaleX = ScaleY = 2 gives a factor of 2, so width 3
+			// becomes 6, and ScaleX = 2, ScaleY = 1 gives about 1.58, so width 3 becomes 5.
+			MyBorderWidth = (int)Math.Round((double)MyBorderWidth * Math.Sqrt((ScaleX * ScaleX + ScaleY * ScaleY) / 2));
 			for (int i = 0 ; i < MyShapes.Count ; i++)
 			{
 				MyShapes[i].Scale(ScaleX, ScaleY);
