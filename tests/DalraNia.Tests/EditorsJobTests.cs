@@ -245,6 +245,16 @@ namespace DalraNia.Tests
                     File.WriteAllText(Path.Combine(Dir, "Gradient.svg"), "<svg xmlns:xlink=\"http://www.w3.org/1999/xlink\"><defs><linearGradient id=\"a\"><stop offset=\"0\" stop-color=\"#ff0000\"/><stop offset=\"1\" stop-color=\"#0000ff\"/></linearGradient>" +
                         "<linearGradient id=\"b\" xlink:href=\"#a\" x1=\"0\" y1=\"0\" x2=\"0\" y2=\"1\"/></defs><path d=\"M 0 0 h 10 v 10 h -10 z\" fill=\"url(#b)\"/></svg>");
                     Assert.Equal(90, new DrawingData(Path.Combine(Dir, "Gradient.svg"), 100)[0].GradientAngle.Value, 6);
+                    // A line that does not join the one before it still ends at its own end when
+                    // that end shares an x with the previous end.
+                    DrawingLayer Apart = new DrawingLayer();
+                    Apart.IsClosed = false;
+                    Apart.Add(new DrawingLines(new List<DrawingLine> { new DrawingLine(new PointF(0, 0), new PointF(10, 0)), new DrawingLine(new PointF(20, 5), new PointF(10, 20)) }));
+                    DrawingData ApartData = new DrawingData();
+                    ApartData.Add(Apart);
+                    ApartData.SaveSVG(Path.Combine(Dir, "Apart.svg"));
+                    DrawingData ApartBack = new DrawingData(Path.Combine(Dir, "Apart.svg"), 100);
+                    Assert.Equal(new PointF(10, 20), ApartBack[0][0][ApartBack[0][0].Count - 1].B);
                     Step<ResizeDrawingForm>(R =>
                     {
                         ((ZalneMex.Controls.PropertyInteger)Field(R, "MyWidth")).Value = new Percent(200);

@@ -834,11 +834,11 @@ namespace DalraNia.VectorDrawing
 					}
 
 					// Check end.
-					if (Tools.ToDoubleOrInt(Line.B.X) == Tools.ToDoubleOrInt(Compare.X))
+					if (Tools.ToDoubleOrInt(Line.B.X) == Tools.ToDoubleOrInt(Line.A.X))
 					{
 						Result.Append(" V" + Tools.ToDoubleOrInt(Line.B.Y - Top));
 					}
-					else if (Tools.ToDoubleOrInt(Line.B.Y) == Tools.ToDoubleOrInt(Compare.Y))
+					else if (Tools.ToDoubleOrInt(Line.B.Y) == Tools.ToDoubleOrInt(Line.A.Y))
 					{
 						Result.Append(" H" + Tools.ToDoubleOrInt(Line.B.X - Left));
 					}
