@@ -488,6 +488,18 @@ namespace DalraNia.Tests
                 Menu(F, "Undo");
                 Assert.Equal(10, Scripts[0].Time);
 
+                // A later script chosen before the script row's menu button is the one its time
+                // commands move.
+                Line.GetType().GetField("CurrentX", Any).SetValue(Line, 20 + 20 * Line.FrameWidth);
+                Call(Line, "OnScriptMenuPress", null, "AddScript");
+                object Row = Field(Scroll.TimeLine, "MyScript");
+                Call(Row, "MyMenuButton_Click", (object)null);
+                Call(Row, "OnSpriteMenuPress", null, "IncreaseTime");
+                Assert.Equal(new[] { 10, 21 }, new[] { Scripts[0].Time, Scripts[1].Time });
+                Menu(F, "Undo");
+                Menu(F, "Undo");
+                Assert.Equal(1, Scripts.Count);
+
                 int Was = Change(M).Time;
                 Menu(F, "TimelineForward");
                 Menu(F, "TimelineForward");

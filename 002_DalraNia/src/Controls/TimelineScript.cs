@@ -76,9 +76,9 @@ namespace DalraNia.Controls
 
         void MyMenuButton_Click(object Value)
         {
-            // With no selection, or a script already selected, the menu acts on the scene's first
-            // script.
-            if (LocalChange.Get(MyMovie).SelectedFrame == null || LocalChange.Get(MyMovie).SelectedFrame.IsScript)
+            // With no selection, or a frame that is not a script, the menu acts on the scene's
+            // first script; a script already selected stays selected.
+            if (LocalChange.Get(MyMovie).SelectedFrame == null || !LocalChange.Get(MyMovie).SelectedFrame.IsScript)
                 if (MyMovie.CurrentScene.Scripts.Count > 0)
                     LocalChange.Get(MyMovie).SelectedFrame = MyMovie.CurrentScene.Scripts.GetFirstScript();
             ShowSpriteMenu(MyMenuButton.Left + MyMenuButton.Width / 2, MyMenuButton.Top + MyMenuButton.Height / 2);
@@ -292,8 +292,8 @@ namespace DalraNia.Controls
         }
         public override void OnMouseDown(RenderMouseEvent e)
         {
-            // Unlike the menu button, this also replaces any selected frame that has a Parent, so
-            // a click moves the selection to the first script.
+            // As with the menu button, a selected frame that has a Parent (a sprite frame) is
+            // replaced, so a click moves the selection to the first script.
             if (LocalChange.Get(MyMovie).SelectedFrame == null || LocalChange.Get(MyMovie).SelectedFrame.Parent != null)
                 if (MyMovie.CurrentScene.Scripts.Count > 0)
                     LocalChange.Get(MyMovie).SelectedFrame = MyMovie.CurrentScene.Scripts.GetFirstScript();
