@@ -582,5 +582,26 @@ namespace DalraNia.Tests
             });
             Assert.Equal(new[] { "TimelineForm" }, Dialogs);
         }
+
+        [Fact]
+        public void TheTimelineWindowsObjectsMenuAddsEachObject()
+        {
+            Answers.Enqueue("Close");
+            Run((F, Lib, L) =>
+            {
+                Menu(F, "AddTimeline");
+                Movie M = (Movie)((MovieEditor)Field(F, "MyMovie")).Movie;
+                DalraNia.Forms.TimelineForm T = DalraNia.Forms.TimelineForm.Create(((Timeline)Lib["Timeline1"]).TimelineData, M);
+                // Each entry adds its item to the movie's library and shows it in the window's
+                // properties; items a timeline cannot hold are not listed in its library panel.
+                foreach (string Id in new[] { "AddSoundLink", "AddVideo", "AddHTML", "AddInputCheckbox", "AddInputOption" })
+                {
+                    int Count = Lib.Count;
+                    Menu(T, Id);
+                    Assert.True(Lib.Count == Count + 1 && ((ZalneMex.Controls.PropertyEditor)Field(T, "MyProperties")).GetObject() == Lib[Lib[0]], Id);
+                }
+                T.Dispose();
+            });
+        }
     }
 }

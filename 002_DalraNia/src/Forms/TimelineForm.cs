@@ -1264,6 +1264,9 @@ namespace DalraNia.Forms
                     case "AddSound":
                         AddSound();
                         break;
+                    case "AddSoundLink":
+                        AddSoundLink();
+                        break;
                     case "AddTriangle":
                         AddShape(new Triangle());
                         break;
@@ -1284,6 +1287,12 @@ namespace DalraNia.Forms
                         break;
                     case "AddInputHidden":
                         AddInputHidden();
+                        break;
+                    case "AddInputCheckbox":
+                        AddInputCheckbox();
+                        break;
+                    case "AddInputOption":
+                        AddInputOption();
                         break;
                     case "AddLink":
                         AddLink();
@@ -1312,6 +1321,9 @@ namespace DalraNia.Forms
                     case "AddVimeo":
                         AddVimeo();
                         break;
+                    case "AddVideo":
+                        AddVideo();
+                        break;
                     case "AddImageViewer":
                         AddImageViewer();
                         break;
@@ -1320,6 +1332,9 @@ namespace DalraNia.Forms
                         break;
                     case "AddPage":
                         AddPage();
+                        break;
+                    case "AddHTML":
+                        AddHTML();
                         break;
                     case "AddFolder":
                         // The new folder is selected straight away, and the document is marked
@@ -1782,6 +1797,19 @@ namespace DalraNia.Forms
             }
         }
 
+        void AddSoundLink()
+        {
+            String Name = null;
+            SoundItem NewSprite = MyParentMovie.Library.AddSoundLink(out Name);
+            NewSprite.Folder = MyLibrary.CurrentFolderName;
+            Rendering = false;
+            MyLibrary.Refresh();
+            MyLibrary.Select(NewSprite, true);
+            LocalChange.Saved = false;
+            SetPropertyObject(NewSprite, Name);
+            Rendering = true;
+        }
+
         void AddScriptFile()
         {
             String Name = null;
@@ -1897,6 +1925,32 @@ namespace DalraNia.Forms
             MyLibrary.Select(Item, false);
             LocalChange.Saved = false;
             SetPropertyObject(Item, Name);
+            Rendering = true;
+        }
+
+        void AddInputCheckbox()
+        {
+            String Name = null;
+            InputCheckbox NewSprite = MyParentMovie.Library.AddInputCheckbox(true, out Name);
+            NewSprite.Folder = MyLibrary.CurrentFolderName;
+            Rendering = false;
+            MyLibrary.Refresh();
+            MyLibrary.Select(NewSprite, false);
+            LocalChange.Saved = false;
+            SetPropertyObject(NewSprite, Name);
+            Rendering = true;
+        }
+
+        void AddInputOption()
+        {
+            String Name = null;
+            InputCheckbox NewSprite = MyParentMovie.Library.AddInputOption(true, out Name);
+            NewSprite.Folder = MyLibrary.CurrentFolderName;
+            Rendering = false;
+            MyLibrary.Refresh();
+            MyLibrary.Select(NewSprite, false);
+            LocalChange.Saved = false;
+            SetPropertyObject(NewSprite, Name);
             Rendering = true;
         }
 
@@ -2044,6 +2098,19 @@ namespace DalraNia.Forms
             Rendering = true;
         }
         
+        void AddVideo()
+        {
+            String Name = null;
+            Video NewSprite = MyParentMovie.Library.AddVideo(out Name);
+            NewSprite.Folder = MyLibrary.CurrentFolderName;
+            Rendering = false;
+            MyLibrary.Refresh();
+            MyLibrary.Select(NewSprite, true);
+            LocalChange.Saved = false;
+            SetPropertyObject(NewSprite, Name);
+            Rendering = true;
+        }
+
         void AddImageViewer()
         {
             String Name = null;
@@ -2074,6 +2141,19 @@ namespace DalraNia.Forms
         {
             String Name = null;
             Page NewSprite = MyParentMovie.Library.AddPage(out Name);
+            NewSprite.Folder = MyLibrary.CurrentFolderName;
+            Rendering = false;
+            MyLibrary.Refresh();
+            MyLibrary.Select(NewSprite, true);
+            LocalChange.Saved = false;
+            SetPropertyObject(NewSprite, Name);
+            Rendering = true;
+        }
+
+        void AddHTML()
+        {
+            String Name = null;
+            HTMLItem NewSprite = MyParentMovie.Library.AddHTML(out Name);
             NewSprite.Folder = MyLibrary.CurrentFolderName;
             Rendering = false;
             MyLibrary.Refresh();
