@@ -459,6 +459,8 @@ namespace DalraNia.Tests
             Answers.Enqueue("No");
             Answers.Enqueue("OK");
             Answers.Enqueue("OK");
+            Answers.Enqueue("Close");
+            Answers.Enqueue("Yes");
             Run((F, Lib, L) =>
             {
                 Call(F, "Import", new object[] { new[] { Png } });
@@ -466,8 +468,14 @@ namespace DalraNia.Tests
                 Call(F, "Import", new object[] { new[] { Png, Dir + "noextension", Dir + "broken.png" } });
                 Assert.Same(First, Lib["a"]);
                 Assert.Equal(1, Lib.Count);
+                // The timeline window's import replaces the item once the user confirms.
+                Menu(F, "AddTimeline");
+                DalraNia.Forms.TimelineForm T = DalraNia.Forms.TimelineForm.Create(((Timeline)Lib["Timeline1"]).TimelineData, (Movie)((MovieEditor)Field(F, "MyMovie")).Movie);
+                Call(T, "Import", new object[] { new[] { Png } });
+                T.Dispose();
+                Assert.NotSame(First, Lib["a"]);
             });
-            Assert.Equal(new[] { Lang.Get("ErrorFileExists", "a"), Lang.Get("ErrorFile") + "\r\n\r\nnoextension", Lang.Get("ErrorFile") + "\r\n\r\n" + Lang.Get("ErrorInvalidImage") }, Messages);
+            Assert.Equal(new[] { Lang.Get("ErrorFileExists", "a"), Lang.Get("ErrorFile") + "\r\n\r\nnoextension", Lang.Get("ErrorFile") + "\r\n\r\n" + Lang.Get("ErrorInvalidImage"), Lang.Get("ErrorFileExists", "a") }, Messages);
         }
 
         [Fact]
