@@ -357,6 +357,16 @@ namespace DalraNia.Tests
                     AssertColor(Color.White, E.FinalImage, 1, 1);
                     Menu(I, "Redo");
                     AssertColor(Color.Blue, E.FinalImage, 1, 1);
+                    // At zoom 200 a 4 pixel eraser along image row 6 clears rows 4 to 8 only.
+                    Menu(I, "Erase");
+                    E.ToolProperties.Width = 4;
+                    E.ToolProperties.Opacity = new Percent(100);
+                    E.Zoom = 200;
+                    Drag(E, 10, 12, 70, 12);
+                    Assert.Equal(0, E.FinalImage.GetColor(20, 6).A);
+                    AssertColor(Color.Red, E.FinalImage, 20, 9);
+                    Menu(I, "Undo");
+                    E.Zoom = 100;
                     Menu(I, "Crop");
                     E.ToolProperties.Shape = ImageCuts.DrawBox;
                     Drag(E, 10, 10, 30, 20);

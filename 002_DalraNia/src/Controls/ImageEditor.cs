@@ -331,8 +331,8 @@ namespace DalraNia.Controls {
 						P0 = MyDrawPoints[i];
 					}
 					// The stroke opacity on this layer controls how strongly pixels are erased
-					// (see PaintErase).
-					PaintErase(Canvas, Path);
+					// (see PaintErase). The path is in image pixels, so the width is not scaled.
+					PaintErase(Canvas, Path, 1.0F);
 				}
 				Canvas.Dispose();
 				RenderImage NewIm = ImageEffects.Erase(NewImage, OtherImage);
@@ -1155,7 +1155,7 @@ namespace DalraNia.Controls {
 							Path.AddLine(P0.X, P0.Y, MyDrawPoints[i].X, MyDrawPoints[i].Y);
 							P0 = MyDrawPoints[i];
 						}
-						PaintErase(e.Graphics, Path);
+						PaintErase(e.Graphics, Path, Ratio);
 					}
 				}
 			}
@@ -1187,8 +1187,11 @@ namespace DalraNia.Controls {
 			Canvas.DrawPath(Utilities.ArtColors.GrabPen, Path);
 		}
 
-		private void PaintErase(RenderGraphics Canvas, RenderPath Path) {
-			float Ratio = Zoom / 100.0F;
+		/// <summary>
+		/// Ratio scales the pen width: the zoom ratio for the preview on screen, 1 for the stroke
+		/// committed in image pixels.
+		/// </summary>
+		private void PaintErase(RenderGraphics Canvas, RenderPath Path, float Ratio) {
 			// Opacity is a percentage converted to alpha. For example, 50 gives 128 and 100 gives
 			// 255.
 			int Alpha = (int)Math.Round((int)MyToolProperties.Opacity * 2.55F);
