@@ -411,6 +411,23 @@ namespace DalraNia.Tests
                     Assert.Equal(new Size(20, 20), new Size(E.FinalImage.Width, E.FinalImage.Height));
                     AssertColor(Color.Red, E.FinalImage, 10, 10);
                     Assert.Equal(0, E.FinalImage.GetColor(1, 1).A);
+                    // A polyline crop, then a polyline cutout, finished by a double-click on the
+                    // last corner of a triangle.
+                    foreach (string Tool in new[] { "Crop", "Cutout" })
+                    {
+                        Menu(I, "Undo");
+                        Menu(I, Tool);
+                        E.ToolProperties.Shape = ImageCuts.DrawLine;
+                        foreach (Point P in new[] { new Point(0, 0), new Point(20, 0), new Point(0, 20), new Point(0, 20) })
+                        {
+                            E.OnMouseDown(new RenderMouseEvent(P.X, P.Y, MouseButtons.Left, 1));
+                            E.OnMouseUp(new RenderMouseEvent(P.X, P.Y, MouseButtons.Left, 1));
+                        }
+                        E.OnDoubleClick();
+                        AssertColor(Color.Red, E.FinalImage, 3, 3);
+                        Assert.Equal(0, E.FinalImage.GetColor(17, 17).A);
+                    }
+                    Assert.Equal(new Size(40, 30), new Size(E.FinalImage.Width, E.FinalImage.Height));
                 });
             });
         }

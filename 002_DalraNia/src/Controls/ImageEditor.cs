@@ -155,8 +155,9 @@ namespace DalraNia.Controls {
 		/// points.
 		/// </summary>
 		private void Crop(Rectangle Box) {
-			// A zero-size screen box would give an empty bitmap, so it is rejected early.
-			if ((Box.Width == 0) || (Box.Height == 0)) {
+			// A zero-size screen box would give an empty bitmap, so it is rejected early. Freehand
+			// and polyline shapes are checked below, once their bounds come from the drawn points.
+			if (((Box.Width == 0) || (Box.Height == 0)) && (MyToolProperties.Shape != ImageCuts.Draw) && (MyToolProperties.Shape != ImageCuts.DrawLine)) {
 				return;
 			}
 			try {
@@ -231,6 +232,13 @@ namespace DalraNia.Controls {
 		/// only the pixels inside the shape are copied onto a blank image.
 		/// </summary>
 		private void Cutout(Rectangle Box) {
+			// Freehand and polyline shapes are bounded by their drawn points, not by the last press.
+			if ((MyToolProperties.Shape == ImageCuts.Draw) || (MyToolProperties.Shape == ImageCuts.DrawLine)) {
+				Box = new Rectangle(MyDrawPoints[0], Size.Empty);
+				foreach (Point P in MyDrawPoints) {
+					Box = Rectangle.Union(Box, new Rectangle(P, Size.Empty));
+				}
+			}
 			if ((Box.Width == 0) || (Box.Height == 0)) {
 				return;
 			}
