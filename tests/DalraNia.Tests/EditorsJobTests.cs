@@ -487,6 +487,14 @@ namespace DalraNia.Tests
                     Menu(I, "RotateClockwise");
                     Assert.Equal(new Size(30, 40), new Size(E.FinalImage.Width, E.FinalImage.Height));
                     AssertColor(Color.Red, E.FinalImage, 25, 35);
+                    // Cancel leaves the size as it was, whatever the dialog was given.
+                    Step<ResizeImageForm>(R =>
+                    {
+                        ((ZalneMex.Controls.PropertyInteger)Field(R, "MyWidth")).Value = new Percent(15);
+                        Click(R, "Cancel");
+                    });
+                    Menu(I, "Resize");
+                    Assert.Equal(new Size(30, 40), new Size(E.FinalImage.Width, E.FinalImage.Height));
                     Step<ResizeImageForm>(R =>
                     {
                         ((ZalneMex.Controls.PropertyInteger)Field(R, "MyWidth")).Value = new Percent(15);

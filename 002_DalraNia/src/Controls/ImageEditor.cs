@@ -445,13 +445,12 @@ namespace DalraNia.Controls {
 		}
 
 		/// <summary>
-		/// Resizes only when the dialog returns different dimensions. The image is stretched, not
-		/// padded.
+		/// Resizes only when the dialog is confirmed with different dimensions. The image is
+		/// stretched, not padded.
 		/// </summary>
 		public void ResizeImage() {
 			ResizeImageForm Form = ResizeImageForm.Create(MyMovie, MyImage);
-			Form.ShowDialog(Controls.HostControl);
-			if ((Form.NewImageWidth != MyImage.Width) || (Form.NewImageHeight != MyImage.Height)) {
+			if ((Form.ShowDialog(Controls.HostControl) == DialogResult.OK) && ((Form.NewImageWidth != MyImage.Width) || (Form.NewImageHeight != MyImage.Height))) {
 				Controls.HostControl.Rendering = false;
 				RenderImage NewImage = new RenderImage(Form.NewImageWidth, Form.NewImageHeight);
 				RenderGraphics Canvas = RenderGraphics.FromImage(NewImage);
