@@ -112,6 +112,28 @@ namespace DalraNia.Tests
         }
 
         [Fact]
+        public void AnEngineClearedAndInitialisedAgainSeesItsGlobalsAndAStoppedRunIsNoLongerRunning()
+        {
+            Engine E = new Engine(null);
+            E.Initialise();
+            E.Clear();
+            E.Initialise();
+            string Result = null;
+            E.ScriptError += delegate(object Sender, ScriptErrorEventArgs Error) { Result = "Error: " + Error.Message; };
+            E.ScriptAlert += delegate(string Message) { Result = Message; };
+            E.AddScript("alert(parseInt('12') + 1);\nwhile (true) { }", "Test");
+            E.Run(true);
+            for (int I = 0; I < 50 && Result == null; I++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Equal("13", Result);
+            Assert.True(E.Running);
+            E.Stop();
+            Assert.False(E.Running);
+        }
+
+        [Fact]
         public void AFractionalNumberPrintsWithoutGroupSeparatorsAndIsNeitherNaNNorInfinite()
         {
             Assert.Equal("1500.5", Run("alert(3001 / 2);"));

@@ -26,7 +26,8 @@ namespace DalraNia.Scripting
 
         /// <summary>
         /// The key is the runtime type of each global object, so only one global of a given type
-        /// can be registered. A second one fails in Add and is reported as a script error.
+        /// can be registered. A second one fails in Add and is reported as a script error. Clear
+        /// empties it with the root, so Initialise registers the globals again.
         /// </summary>
         Dictionary<Type, object> MyGlobalObjects = new Dictionary<Type, object>();
 
@@ -111,8 +112,9 @@ namespace DalraNia.Scripting
         {
             Tools.WriteLine("--- Stop -----");
             // The thread pointer is cleared before Abort, so RunScript's own cleanup and a second
-            // Stop do not act on a thread being aborted. A thread never aborts itself here, so
-            // Stop is safe to call from script code.
+            // Stop do not act on a thread being aborted. The running flag is cleared here too, as
+            // the abort skips that cleanup. A thread never aborts itself here, so Stop is safe to
+            // call from script code.
             if (RunThread != null && RunThread.IsAlive && RunThread != Thread.CurrentThread)
             {
                 try
@@ -120,6 +122,7 @@ namespace DalraNia.Scripting
                     Thread RT = RunThread;
 
                     RunThread = null;
+                    MyRunning = false;
                     RT.Abort();
                 }
                 catch (Exception E)
@@ -164,6 +167,7 @@ namespace DalraNia.Scripting
                 Root.Dispose();
                 Root = null;
             }
+            MyGlobalObjects.Clear();
 
             if (RootRunBlock != null)
             {
@@ -620,7 +624,7 @@ namespace DalraNia.Scripting
                 OnScriptError(NewArgs);
             }
             // These lines are skipped if the thread is aborted, because ThreadAbortException is
-            // rethrown after the catch. Stop clears RunThread itself for that reason.
+            // rethrown after the catch. Stop clears MyRunning and RunThread itself for that reason.
             MyRunning = false;
             RunThread = null;
         }
