@@ -82,6 +82,9 @@ namespace DalraNia.Tests
             E.AddScript("foo();", "Test");
             E.Run();
             Assert.Equal(1, Errors);
+            // Thrown values that are not strings are reported too.
+            Assert.EndsWith(" : The value \"5\" was thrown and not caught.", Run("throw 5;"));
+            Assert.StartsWith("Error: ", Run("throw new Object();"));
         }
 
         [Fact]

@@ -28,11 +28,11 @@ namespace DalraNia.Scripting.Objects.Errors
 			get
 			{
 				// ErrorObject stores either a LangText or a plain string, and Text gives the
-				// LangText's message.
+				// LangText's message. Any other thrown value, such as a number, is converted.
 				if(MyValue.GetValue() is ZalneMex.Languages.LangText)
 					return ((ZalneMex.Languages.LangText)(MyValue.GetValue())).Text;
 
-				return (string)MyValue.GetValue();
+				return Convert.ToString(MyValue.GetValue());
 			}
 		}
 	}
@@ -121,7 +121,7 @@ namespace DalraNia.Scripting.Objects.Errors
 				else
 				{
 					this.MyName = "Error";
-					this.MyMessage = "The value \"" + ((ErrorException)NewError).Value.GetValue().ToString() + "\" was thrown and not caught.";
+					this.MyMessage = "The value \"" + Convert.ToString(((ErrorException)NewError).Value.GetValue()) + "\" was thrown and not caught.";
 				}
 			}
 			else
