@@ -1,5 +1,6 @@
 using System.Threading;
 using DalraNia.Scripting;
+using DalraNia.Scripting.Objects;
 using DalraNia.Scripting.Objects.Errors;
 using Xunit;
 
@@ -112,6 +113,11 @@ namespace DalraNia.Tests
             Assert.Equal("9HELLO52020", Run("var s = 'Hello'; var d = new Date(2020, 0, 15);\nalert(Math.max(2, 9) + s.toUpperCase() + s.length + d.getFullYear());"));
             Assert.Equal("3", Run("alert('abc'.indexOf('b') + \"xy\".length);"));
             Assert.Equal("a%20b,true,true", Run("var re = new RegExp('b+');\nalert(encodeURIComponent('a b') + ',' + isNaN(0/0) + ',' + re.test('abbc'));"));
+            // RegExp's $1 to $9 are the capture groups of the last exec, and empty before any.
+            RegExpObject.LastSearch = null;
+            Assert.Equal("", RegExpObject.String1.ToString());
+            Assert.Equal("true", Run("var re = new RegExp('a(b)(c)');\nalert(re.test('xabc'));"));
+            Assert.Equal("b,c,", RegExpObject.String1 + "," + RegExpObject.String2 + "," + RegExpObject.String3);
         }
 
         [Fact]

@@ -207,93 +207,91 @@ namespace DalraNia.Scripting.Objects
 		#region More properties
 
 		// $1 - $9
-		// Text captured, back reference numbers 0 - 9
-		[Declared("$1")] public static ScriptObject String1
+		// Text captured, back reference numbers 1 - 9
+		[Declared("$1")] public static object String1
 		{
 			get
 			{
-				// $1 reads element 0, which is the whole match (group 0), not the first capture
-				// group; $2-$9 are likewise shifted by one.
-				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 1)
-					return new StringObject(((ArrayObject)LastSearch).GetValue(0).ToString(), LastSearch.engine);
-				// Reads LastSearch.engine, so if no exec has run yet LastSearch is null and this
-				// throws.
-				return new StringObject("", LastSearch.engine);
-			}
-		}
-		
-		[Declared("$2")] public static ScriptObject String2
-		{
-			get
-			{
+				// $1 reads element 1, the first capture group (element 0 is the whole match), and
+				// $2-$9 likewise. Before any exec has run, or without that group, it is empty.
 				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 2)
 					return new StringObject(((ArrayObject)LastSearch).GetValue(1).ToString(), LastSearch.engine);
-				return new StringObject("", LastSearch.engine);
+				return "";
 			}
 		}
 		
-		[Declared("$3")] public static ScriptObject String3
+		[Declared("$2")] public static object String2
 		{
 			get
 			{
 				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 3)
 					return new StringObject(((ArrayObject)LastSearch).GetValue(2).ToString(), LastSearch.engine);
-				return new StringObject("", LastSearch.engine);
+				return "";
 			}
 		}
 		
-		[Declared("$4")] public static ScriptObject String4
+		[Declared("$3")] public static object String3
 		{
 			get
 			{
 				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 4)
 					return new StringObject(((ArrayObject)LastSearch).GetValue(3).ToString(), LastSearch.engine);
-				return new StringObject("", LastSearch.engine);
+				return "";
 			}
 		}
-		[Declared("$5")] public static ScriptObject String5
+		
+		[Declared("$4")] public static object String4
 		{
 			get
 			{
 				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 5)
 					return new StringObject(((ArrayObject)LastSearch).GetValue(4).ToString(), LastSearch.engine);
-				return new StringObject("", LastSearch.engine);
+				return "";
 			}
 		}
-		[Declared("$6")] public static ScriptObject String6
+		[Declared("$5")] public static object String5
 		{
 			get
 			{
 				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 6)
 					return new StringObject(((ArrayObject)LastSearch).GetValue(5).ToString(), LastSearch.engine);
-				return new StringObject("", LastSearch.engine);
+				return "";
 			}
 		}
-		[Declared("$7")] public static ScriptObject String7
+		[Declared("$6")] public static object String6
 		{
 			get
 			{
 				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 7)
 					return new StringObject(((ArrayObject)LastSearch).GetValue(6).ToString(), LastSearch.engine);
-				return new StringObject("", LastSearch.engine);
+				return "";
 			}
 		}
-		[Declared("$8")] public static ScriptObject String8
+		[Declared("$7")] public static object String7
 		{
 			get
 			{
 				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 8)
 					return new StringObject(((ArrayObject)LastSearch).GetValue(7).ToString(), LastSearch.engine);
-				return new StringObject("", LastSearch.engine);
+				return "";
 			}
 		}
-		[Declared("$9")] public static ScriptObject String9
+		[Declared("$8")] public static object String8
 		{
 			get
 			{
 				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 9)
 					return new StringObject(((ArrayObject)LastSearch).GetValue(8).ToString(), LastSearch.engine);
-				return new StringObject("", LastSearch.engine);
+				return "";
+			}
+		}
+		[Declared("$9")] public static object String9
+		{
+			get
+			{
+				if(LastSearch is ArrayObject && Evaluate.GetInt(((ArrayObject)LastSearch).length) >= 10)
+					return new StringObject(((ArrayObject)LastSearch).GetValue(9).ToString(), LastSearch.engine);
+				return "";
 			}
 		}
 		#endregion
