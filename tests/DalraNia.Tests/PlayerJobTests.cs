@@ -238,6 +238,20 @@ namespace DalraNia.Tests
         }
 
         [Fact]
+        public void AnImageViewerShownTwiceRunsItsChangeScriptOnceAndIsLetGoWhenThePlayerCloses()
+        {
+            string Movie = Hani("loop=\"True\" autoplay=\"True\" general=\"var Changes = 0;\" onstart=\"ImageViewerNext('a');\"", "<ImageViewer name=\"V\" autoplay=\"False\" onchange=\"Changes++; Debug('changed ' + Changes);\" />",
+                Scene("S", "<Sprite item=\"V\" scriptid=\"a\">" + Frame(0, 100, 100, true) + Frame(50, 200, 100, false) + "</Sprite><Sprite item=\"V\" scriptid=\"b\">" + Frame(0, 300, 100, false) + "</Sprite>", ""));
+            ImageViewer Viewer = null;
+            Play<Player>(Movie, F => Menu(F, "Play"), 1000, P =>
+            {
+                Assert.Equal("changed 1\r\n", Field(P, "MyDebugText").ToString());
+                Viewer = (ImageViewer)P.Movie.Library["V"];
+            });
+            Assert.Null(Field(Viewer, "OnIndexChanged"));
+        }
+
+        [Fact]
         public void ALinkDrawsItsTextInItsOverColourWhenHoveredAndAnHTMLItemItsText()
         {
             string Movie = Hani("loop=\"True\" autoplay=\"True\"",

@@ -674,10 +674,12 @@ namespace DalraNia.Controls
 										MyMovieScript.AddScriptId(Sp.ScriptId, Item);
 									}
 									// OnIndexChanged is subscribed only when the viewer has an
-									// OnChange script. Viewers without one raise no script events.
+									// OnChange script, and once however many sprites show it.
+									// Viewers without one raise no script events.
 									ImageViewer IV = (ImageViewer)Item;	
 									if(!string.IsNullOrEmpty(IV.OnChange))
 									{
+										IV.OnIndexChanged -= new VObjectString(IV_OnIndexChanged);
 										IV.OnIndexChanged += new VObjectString(IV_OnIndexChanged);
 									}
 								}
@@ -1074,7 +1076,7 @@ namespace DalraNia.Controls
 			// cleared. Then viewer handlers are unhooked and the viewers disposed, script ids and
 			// sounds are dropped, and sprite states are cleared. The engine is stopped and
 			// released next, the sound-frame tracker is reset so frame 0 fires again, and animated
-			// items are reset last.
+			// items are reset last, image viewers unhooked from this player as they are.
 			Controls.Clear();
             MyFunctions.Clear();
             MyFrameFunctions.Clear();
@@ -1146,6 +1148,7 @@ namespace DalraNia.Controls
 			MyLastPlaySounds = -1;
 			for(int i = 0; i < MyAnimatedItems.Count; i++)
 			{
+				if(MyAnimatedItems[i] is ImageViewer) ((ImageViewer)MyAnimatedItems[i]).OnIndexChanged -= new VObjectString(IV_OnIndexChanged);
 				MyAnimatedItems[i].Reset();
 			}				
 			ImageCache.ClearTemp();
