@@ -641,6 +641,10 @@ namespace DalraNia.Tests
                 Assert.Equal(31, Button.Font.FontSize);
                 Assert.Equal(Symbols.Speech, Button.IconSymbol);
                 Assert.Equal("stop();", Button.OnClick.Value);
+                // The Next icon points right, its head in the right half.
+                RenderImage Next = new RenderImage(20, 20);
+                RenderGraphics.FromImage(Next).FillPath(RenderBrush.Black, ArtSymbols.Get(Symbols.Next, new System.Drawing.RectangleF(0, 0, 20, 20)));
+                Assert.True(Next.GetColor(15, 6).A > 0 && Next.GetColor(4, 6).A == 0);
 
                 Menu(F, "AddHTML");
                 HTMLItem Html = (HTMLItem)((ZalneMex.Controls.PropertyEditor)Field(F, "MyProperties")).GetObject();

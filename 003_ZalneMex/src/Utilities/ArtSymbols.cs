@@ -66,12 +66,12 @@ namespace ZalneMex.Utilities
 
 				case Symbols.Next:
 					// Arrow angles are measured from the upward base arrow, matching the table
-					// below, where 0 is Up, 90 is Previous, 180 is Down and 270 is Next.
-					AddArrow(Bounds, GP, 270);
+					// below, where 0 is Up, 90 is Next, 180 is Down and 270 is Previous.
+					AddArrow(Bounds, GP, 90);
 					break;
 
 				case Symbols.Previous:
-					AddArrow(Bounds, GP, 90);
+					AddArrow(Bounds, GP, 270);
 					break;
 
 				case Symbols.Parent:

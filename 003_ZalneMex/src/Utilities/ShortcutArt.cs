@@ -185,10 +185,10 @@ public class ShortcutArt{
                         DrawSymbol(Canvas, Symbols.Down, NewSize, Foregound);
                         break;
                     case ZalneMex.Render.Keys.Left:
-                        DrawSymbol(Canvas, Symbols.Next, NewSize, Foregound);
+                        DrawSymbol(Canvas, Symbols.Previous, NewSize, Foregound);
                         break;
                     case ZalneMex.Render.Keys.Right:
-                        DrawSymbol(Canvas, Symbols.Previous, NewSize, Foregound);
+                        DrawSymbol(Canvas, Symbols.Next, NewSize, Foregound);
                         break;
                     case ZalneMex.Render.Keys.OemPeriod:
                         DrawText(Canvas, ".", NewSize, Foregound);
