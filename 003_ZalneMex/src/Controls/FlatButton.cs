@@ -92,9 +92,14 @@ namespace ZalneMex.Controls
         public FlatButton()
         {
             base.Cursor = RenderCursor.Hand;
-            // The handler re-reads the text for the new language; each button stays subscribed for
-            // as long as the settings event holds it.
+            // The handler re-reads the text for the new language until the button is disposed.
             DalreTo.OnLanguageChanged += new VEmpty(this.DalreTo_OnLanguageChanged);
+        }
+
+        public override void Dispose()
+        {
+            DalreTo.OnLanguageChanged -= new VEmpty(this.DalreTo_OnLanguageChanged);
+            base.Dispose();
         }
 
         public override void OnMouseEnter()

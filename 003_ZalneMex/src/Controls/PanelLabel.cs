@@ -17,6 +17,12 @@ namespace ZalneMex.Controls
             DalreTo.OnLanguageChanged += new VEmpty(this.DalreTo_OnLanguageChanged);
         }
 
+        public override void Dispose()
+        {
+            DalreTo.OnLanguageChanged -= new VEmpty(this.DalreTo_OnLanguageChanged);
+            base.Dispose();
+        }
+
         private void DalreTo_OnLanguageChanged()
         {
             this.MyText.Refresh();
