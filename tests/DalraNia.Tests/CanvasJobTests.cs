@@ -641,6 +641,12 @@ namespace DalraNia.Tests
                 Assert.Equal(31, Button.Font.FontSize);
                 Assert.Equal(Symbols.Speech, Button.IconSymbol);
                 Assert.Equal("stop();", Button.OnClick.Value);
+                // A number typed below the row's Min is raised to it when the box loses focus.
+                ZalneMex.Controls.TextBoxPlus Points = (ZalneMex.Controls.TextBoxPlus)Field(((Dictionary<string, RenderControl>)Field(Field(F, "MyProperties"), "MyHInputs"))["Points"], "MyTextBox");
+                Points.Focus();
+                Points.Text = "1";
+                Points.Blur();
+                Assert.Equal(3, Button.Points);
                 // The Next icon points right, its head in the right half.
                 RenderImage Next = new RenderImage(20, 20);
                 RenderGraphics.FromImage(Next).FillPath(RenderBrush.Black, ArtSymbols.Get(Symbols.Next, new System.Drawing.RectangleF(0, 0, 20, 20)));
