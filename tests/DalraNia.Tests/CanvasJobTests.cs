@@ -412,7 +412,7 @@ namespace DalraNia.Tests
                             SceneListViewer Viewer = (SceneListViewer)Field(Dialog, "MyChooser");
                             Refused = (string)Call(Viewer, "SceneListViewer_OnRenamed", Viewer.FindObject(Dialog.SceneList[1]), "");
                             Renamed = (string)Call(Viewer, "SceneListViewer_OnRenamed", Viewer.FindObject(Dialog.SceneList[1]), "In/tro");
-                            Click(Dialog, "Ok");
+                            Click(Dialog, "AutoOK");
                         }
                     }
                 };
@@ -585,6 +585,8 @@ namespace DalraNia.Tests
                 ZalneMex.Controls.PropertyBoolean Snap = (ZalneMex.Controls.PropertyBoolean)Field(Grid, "MySnapToGrid");
                 Snap.Value = true;
                 Call(Snap, "MyCheckBox_OnChanged", (object)null);
+                Click(Grid, "OK");
+                Assert.Equal(ZalneMex.Render.DialogResult.OK, Grid.DialogResult);
                 Grid.Dispose();
                 Assert.Equal(30, M.Movie.GridSize);
                 Assert.True(M.Movie.SnapToGrid);

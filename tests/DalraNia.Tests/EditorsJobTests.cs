@@ -259,7 +259,7 @@ namespace DalraNia.Tests
                     {
                         ((ZalneMex.Controls.PropertyInteger)Field(R, "MyWidth")).Value = new Percent(200);
                         ((ZalneMex.Controls.PropertyInteger)Field(R, "MyHeight")).Value = new Percent(200);
-                        Click(R, "Ok");
+                        Click(R, "OK");
                     });
                     // The border grows as the drawing does.
                     V.Data[0].BorderWidth = 3;

@@ -421,7 +421,7 @@ namespace DalraNia.Tests
             File.WriteAllText(Dir + "h.js", "var A = 1;");
             File.WriteAllText(Dir + "i.css", "p { color: red; }");
             File.WriteAllText(Dir + "j.xml", "<a><b/></a>");
-            Answers.Enqueue("Ok");
+            Answers.Enqueue("OK");
             // The encoder stand-in lies beside the program, which here is the test host.
             typeof(P).Assembly.GetType("DalraNia.Exporters.Lame").GetField("MyFilename", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Path.Combine(Path.GetDirectoryName(typeof(P).Assembly.Location), "lame"));
             Run((F, Lib, L) =>

@@ -68,7 +68,7 @@ namespace DalraNia.Forms {
 
 
    AddDefaultDialogButton(DialogButtonTypes.Close);
-   AddDialogButton(DialogButtonTypes.Ok);
+   AddDialogButton(DialogButtonTypes.OK);
    SetInnerSize(new Size(300, LM.GetFormHeight(300)));
    CenterParent();
    LoadMax(true);

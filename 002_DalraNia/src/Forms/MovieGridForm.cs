@@ -55,7 +55,7 @@ namespace DalraNia.Forms
 			MyGridColor.Value = NewMovie.GridColor;
 			MyGridColor.OnChanged += new VObject(MyGridColor_OnChanged);
 
-			AddDefaultDialogButton(DialogButtonTypes.Okay);
+			AddDefaultDialogButton(DialogButtonTypes.OK);
 
 			SetInnerSize(new System.Drawing.Size(300, LM.GetFormHeight(300)));
 			

@@ -98,7 +98,7 @@ namespace DalraNia.Forms {
    MyLockRatio.OnChanged += MyLockRatio_OnChanged;
 
    AddDefaultDialogButton(DialogButtonTypes.Cancel);
-   AddDialogButton(DialogButtonTypes.Ok);
+   AddDialogButton(DialogButtonTypes.OK);
    SetInnerSize(new System.Drawing.Size(300, LM.GetFormHeight(300)));
    CenterParent();
    LoadMax(true);

@@ -57,7 +57,7 @@ namespace DalraNia.Forms {
    MyScroll.Control = MyChooser;
 
    AddDefaultDialogButton(DialogButtonTypes.Cancel);
-   AddDialogButton(DialogButtonTypes.Ok);
+   AddDialogButton(DialogButtonTypes.AutoOK);
    AddDialogButton(DialogButtonTypes.ShowList);
    SetInnerSize(new Size(300, 300));
    LoadMax(true);

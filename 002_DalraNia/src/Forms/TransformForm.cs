@@ -133,7 +133,7 @@ namespace DalraNia.Forms
             MyLockRatio.Value = NewMovie.LockRatio;
             MyLockRatio.OnChanged += new VObject(MyLockRatio_OnChanged);
 
-            AddDefaultDialogButton(ZalneMex.Controls.DialogButtonTypes.Ok);
+            AddDefaultDialogButton(ZalneMex.Controls.DialogButtonTypes.OK);
             SetInnerSize(new Size(300, LM.GetFormHeight(300)));
             CenterParent();
 

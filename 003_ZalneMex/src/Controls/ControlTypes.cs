@@ -17,7 +17,7 @@ namespace ZalneMex.Controls
 
     public enum DialogButtonTypes
     {
-        AutoOK, AutoCancel, AutoYes, AutoNo, OK, Cancel, Yes, No, Add, OpenOutputFolder, Export, Import, Ok, Okay, Close, Select, Browse, ShowList
+        AutoOK, AutoCancel, AutoYes, AutoNo, OK, Cancel, Yes, No, Add, OpenOutputFolder, Export, Import, Close, Select, Browse, ShowList
     }
 
     /// <summary>

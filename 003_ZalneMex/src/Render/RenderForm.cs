@@ -156,9 +156,9 @@ namespace ZalneMex.Render
                 this.Close();
                 return;
             }
-            // Cancel, Ok, Okay and Close close the form too: forms that add their own buttons
-            // (the scene list's add button, the option list's Add) get only those in OnDialogButton.
-            else if (Value2 == "Cancel" || Value2 == "Ok" || Value2 == "Okay" || Value2 == "Close")
+            // Cancel and Close close the form too: forms that add their own buttons (the scene
+            // list's add button, the option list's Add) get only those and OK in OnDialogButton.
+            else if (Value2 == "Cancel" || Value2 == "Close")
             {
                 this.DialogResult = Value2 == "Cancel" ? DialogResult.Cancel : DialogResult.OK;
                 this.Close();
