@@ -334,7 +334,7 @@ namespace DalraNia.Controls
                         }
                         catch (Exception Ex)
                         {
-                            MessageForm.Show(this, Lang.Get("ErrorImage") + "\r\n\r\n" + Ex.Message, Lang.Get("Image"), "Image", MessageBoxButtons.Ok);
+                            MessageForm.Show(this, Lang.Get("ErrorImage") + "\r\n\r\n" + Ex.Message, Lang.Get("Image"), "Image", MessageBoxButtons.OK);
                         }
                         Host.Rendering = false;
                         Refresh();
@@ -356,7 +356,7 @@ namespace DalraNia.Controls
                         }
                         catch (Exception Ex)
                         {
-                            MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + Ex.Message, Lang.Get("Script"), "Script", MessageBoxButtons.Ok);
+                            MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + Ex.Message, Lang.Get("Script"), "Script", MessageBoxButtons.OK);
                         }
                         Host.Rendering = false;
                         Refresh();
@@ -378,7 +378,7 @@ namespace DalraNia.Controls
                         }
                         catch (Exception Ex)
                         {
-                            MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + Ex.Message, Lang.Get("CSS"), "CSSFile", MessageBoxButtons.Ok);
+                            MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + Ex.Message, Lang.Get("CSS"), "CSSFile", MessageBoxButtons.OK);
                         }
                         Host.Rendering = false;
                         Refresh();
@@ -400,7 +400,7 @@ namespace DalraNia.Controls
                         }
                         catch (Exception Ex)
                         {
-                            MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + Ex.Message, Lang.Get("XML"), "XMLFile", MessageBoxButtons.Ok);
+                            MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + Ex.Message, Lang.Get("XML"), "XMLFile", MessageBoxButtons.OK);
                         }
                         Host.Rendering = false;
                         Refresh();
@@ -428,7 +428,7 @@ namespace DalraNia.Controls
                         }
                         catch (Exception Ex)
                         {
-                            MessageForm.Show(this, Lang.Get("ErrorSound") + "\r\n\r\n" + Ex.Message, Lang.Get("Sound"), "Sound", MessageBoxButtons.Ok);                            
+                            MessageForm.Show(this, Lang.Get("ErrorSound") + "\r\n\r\n" + Ex.Message, Lang.Get("Sound"), "Sound", MessageBoxButtons.OK);                            
                         }
                         Host.Rendering = false;
                         Refresh();

@@ -231,7 +231,7 @@ namespace DalraNia.Controls
                     }
                     catch (Exception e)
                     {
-                        MessageForm.Show(this, e.Message, Lang.Get("Error"), "Error", MessageBoxButtons.Ok);
+                        MessageForm.Show(this, e.Message, Lang.Get("Error"), "Error", MessageBoxButtons.OK);
                     }
                     break;
                 case "PasteFrames":                    

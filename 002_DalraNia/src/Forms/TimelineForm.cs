@@ -539,7 +539,7 @@ namespace DalraNia.Forms
                 ImageList Result = List;
                 // Only an OK answer takes the list from the dialog. Any other answer keeps the
                 // original instance, so the caller sees no change.
-                if (Answer == DialogResult.Ok) 
+                if (Answer == DialogResult.OK) 
                 {
                     Result = Form.FinalList;
                 }
@@ -554,7 +554,7 @@ namespace DalraNia.Forms
                 OptionListForm Form = OptionListForm.Create(MyMovie.Movie.Library, List);
                 DialogResult Answer = Form.ShowDialog(this);
                 OptionList Result = List;
-                if (Answer == DialogResult.Ok)
+                if (Answer == DialogResult.OK)
                 {
                     Result = Form.FinalList;
                 }
@@ -1048,13 +1048,13 @@ namespace DalraNia.Forms
                     case "ClipArt":
                         ClipArtForm ClipArtForm = ClipArtForm.Create();
                         ClipArtForm.ShowDialog(this);
-                        if (ClipArtForm.DialogResult == DialogResult.Ok)
+                        if (ClipArtForm.DialogResult == DialogResult.OK)
                         {
                             ZalneMex.Forms.Download Download = ZalneMex.Forms.Download.Create(ClipArtForm.ImageUrl);
                             DialogResult Answer = Download.ShowDialog(this);
                             // The downloaded clip art is imported only if the dialog returned OK
                             // and the file exists on disk.
-                            if ((Answer == DialogResult.Ok) && (File.Exists(Download.Filename)))
+                            if ((Answer == DialogResult.OK) && (File.Exists(Download.Filename)))
                             {
                                 Import(new String[] { Download.Filename });
                             }
@@ -1524,7 +1524,7 @@ namespace DalraNia.Forms
             {
                 Import();
             }
-            else if (Answer == DialogResult.Ok)
+            else if (Answer == DialogResult.OK)
             {
                 RenderImage NewImage = new RenderImage(Form.NewWidth, Form.NewHeight);
                 RenderGraphics BG = RenderGraphics.FromImage(NewImage);
@@ -1644,7 +1644,7 @@ namespace DalraNia.Forms
                                 if (Extension == ".svg")
                                 {
                                     ImportQualityForm Form = ImportQualityForm.Create(MyMovie.Movie);
-                                    if (Form.ShowDialog(this) == DialogResult.Ok)
+                                    if (Form.ShowDialog(this) == DialogResult.OK)
                                     {
                                         Quality = Form.NewQuality;
                                     }
@@ -1681,7 +1681,7 @@ namespace DalraNia.Forms
                 }
                 catch (Exception e)
                 {
-                    ZalneMex.Forms.MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + e.Message, Lang.Get("Import"), "Import", MessageBoxButtons.Ok);
+                    ZalneMex.Forms.MessageForm.Show(this, Lang.Get("ErrorFile") + "\r\n\r\n" + e.Message, Lang.Get("Import"), "Import", MessageBoxButtons.OK);
                 }
             }
             // NewItem and Name hold the last file that succeeded. When nothing was imported, the
@@ -1722,7 +1722,7 @@ namespace DalraNia.Forms
                 Lang.Get("CSSFile") + "|*.css;|" +
                 Lang.Get("XMLFile") + "|*.xml;";
             OpenFileDialog.Multiselect = true;
-            if ((OpenFileDialog.ShowDialog(this) == DialogResult.Ok) && (OpenFileDialog.FileNames.Length > 0))
+            if ((OpenFileDialog.ShowDialog(this) == DialogResult.OK) && (OpenFileDialog.FileNames.Length > 0))
             {
                 // The folder of the first chosen file is remembered for the next import.
                 SoftwareSettings.SetString("LastImportDir", Path.GetDirectoryName(OpenFileDialog.FileNames[0]));
@@ -1749,7 +1749,7 @@ namespace DalraNia.Forms
             catch { }
             OpenFileDialog.Filter = Lang.Get("Sound") + "|*.mp3;*.wav;";
             OpenFileDialog.Multiselect = true;
-            if (OpenFileDialog.ShowDialog(this) == DialogResult.Ok)
+            if (OpenFileDialog.ShowDialog(this) == DialogResult.OK)
             {
                 if (OpenFileDialog.FileNames.Length > 0)
                 {
@@ -1784,7 +1784,7 @@ namespace DalraNia.Forms
                     }
                     catch (Exception e)
                     {
-                        ZalneMex.Forms.MessageForm.Show(this, Lang.Get("ErrorSound") + "\r\n\r\n" + e.Message, Lang.Get("Sound"), "Sound", MessageBoxButtons.OkCancel);
+                        ZalneMex.Forms.MessageForm.Show(this, Lang.Get("ErrorSound") + "\r\n\r\n" + e.Message, Lang.Get("Sound"), "Sound", MessageBoxButtons.OKCancel);
                     }
                 }
                 Rendering = false;

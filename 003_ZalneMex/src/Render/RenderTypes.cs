@@ -27,13 +27,12 @@ namespace ZalneMex.Render
     }
 
     /// <summary>
-    /// Ok is the same as OK; Import is the extra result of the new image dialog.
+    /// Import is the extra result of the new image dialog.
     /// </summary>
     public enum DialogResult
     {
         None = 0,
         OK = 1,
-        Ok = 1,
         Cancel = 2,
         Abort = 3,
         Retry = 4,
@@ -70,9 +69,7 @@ namespace ZalneMex.Render
     public enum MessageBoxButtons
     {
         OK = 0,
-        Ok = 0,
         OKCancel = 1,
-        OkCancel = 1,
         YesNoCancel = 3,
         YesNo = 4,
     }
